@@ -16,62 +16,6 @@ namespace TalraRio
 	/// </summary>
 	public partial class Game1 : Game
 	{
-        fishing_struct fishing;
-        water_struct water;
-
-        public party_struct party;
-        public grid_struct[,] grid;
-
-        public int ITEM_FISH;
-
-        public const float WEIGHT_MED_HVY = 0.75f;
-        public const float FISH_TS = 32;
-
-        public int FISH_SHORE;
-        public float FISH_X;
-        public float FISH_Y;
-
-        public const int BTN_TARGET = 66;
-        public const int BTN_FISH_ACTION = 118;
-        public const int BTN_FISH_OK = 119;
-
-        public const float TRANSITION_TIME_WINDOW = 0.2f;
-
-        public Random random;
-        public int admin = 0;
-        public int save_game_version = 5;
-
-        public float click_dur;
-        public int show_chat = 0;
-
-        public tile_struct[] tile;
-
-        public const int BTN_ACTIVE_TEXT_INPUT = 33;
-
-        public window_struct[] window;
-        public disp_struct[] disp;
-        public button_struct[] button;
-        fish_type_struct[] fish_type;
-        fish_struct[] fish;
-
-        public material_struct[] material;
-        public item_type_struct[] item_type;
-        public effect_struct[] effect;
-        public elem_struct[] elem;
-
-        public item_struct[] item;
-        public slot_struct[] slot;
-        public pc_struct[] pc;
-        public npc_struct[] npc;
-        public cls_struct[] cls;
-        public zone_struct[] zone;
-
-        public float GAME_W;
-        public float GAME_H;
-
-        public string import_data;
-
-        public string save_guid;
 
         /// <summary>
         /// Migrates one save from the older platform's semicolon-separated text format into save

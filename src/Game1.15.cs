@@ -266,7 +266,7 @@ namespace TalraRio
 		/// for party or all-enemy spells, 0 for single-target ones). Returns 0 when nothing
 		/// matches.
 		/// </summary>
-		private int spell(int el, int lv, int etype, int ae)
+		private int spell(int el, int lv, int etype = 0, int ae = 0)
 		{
 			if (lv < 1)
 			{
@@ -371,30 +371,30 @@ namespace TalraRio
 				// element 4, which matches the element use_elem forces for those types.
 				if (i == 4)
 				{
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 22, i, 7, prefix + "Heal" + suffix, "", "Recovery", 1f, false);
+					this.gen_spell(idx, spell_level, EFF_TILES + 22, i, 7, prefix + "Heal" + suffix, "", "Recovery", 1f, false);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 23, i, 7, prefix + "Wave of Health" + suffix, "", "Restoration", 1f, true);
+					this.gen_spell(idx, spell_level, EFF_TILES + 23, i, 7, prefix + "Wave of Health" + suffix, "", "Restoration", 1f, true);
 					idx++;
 					this.gen_spell(idx, spell_level, 0, i, 8, prefix + "Resurrection" + suffix, "", "", 1f, false);
 					idx++;
 					this.gen_spell(idx, spell_level, 0, i, 8, prefix + "Wave of Revival" + suffix, "", "", 1f, true);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 21, i, 9, prefix + "Mana Flow" + suffix, "", "Magic", 1f, false);
+					this.gen_spell(idx, spell_level, EFF_TILES + 21, i, 9, prefix + "Mana Flow" + suffix, "", "Magic", 1f, false);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 21, i, 9, prefix + "Flood of Mana" + suffix, "", "Tides", 1f, true);
+					this.gen_spell(idx, spell_level, EFF_TILES + 21, i, 9, prefix + "Flood of Mana" + suffix, "", "Tides", 1f, true);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 24, i, 10, prefix + "Restore Mana" + suffix, "", "", 1f, false);
+					this.gen_spell(idx, spell_level, EFF_TILES + 24, i, 10, prefix + "Restore Mana" + suffix, "", "", 1f, false);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 25, i, 10, prefix + "Wave of Mana" + suffix, "", "Energization", 1f, true);
+					this.gen_spell(idx, spell_level, EFF_TILES + 25, i, 10, prefix + "Wave of Mana" + suffix, "", "Energization", 1f, true);
 					idx++;
 					// Rejuvenation alone gets a 0.85 multiplier instead of 1.
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 28, i, 12, prefix + "Rejuvenation" + suffix, "", "", 0.85f, false);
+					this.gen_spell(idx, spell_level, EFF_TILES + 28, i, 12, prefix + "Rejuvenation" + suffix, "", "", 0.85f, false);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 28, i, 12, prefix + "Wave of Rejuvenation" + suffix, "", "", 0.85f, true);
+					this.gen_spell(idx, spell_level, EFF_TILES + 28, i, 12, prefix + "Wave of Rejuvenation" + suffix, "", "", 0.85f, true);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 20, i, 11, prefix + "Regeneration" + suffix, "", "", 1f, false);
+					this.gen_spell(idx, spell_level, EFF_TILES + 20, i, 11, prefix + "Regeneration" + suffix, "", "", 1f, false);
 					idx++;
-					this.gen_spell(idx, spell_level, Game1.EFF_TILES + 20, i, 11, prefix + "Wave of Regeneration" + suffix, "", "", 1f, true);
+					this.gen_spell(idx, spell_level, EFF_TILES + 20, i, 11, prefix + "Wave of Regeneration" + suffix, "", "", 1f, true);
 					idx++;
 					this.gen_spell(idx, spell_level, 0, i, 13, prefix + "Cure" + suffix, "", "", 1f, false);
 					idx++;
@@ -501,7 +501,7 @@ namespace TalraRio
 			int i;
 			string result = "";
 			result = text;
-			for (i = Game1.text_packs - 1; i >= 0; i--)
+			for (i = text_packs - 1; i >= 0; i--)
 			{
 				result = result.Replace(this.text_pack[i], this.text_unpack[i]);
 			}
@@ -547,7 +547,7 @@ namespace TalraRio
 				}
 			}
 			result = filtered;
-			for (i = 0; i < Game1.text_packs; i++)
+			for (i = 0; i < text_packs; i++)
 			{
 				result = result.Replace(this.text_unpack[i], this.text_pack[i]);
 			}
@@ -1026,13 +1026,13 @@ namespace TalraRio
 							{
 								stat_sum += this.pc[i].equip[slot].stat[s];
 							}
-							float gs_mid = Game1.gs_low + (Game1.gs_high - Game1.gs_low);
+							float gs_mid = gs_low + (gs_high - gs_low);
 							// The stat budget for an item grows with its material level. It is
 							// doubled for heaviest-class weapons and cut by 4.5 for items that fit
 							// none of slots 0 to 2, and it is never below 5.
-							float amount = (float)Game1.gs_high * this.gval_base(this.pc[i].equip[slot].material, gs_mid) * this.gval_extra_pct(this.pc[i].equip[slot].material);
+							float amount = (float)gs_high * this.gval_base(this.pc[i].equip[slot].material, gs_mid) * this.gval_extra_pct(this.pc[i].equip[slot].material);
 							amount *= 2.25f;
-							if (this.item_type[(int)this.pc[i].equip[slot].item_type].weight == Game1.gs_high && this.item_type[(int)this.pc[i].equip[slot].item_type].type == 1)
+							if (this.item_type[(int)this.pc[i].equip[slot].item_type].weight == gs_high && this.item_type[(int)this.pc[i].equip[slot].item_type].type == 1)
 							{
 								amount *= 2f;
 							}

@@ -7,7 +7,6 @@ using Android;
 using Android.OS;
 using Android.App;
 using Android.Views;
-using Android.Graphics;
 using Android.Content;
 
 using Microsoft.Xna.Framework;

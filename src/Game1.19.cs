@@ -836,7 +836,7 @@ namespace TalraRio
         }
 
         // Add item to inventory
-        private int add_item(ref item_struct source, int num, bool add_now)
+        private int add_item(ref item_struct source, int num = 1, bool add_now = true)
         {
             int t, match, num2, num_left, stack;
             int[] add;

@@ -13,7 +13,7 @@ namespace TalraRio
 		/// level used for value; dest.stat is always a fresh 12-slot array, so later bonuses added
 		/// to it never touch the template.
 		/// </summary>
-		private void set_item(ref item_struct dest, int itype, int num, int mat, int element, int post_eff, int use_type, int premade_id)
+		private void set_item(ref item_struct dest, int itype, int num, int mat, int element, int post_eff, int use_type = 0, int premade_id = 0)
 		{
 			// lv captures mat before the auto-level step, but it is reassigned from the adjusted
 			// mat further down, so value uses the effect's level.

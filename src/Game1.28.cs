@@ -20,7 +20,7 @@ namespace TalraRio
         /// shop-owner index the type needs. Any open window of the same type is closed first, so at
         /// most one of each stays open.
         /// </summary>
-        void open_window(int wt, int val)
+        void open_window(int wt, int val = 0)
         {
             int i, new_button, b, close_button, j, k, n, x, m, frame, selected;
             float mx, my, mw, my2, mw2, x2, y, y2, mw3, mh, mh2;

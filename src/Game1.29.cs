@@ -14,69 +14,6 @@ namespace TalraRio
 {
     public partial class Game1 : Microsoft.Xna.Framework.Game
     {
-        public const float MAX_SPEED = 28f;
-        public const int MAX_STORE_INV = 40;
-        public const float DW_2 = 0.35f;
-        public const int BTN_TARGET = 66;
-        public const int BTN_OPEN_BUY = 67;
-        public const int BTN_OPEN_SELL = 68;
-        public const int BTN_REST = 69;
-        public const int BTN_OPEN_SAVE = 70;
-        public const int BTN_INV_SELL = 72;
-        public const int BTN_REST_NOW = 75;
-        public const int BTN_FIGHT_ATTACK = 84;
-        public const int BTN_GOLD = 104;
-        public const int BTN_OPEN_TINKER = 106;
-        public const int BTN_TINKER_EQUIP = 107;
-        public const int BTN_UPGRADE = 109;
-        public const int BTN_OPEN_MANAGE = 110;
-        public const int BTN_MANAGE_PC = 113;
-        public const int BTN_PC_DELETE = 114;
-        public const int BTN_PC_MOVE = 115;
-        public const int BTN_PC_CREATE = 116;
-        public const int BTN_FISH_END = 120;
-        public mode_struct mode;
-        public party_struct party;
-        chat_struct[] chat;
-        public const int MAX_TILE = 5100;
-        public const int BTN_RESUME_SAVE_STATE = 36;
-        public SoundEffect[] snd;
-        public SoundEffect music;
-        public SoundEffectInstance music_loop;
-        public SpriteFont[] font;
-        public int[] last_sound;
-        public int cur_music, last_music;
-        public bool back_pressed;
-        public bool keyboard_chars_lowercase;
-        public int keyboard_open, keyboard_type, keyboard_val, keyboard_val2;
-        public int import_now, import_received;
-        public int offset_chat_y;
-        public int show_chat, next_save;
-        public strpack_struct[] strpack;
-        public settings_struct[] setting;
-        public tile_struct[] tile;
-        public window_struct[] window;
-        public button_struct[] button;
-        public item_type_struct[] item_type;
-        public item_struct[] item;
-        public slot_struct[] slot;
-        public pc_struct[] pc;
-        public npc_struct[] npc;
-        public store_struct[] store;
-        public cls_struct[] cls;
-        public int sounds;
-        public string last_cloud_guid;
-        public float GAME_W, GAME_H;
-        public string game_key;
-        public string keyboard_text;
-        public int keyboard_text_length;
-        public string keyboard_title, keyboard_details;
-        public string file_status;
-        public string login_password, login_username;
-        public string import_data;
-        public string import_code;
-        public int chats;
-        public string chat_reply;
         /// <summary>
         /// Builds a Yes/Cancel dialog. The Yes button carries confirm_type as its value, with val1
         /// and val2 in val2 and val3. val3 is accepted but never stored.

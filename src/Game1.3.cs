@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework;
 using Android.OS;
 using Android.App;
-using static TalraRio.Functions;
 
 namespace TalraRio
 {
@@ -20,7 +19,7 @@ namespace TalraRio
         /// means nothing happened. The dur_only flag selects the per-tick values (index 1 of hp, mp
         /// and cure) instead of the initial ones and skips buff placement.
         /// </summary>
-        private int cast(int eff, int caster, int target, float mod, bool dur_only)
+        private int cast(int eff, int caster, int target, float mod, bool dur_only = false)
         {
             int i, j, k, l, m, n, p, q, r, text_type;
             float caste, d, dm, pop_ypos;

@@ -1,6 +1,4 @@
-using Art;
 using System.Xml.Serialization;
-using Medivh;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;

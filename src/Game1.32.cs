@@ -7,7 +7,6 @@ using Plugin.StoreReview;
 using System.Net.Http;
 using System.Xml.Serialization;
 using System.Xml.Linq;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 using Xamarin.Essentials;
 using System.Linq;
@@ -29,7 +28,7 @@ namespace TalraRio
 
     
 
-    private void do_button(int btn_type, int val1, int val2, int val3, string sval, int win, int btn)
+    private void do_button(int btn_type, int val1, int val2, int val3, string sval = "", int win = -1, int btn = -1)
     {
       int i;
       int err = 0;

@@ -4,10 +4,8 @@ using System.Runtime.InteropServices;
 using System.Security.Cryptography;
 using Android;
 using Android.Content;
-using Android.Provider;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using Xamarin.Essentials;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -751,7 +749,7 @@ namespace TalraRio
             return -1;
         }
 
-        private int find_button(int btype, int bval1, int bval2, int bval3)
+        private int find_button(int btype, int bval1 = 0, int bval2 = 0, int bval3 = 0)
         {
             for (int i = 0; i < 500; i++)
                 if (this.button[i].active && this.button[i].type == btype)
@@ -853,8 +851,8 @@ namespace TalraRio
         /// Takes the first free button slot. If all 500 are in use, slot 0 is overwritten. It
         /// returns the slot and adds the button to the list of window win when win is 0 to 19.
         /// </summary>
-        private int add_button(int type, int val, ref Rectangle rect, bool centered, int t,
-            string text, int layers, int win)
+        private int add_button(int type, int val, ref Rectangle rect, bool centered, int t = 0,
+            string text = "", int layers = 1, int win = -1)
         {
             int i;
             int found_index = 0;
@@ -957,7 +955,7 @@ namespace TalraRio
         /// 0; it is 1 or higher, or 19 if no slot is found. force_index overrides the choice.
         /// </summary>
         private int add_window(ref Rectangle rect, bool centered, bool focused,
-            int force_index, string text, string title = null)
+            int force_index = -1, string text = "", string title = null)
         {
             int i, found_index = 19;
 

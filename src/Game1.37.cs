@@ -1,18 +1,14 @@
 using System;
 using Android.Content;
-using Android.Graphics;
 using Android.OS;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using Org.Json;
-using Android.Content.Res;
 using Android.Content.PM;
 using Android.Views;
 using Color = Microsoft.Xna.Framework.Color;
-using Java.Lang;
 
 namespace TalraRio
 {

@@ -494,7 +494,7 @@ namespace TalraRio
                 }
             }
 
-        public string wrap_text(string text, float width, int text_size, float scale)
+        public string wrap_text(string text, float width, int text_size, float scale = 1f)
             {
             // Strings of 10 characters or fewer are returned unwrapped, however narrow the width.
             if (text.Length <= 10)

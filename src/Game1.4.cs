@@ -12,15 +12,8 @@ using Android.Runtime;
 using Android.OS;
 using Android.App;
 using Android.Content;
-using Android.Net;
-using Android.Locations;
-using Android.Content.Res;
-using Android.Provider;
 using Android.Views;
-using Android.Widget;
-using Android.Hardware;
 using System.Net.NetworkInformation;
-using KochavaTracker;
 #elif IOS
 using Foundation;
 using UIKit;

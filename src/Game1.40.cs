@@ -537,7 +537,7 @@ namespace TalraRio
         /// Returns not_present_value when the file is missing or unreadable, so callers never see
         /// an exception.
         /// </summary>
-        public static string ReadStringFromDisk(string key, string not_present_value)
+        public static string ReadStringFromDisk(string key, string not_present_value = "")
         {
             string readValue = not_present_value;
             try

@@ -14,9 +14,7 @@ using Plugin.StoreReview; // For StoreReviewService
 #if ANDROID
 using Xamarin.Essentials;
 using Android.OS;
-using KochavaXamarinAndroid.Android;
 using Android.Content;
-using Android.Content.Res;
 #endif
 
 namespace TalraRio

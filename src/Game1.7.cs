@@ -11,7 +11,6 @@ using Microsoft.Xna.Framework.Audio;
 using System.Xml.Serialization;
 using System.Runtime.CompilerServices;
 using Color = Microsoft.Xna.Framework.Color;
-using Application = Android.App.Application;
 
 #if Windows
 using System.Windows.Forms;	// For the file save dialog
@@ -19,7 +18,6 @@ using System.Windows.Forms;	// For the file save dialog
 
 #if ANDROID
 using Android.Content;
-using Android.Widget;
 using ObneRia;
 using Plugin.StoreReview;
 using Kochava;

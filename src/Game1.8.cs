@@ -39,7 +39,7 @@ namespace TalraRio
 			// setting it to -1 marks the press as consumed so it does not fire again next frame.
 			if (this.input_button[6] == 1 && this.fight_mode == 20 && this.find_button(Game1.BTN_FIGHT_BACK) >= 0)
 			{
-				this.do_button(Game1.BTN_FIGHT_BACK, 0, 0, 0, button_window: this.fight_win);
+				this.do_button(Game1.BTN_FIGHT_BACK, 0, 0, 0, win: this.fight_win);
 				this.input_button[6] = -1;
 			}
 			if (this.fight_mode == -1)
@@ -68,7 +68,7 @@ namespace TalraRio
 						this.pc[index4].stat[8] = this.pc[index4].stat_max[8];
 				}
 				this.create_layout();
-				rectangle = new Rectangle(0, 0, (int) Game1.GAME_W, (int) Game1.GAME_H);
+				rectangle = new Rectangle(0, 0, (int) GAME_W, (int) GAME_H);
 				int index6;
 				this.fight_win = index6 = this.add_window(ref rectangle, false, true, 1, "");
 				this.window[index6].can_cancel = false;
@@ -280,8 +280,8 @@ namespace TalraRio
 						else
 							str4 = "You catch your enemies off guard and gain first strike!";
 						this.add_fight_text(1, 0, str4);
-						float num46 = Game1.GAME_W * 0.7f;
-						rectangle = new Rectangle((int) ((double) Game1.GAME_W / 2.0 - (double) num46 / 2.0), 150, (int) num46, this.tile[index14].rect.Height + Game1.MAX_STORE_INV);
+						float num46 = GAME_W * 0.7f;
+						rectangle = new Rectangle((int) ((double) GAME_W / 2.0 - (double) num46 / 2.0), 150, (int) num46, this.tile[index14].rect.Height + Game1.MAX_STORE_INV);
 						int index15 = this.add_window(ref rectangle, false, true, -1, "");
 						this.window[index15].can_cancel = false;
 						rectangle = new Rectangle(this.window[index15].wbase.Width / 2, this.window[index15].wbase.Height / 2, this.window[index15].wbase.Width - (this.tile[index14].rect.Width + 20) * 2, this.tile[index14].rect.Height);
@@ -448,7 +448,7 @@ namespace TalraRio
 				// living enemy, its button is pressed right away and no prompt is shown.
 				this.fight_targeting = this.pc[this.fight_pc].battle.action;
 				this.create_layout();
-				rectangle = new Rectangle(0, 0, (int) Game1.GAME_W, (int) Game1.GAME_H);
+				rectangle = new Rectangle(0, 0, (int) GAME_W, (int) GAME_H);
 				int index20;
 				this.fight_win = index20 = this.add_window(ref rectangle, false, true, 1, "");
 				this.window[index20].can_cancel = false;
@@ -464,7 +464,7 @@ namespace TalraRio
 					if (this.pc[index22].active == 1 && (index22 < 4 || index22 >= 7) && index22 >= 7 && (double) this.pc[index22].stat[8] > 0.0)
 					{
 						rectangle = new Rectangle((int) this.pc[index22].battle.anchor.X, (int) this.pc[index22].battle.anchor.Y, this.tile[this.pc[index22].tile].rect.Width * 2, this.tile[this.pc[index22].tile].rect.Height * 2 + (int) this.pc[index22].battle.rise * 2);
-						num57 = this.add_button(90, index22, ref rectangle, false, window_index: this.fight_win);
+						num57 = this.add_button(90, index22, ref rectangle, false, win: this.fight_win);
 						this.button[num57].clickable = true;
 						++num56;
 					}
@@ -496,7 +496,7 @@ namespace TalraRio
 						num58 = (int) this.pc[this.fight_pc].spell[this.pc[this.fight_pc].battle.action_val];
 						str1 = str1 + " for < " + this.strpack[this.effect[num58].name_str].text + " >";
 					}
-					rectangle = new Rectangle(0, (int) Game1.GAME_H - 64, (int) Game1.GAME_W, Game1.MAX_STORE_INV);
+					rectangle = new Rectangle(0, (int) GAME_H - 64, (int) GAME_W, Game1.MAX_STORE_INV);
 					int num59 = this.add_button(0, 0, ref rectangle, false, 12, str1, 1, this.fight_win);
 					this.button[num59].text_color = 1;
 					this.button[num59].tile_stretch[0] = true;
@@ -515,7 +515,7 @@ namespace TalraRio
 			{
 				this.fight_targeting = 1;
 				this.create_layout();
-				rectangle = new Rectangle(0, 0, (int) Game1.GAME_W, (int) Game1.GAME_H);
+				rectangle = new Rectangle(0, 0, (int) GAME_W, (int) GAME_H);
 				int index23;
 				this.fight_win = index23 = this.add_window(ref rectangle, false, true, 1, "");
 				this.window[index23].can_cancel = false;
@@ -540,7 +540,7 @@ namespace TalraRio
 						else if (index24 >= 7 && (double) this.pc[index24].stat[8] > 0.0)
 						{
 							rectangle = new Rectangle((int) this.pc[index24].battle.anchor.X, (int) this.pc[index24].battle.anchor.Y, this.tile[this.pc[index24].tile].rect.Width * 2, this.tile[this.pc[index24].tile].rect.Height * 2 + (int) this.pc[index24].battle.rise * 2);
-							int num63 = this.add_button(90, index24, ref rectangle, false, window_index: this.fight_win);
+							int num63 = this.add_button(90, index24, ref rectangle, false, win: this.fight_win);
 							this.button[num63].clickable = true;
 						}
 					}
@@ -826,7 +826,7 @@ namespace TalraRio
 				this.cur_thread = -1;
 				this.fight_waiting = 0.0f;
 				this.fight_paused = false;
-				rectangle = new Rectangle(0, 0, (int) Game1.GAME_W, (int) Game1.GAME_H);
+				rectangle = new Rectangle(0, 0, (int) GAME_W, (int) GAME_H);
 				int index40;
 				this.fight_win = index40 = this.add_window(ref rectangle, false, true, 1, "");
 				this.window[index40].can_cancel = false;
@@ -836,7 +836,7 @@ namespace TalraRio
 				this.window[index40].type = 58;
 				this.create_fight_log_button(6, index40);
 				int num81 = 17;
-				rectangle = new Rectangle((int) ((double) Game1.GAME_W - (double) this.tile[num81].rect.Width - 10.0), (int) ((double) Game1.GAME_H - 10.0 - (double) this.tile[num81].rect.Height), 0, 0);
+				rectangle = new Rectangle((int) ((double) GAME_W - (double) this.tile[num81].rect.Width - 10.0), (int) ((double) GAME_H - 10.0 - (double) this.tile[num81].rect.Height), 0, 0);
 				this.add_button(Game1.BTN_FIGHT_PAUSE, 0, ref rectangle, false, num81, "Pause", 1, index40);
 				this.fight_mode = 7;
 			}
@@ -939,7 +939,7 @@ namespace TalraRio
 			// str2 is never given a value in this method, so this dialog never opens from here.
 			if (str2.Length > 1)
 			{
-				rectangle = new Rectangle((int) Game1.GAME_W / 2, (int) Game1.GAME_H / 2, 400, 240);
+				rectangle = new Rectangle((int) GAME_W / 2, (int) GAME_H / 2, 400, 240);
 				int index44 = this.add_window(ref rectangle, true, true, -1, "");
 				this.window[index44].can_cancel = false;
 				this.window[index44].prompt = str2;

@@ -173,7 +173,7 @@ public partial class Game1 : Game
             handle = online_name;
         }
         Rectangle rectangle = new Rectangle((int)GAME_W / 2, (int)GAME_H / 2, 720, 408);
-        num2 = add_window(ref rectangle, middle: true, menu: true, -1, "");
+        num2 = add_window(ref rectangle, centered: true, focused: true, -1, "");
         window[num2].type = 13;
         window[num2].title = ((chat_id < 0) ? "Loading..." : chat[chat_id].handle);
         window[num2].show_title = true;
@@ -190,12 +190,12 @@ public partial class Game1 : Game
         {
             gm_level = 16;
             rectangle = new Rectangle(10, window[num2].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
-            num = add_button(19, 100, ref rectangle, force_render: false, gm_level, "Message", 1, num2);
+            num = add_button(19, 100, ref rectangle, centered: false, gm_level, "Message", 1, num2);
             button[num].val.sval = ".t " + handle + " ";
         }
         gm_level = 11;
         rectangle = new Rectangle(window[num2].wbase.Width - tile[gm_level].rect.Width - 10, window[num2].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
-        num = add_button(1, 0, ref rectangle, force_render: false, gm_level, "Done", 1, num2);
+        num = add_button(1, 0, ref rectangle, centered: false, gm_level, "Done", 1, num2);
     }
 
     private void play_loop(float timeTotal, float timeDelta)
@@ -683,7 +683,7 @@ public partial class Game1 : Game
                         {
                             continue;
                         }
-                        cast(pc[num28].buff[num29].effect, -1, num28, pc[num28].buff[num29].mod, noui: true);
+                        cast(pc[num28].buff[num29].effect, -1, num28, pc[num28].buff[num29].mod, dur_only: true);
                         pc[num28].buff[num29].dur -= 1f;
                         if (pc[num28].buff[num29].dur < 1f)
                         {

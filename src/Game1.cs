@@ -10,19 +10,13 @@ using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Storage;
 
-using Microsoft.Xna.Framework.GamerServices;
-using Android.Net;
 
 using Android.App;
 using System.Net.Http;
-using Android.Util;
 using Android.Runtime;
 
-using Android.Graphics;
 
-using Kochava.Droid;
 
 namespace TalraRio
 {
@@ -438,6 +432,13 @@ namespace TalraRio
 		public const int WT_TINKER =					62;
 		public const int WT_MANAGE =					63;
 		public const int WT_ITEM =						64;
+		// The same window types under the names that open_window uses.
+		public const int WT_INVENTORY =				WT_INV;
+		public const int WT_CHAR_VIEW =				WT_STATUS;
+		public const int WT_SHOP =						WT_BUY;
+		public const int WT_INVENTORY_VIEW_ONLY =		WT_SELL;
+		public const int WT_FILE_SAVE =				WT_SAVES;
+		public const int WT_SPELL_TARGET =				WT_SPELLBOOK;
 		/// <summary>
 		/// The button ids from 50 upward are game buttons. They stay clear of the general BTN_ ids
 		/// (0 to 36) and of BTN_EXIT (49).
@@ -719,6 +720,10 @@ namespace TalraRio
 		public const int SETTING_CHAT_SIZE =		9;
 		public const int SETTING_BACKUP =			10;
 		public const int SETTING_FULLSCREEN =		11;
+		public const int FULL_TOUCH =				1;	// setting[SETTING_DPAD]: the on-screen pad
+		public const int HIGHEST_SPEED =			1;	// setting[SETTING_BATTLE_SPEED]: fast battles
+		public const int BLOCK_NONE =				0;	// path cells: open; above BLOCK_HARD an npc id + 1
+		public const int BLOCK_HARD =				1;
 		public const int MAX_SETTING =				12;
 		/// <summary>
 		/// The FILE_ states form a progression from -1 to 8: start creating, then creating, then
@@ -773,6 +778,14 @@ namespace TalraRio
 		public const int MODE_FIGHT =				5;
 		public const int MODE_STORY =				6;
 		public const int MODE_FISH =				7;
+		// The same mode ids under the names that change_mode and its callers use.
+		public const int gs_credits =				MODE_STARTUP;
+		public const int gs_login =				MODE_MAIN;
+		public const int gs_chatty =				MODE_NEW;
+		public const int gs_map =					MODE_PLAY;
+		public const int gs_fight =				MODE_FIGHT;
+		public const int gs_default_selection_menu = MODE_STORY;
+		public const int gs_leaderboard =			MODE_FISH;
 		public const int SND_BUTTON =				0;
 		public const int SND_TEXT =				1;
 		public const int SND_UNLOCK =				2;

@@ -241,7 +241,7 @@ namespace TalraRio
         /// When ae is true, cost rises by 2.25x and most damage or heal values drop to 0.66x.
         /// Fields not set in a branch keep whatever the slot already held.
         /// </summary>
-        void gen_spell (int i, int lv, int t, int element, int eff_type, string name, string name_pre, string name_post, float mod, bool ae) {
+        void gen_spell (int i, int lv, int t, int element, int eff_type, string name, string name_pre, string name_post, float mod, bool ae = false) {
             float val, dv, dur;
             int n = 0;
             int halve, halve2;
@@ -662,7 +662,7 @@ namespace TalraRio
         /// which is the highest mob level and becomes level_cap for bosses. It returns 0 when no
         /// group covers the spot and val is not positive.
         /// </summary>
-        int gen_fight (int x, int y, int z, float val) {
+        int gen_fight (int x, int y, int z, float val = 0) {
             int n, p, i, j, l, k, m;
             float incr;
             string bg = "";

@@ -4,12 +4,10 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Android.Widget;
 using TalraRio;
 using Microsoft.Xna.Framework;
 using Xamarin.Essentials;
 using Microsoft.Xna.Framework.Graphics;
-using KochavaXamarinAndroid.Android;
 
 namespace ObneRia
 {

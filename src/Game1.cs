@@ -865,10 +865,10 @@ namespace TalraRio
 		/// </summary>
 		public const int WIN_CLOSING =				-1;
 		/// <summary>
-		/// TEXTURE_UI is a field with a starting value of 98, not a constant, and it lies outside
-		/// the 14 slots of MAX_TEXTURES.
+		/// TEXTURE_UI is a field, not a constant. It takes slot 0, the one of the 14 slots of
+		/// MAX_TEXTURES that the other textures (1 to 13) leave free.
 		/// </summary>
-		public int TEXTURE_UI = 98;
+		public int TEXTURE_UI = 0;
 		public const int MAX_TEXTURES =			14;
 		public const int GT_PC_NAME =			0;
 		public const int WT_NONE =				0;

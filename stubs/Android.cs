@@ -60,7 +60,12 @@ namespace Android.App
         protected virtual void OnCreate(Android.OS.Bundle savedInstanceState) { }
         // What the system calls when it starts the activity.
         public void PerformCreate(Android.OS.Bundle savedInstanceState) { OnCreate(savedInstanceState); }
-        public void SetContentView(Android.Views.View view) { ContentView = view; }
+        // The view is the device's touch screen: here the pointer acts as the finger.
+        public void SetContentView(Android.Views.View view)
+        {
+            ContentView = view;
+            Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
+        }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
     }
 }

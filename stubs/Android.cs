@@ -64,7 +64,7 @@ namespace Android.App
         public void SetContentView(Android.Views.View view)
         {
             ContentView = view;
-            Microsoft.Xna.Framework.Input.Touch.TouchPanel.EnableMouseTouchPoint = true;
+            Android.Views.TouchScreen.Attach();
         }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Android.Content.PM.Permission[] grantResults) { }
     }

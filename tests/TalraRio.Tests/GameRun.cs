@@ -155,6 +155,19 @@ namespace TalraRio.Tests
             return -1;
         }
 
+        /// <summary>
+        /// One frame in which input sets the input state (click, click_x/y, input_button) after
+        /// get_input has read the touch screen, as get_input leaves it for a touch.
+        /// </summary>
+        public void FrameWith(Action input, float frameTime = 1 / 30f)
+        {
+            var gt = new GameTime(TimeSpan.FromSeconds(total += frameTime), TimeSpan.FromSeconds(frameTime));
+            Call("get_input");
+            input();
+            Call("game_loop", (float)total, frameTime);
+            typeof(Game1).GetMethod("Draw", All).Invoke(G, new object[] { gt });
+        }
+
         public static string ReadStored(string key) => Game1.ReadStringFromDisk(key, null);
 
         // MonoGame shuts sound down with a disposed game and cannot start it again in the same

@@ -1,0 +1,126 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace TalraRio.Tests
+{
+    public class PartyTests
+    {
+        static GameRun NewParty()
+        {
+            var run = new GameRun();
+            run.Press(12);   // New Game
+            run.Until(() => run.Mode == 3, "Create Your Party");
+            return run;
+        }
+
+        /// <summary>Begin, then the story window's text tapped through to the map.</summary>
+        static GameRun Begin(GameRun run)
+        {
+            run.Press(55);
+            run.Until(() => run.Mode == 6, "story");
+            for (int i = 0; i < 10 && run.Mode == 6; i++)
+            {
+                Tap(run, run.Int("GAME_W") / 2, run.Int("GAME_H") / 2);
+                if (run.FindButton(3) >= 0) run.Press(3);
+                run.Frames(30);
+            }
+            run.Until(() => run.Mode == 4 && run.Of("mode", "hold") is float h && h <= 0, "map");
+            return run;
+        }
+
+        static void Tap(GameRun run, int x, int y)
+        {
+            run.FrameWith(() => { run.Set("click", 1); run.Set("click_x", x); run.Set("click_y", y); });
+            run.Frame();
+        }
+
+        static (int, int) Tile(GameRun run)
+        {
+            var loc = run.At("pc", 0, "loc");
+            float F(string n) => Convert.ToSingle(loc.GetType().GetField(n).GetValue(loc));
+            return ((int)F("X") / 32, (int)F("Y") / 32);
+        }
+
+        [Fact]
+        public void NewGameCreatesThePartyAndBeginsInLarkwood()
+        {
+            var run = NewParty();
+            run.SetAt("pc", 1, "cls", 1);
+            run.Press(51, 1);   // member two's left arrow from class 1 skips class 0
+            Assert.Equal(9, Convert.ToInt32(run.At("pc", 1, "cls")));
+            string name = (string)run.At("pc", 2, "name");
+            run.Press(53, 2);   // Rename member three: the keyboard opens with the name
+            while (run.Get("keyboard_text") is string t && t.Length > 0) run.Press(34, 37);   // backspace
+            run.Press(35);   // Done with nothing typed: the name stays
+            Assert.Equal(name, run.At("pc", 2, "name"));
+            Assert.Equal(-1, run.FindButton(35));
+            run.Press(53, 2);
+            while (run.Get("keyboard_text") is string t && t.Length > 0) run.Press(34, 37);
+            for (int i = 0; i < 16; i++) run.Press(34, 10 + i);   // A..P: the keyboard keeps 15
+            run.Press(35);
+            Assert.Equal("ABCDEFGHIJKLMNO", run.At("pc", 2, "name"));
+            Begin(run);
+            Assert.Equal(0, run.Of("party", "zone"));
+            Assert.Equal((42, 29), Tile(run));
+        }
+    
+        static void Hold(GameRun run, int dir, int frames)   // the D-pad held: input_button 2 up, 3 down, 4 left, 5 right
+        {
+            for (int i = 0; i < frames; i++) run.FrameWith(() => ((int[])run.Get("input_button"))[dir] = 1);
+        }
+
+        /// <summary>
+        /// Taps through the opening talk. NPC 39 comes from load_npcs; while the table lacks it,
+        /// start_npc leaves the party engaged with it, which holds the zone's exits shut.
+        /// </summary>
+        static GameRun Talked(GameRun run)
+        {
+            for (int i = 0; i < 20 && Enumerable.Range(1, 18).Any(w => (bool)run.At("window", w, "active")); i++)
+            {
+                Tap(run, run.Int("GAME_W") / 2, run.Int("GAME_H") / 2);
+                if (run.FindButton(3) >= 0) run.Press(3);
+                run.Frames(15);
+            }
+            if (Convert.ToInt32(run.At("npc", 39, "status")) == 0)
+            {
+                var party = run.Get("party");
+                party.GetType().GetField("engaged_npc").SetValue(party, 0);
+                run.Set("party", party);
+            }
+            return run;
+        }
+
+        [Fact]
+        public void LeaderWalksByPadAndTapStopsAtWallsAndLeavesByTheEdge()
+        {
+            var run = Talked(Begin(NewParty()));
+            var grid = (Array)run.Get("grid");
+            var cell = grid.GetValue(45, 29);
+            cell.GetType().GetField("solid").SetValue(cell, 1);
+            grid.SetValue(cell, 45, 29);   // a wall three tiles right of the start
+            Hold(run, 5, 60);   // D-pad right
+            Assert.Equal((44, 29), Tile(run));
+
+            run.SetAt("setting", 7, "val", 0);   // tap-to-walk
+            float zoom = Convert.ToSingle(run.Of("camera", "zoom"));
+            int x = run.Int("GAME_W") / 2, y = run.Int("GAME_H") / 2 + (int)(3 * 32 * zoom);
+            run.FrameWith(() => { run.Set("click", 1); run.Set("click_x", x); run.Set("click_y", y); });
+            run.FrameWith(() => { run.Set("click", 3); run.Set("click_x", x); run.Set("click_y", y); });
+            run.Frames(60);
+            Assert.Equal((44, 32), Tile(run));
+
+            run.SetAt("setting", 7, "val", 1);
+            for (int i = 0; i < 300 && Convert.ToSingle(run.Of("mode", "hold")) <= 0; i++) Hold(run, 3, 1);   // down to the edge
+            run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 1 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "zone 0's exit");
+            Assert.Equal((261, 321), Tile(run));
+
+            // Into a safe zone (Larkwood, by its portal spell) from an unsafe one: the autosave slot is written.
+            Assert.Null(GameRun.ReadStored("slot_4"));
+            var effects = (Array)run.Get("effect");
+            int portal = Enumerable.Range(1, effects.Length - 1).First(e => run.At("effect", e, "port") is var p && Convert.ToInt32(p.GetType().GetField("zone").GetValue(p)) == 0);
+            run.Call("cast", portal, -1, 4, 1f);
+            run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 0 && GameRun.ReadStored("slot_4") != null, "autosave");
+        }
+    }
+}

@@ -122,5 +122,88 @@ namespace TalraRio.Tests
             run.Call("cast", portal, -1, 4, 1f);
             run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 0 && GameRun.ReadStored("slot_4") != null, "autosave");
         }
+    
+        static object Party(GameRun run, string field) => run.Of("party", field);
+
+        static void SetParty(GameRun run, string field, object value)
+        {
+            var party = run.Get("party");
+            party.GetType().GetField(field).SetValue(party, value);
+            run.Set("party", party);
+        }
+
+        /// <summary>What a save holds of the party, as text, to compare before and after.</summary>
+        static string Snapshot(GameRun run)
+        {
+            var sb = new System.Text.StringBuilder();
+            sb.Append($"gold {Party(run, "gold")} zone {Party(run, "zone")} at {Tile(run)}\n");
+            for (int p = 0; p < 4; p++)
+            {
+                var stat = (float[])run.At("pc", p, "stat");
+                var equip = (Array)run.At("pc", p, "equip");
+                sb.Append($"{run.At("pc", p, "name")} cls {run.At("pc", p, "cls")} lv {run.At("pc", p, "level")} hp {stat[8]} mp {stat[9]} exp {stat[11]} ");
+                sb.Append(string.Join(",", (float[])run.At("pc", p, "stat_base")) + " " + string.Join(",", (float[])run.At("pc", p, "stat_extra")) + " ");
+                for (int e = 0; e < 8; e++) { var it = equip.GetValue(e); object F(string n) => it.GetType().GetField(n).GetValue(it); if ((int)F("num") > 0) sb.Append(F("name") + ";"); }
+                sb.Append("\n");
+            }
+            return sb.ToString();
+        }
+
+        [Fact]
+        public void SaveStateReturnsToTitleAndResumeBringsThePartyBack()
+        {
+            var run = Talked(Begin(NewParty()));
+            Hold(run, 5, 20);
+            Hold(run, 3, 20);
+            SetParty(run, "gold", 123);
+            var stat = (float[])run.At("pc", 1, "stat");
+            stat[8] = 7; stat[9] = 1; stat[11] = 42;   // a wounded, tired member with some experience
+            string before = Snapshot(run);
+
+            run.Press(4);    // Options
+            run.Press(28);   // Save State and Exit
+            run.Press(63, 6);   // Yes
+            run.Until(() => run.Mode == 2 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "title");
+            Assert.NotNull(GameRun.ReadStored("slot_5"));
+            Assert.Equal(-1, run.FindButton(10));
+
+            run.Press(36);   // Resume
+            run.Until(() => run.Mode == 4, "map");
+            Assert.Equal(before, Snapshot(run));
+            Assert.Null(GameRun.ReadStored("slot_5"));
+            Assert.Equal(2, run.At("savegame", 4, "status"));
+        }
+
+        [Fact]
+        public void LoadListsSlotsAndRefusesEmptyAndForeignOnes()
+        {
+            var run = Talked(Begin(NewParty()));
+            run.Call("open_window", 55, 0);   // the save-slot list an inn opens
+            run.Press(73, 0);   // Slot 1
+            run.Press(63, 1);   // Yes
+            run.Until(() => GameRun.ReadStored("slot_1") != null, "slot 1 saved");
+            string saved = Snapshot(run);
+            Game1.WriteStringToDisk("slot_2", "this is not a saved game");
+            Game1.WriteStringToDisk("slot_3", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes("nor is this one")));
+
+            run = new GameRun(clearStorage: false);
+            run.Press(10);   // Load Game
+            Assert.False(Button(run, 11, 0, "disabled") is true);
+            Assert.Contains((string)run.At("savegame", 0, "description"), Texts(run));
+            for (int slot = 1; slot <= 3; slot++)   // text that is not a save (twice), the empty autosave
+                Assert.True((bool)Button(run, 11, slot, "disabled"), "slot " + (slot + 1));
+            run.Press(11, 0);
+            run.Until(() => run.Mode == 4, "map");
+            Assert.Equal(saved, Snapshot(run));
+        }
+
+        static object Button(GameRun run, int type, int val1, string field)
+        {
+            var b = ((Array)run.Get("button")).GetValue(run.FindButton(type, val1));
+            return b.GetType().GetField(field).GetValue(b);
+        }
+
+        static string[] Texts(GameRun run) => ((Array)run.Get("button")).Cast<object>()
+            .Where(b => (bool)b.GetType().GetField("active").GetValue(b)).Select(b => (string)b.GetType().GetField("text").GetValue(b)).ToArray();
     }
 }

@@ -82,12 +82,7 @@ namespace TalraRio.Tests
                 if (run.FindButton(3) >= 0) run.Press(3);
                 run.Frames(15);
             }
-            if (Convert.ToInt32(run.At("npc", 39, "status")) == 0)
-            {
-                var party = run.Get("party");
-                party.GetType().GetField("engaged_npc").SetValue(party, 0);
-                run.Set("party", party);
-            }
+            if (Convert.ToInt32(run.At("npc", 39, "status")) == 0) SetParty(run, "engaged_npc", 0);
             return run;
         }
 
@@ -96,18 +91,18 @@ namespace TalraRio.Tests
         {
             var run = Talked(Begin(NewParty()));
             var grid = (Array)run.Get("grid");
-            var cell = grid.GetValue(45, 29);
-            cell.GetType().GetField("solid").SetValue(cell, 1);
-            grid.SetValue(cell, 45, 29);   // a wall three tiles right of the start
+            void Wall(int wx, int wy) { var c = grid.GetValue(wx, wy); c.GetType().GetField("solid").SetValue(c, 1); grid.SetValue(c, wx, wy); }
+            Wall(45, 29);   // three tiles right of the start
             Hold(run, 5, 60);   // D-pad right
             Assert.Equal((44, 29), Tile(run));
 
+            Wall(44, 31);   // across the way to the tapped tile: the path goes round it
             run.SetAt("setting", 7, "val", 0);   // tap-to-walk
             float zoom = Convert.ToSingle(run.Of("camera", "zoom"));
             int x = run.Int("GAME_W") / 2, y = run.Int("GAME_H") / 2 + (int)(3 * 32 * zoom);
             run.FrameWith(() => { run.Set("click", 1); run.Set("click_x", x); run.Set("click_y", y); });
             run.FrameWith(() => { run.Set("click", 3); run.Set("click_x", x); run.Set("click_y", y); });
-            run.Frames(60);
+            run.Frames(90);
             Assert.Equal((44, 32), Tile(run));
 
             run.SetAt("setting", 7, "val", 1);
@@ -117,10 +112,8 @@ namespace TalraRio.Tests
 
             // Into a safe zone (Larkwood, by its portal spell) from an unsafe one: the autosave slot is written.
             Assert.Null(GameRun.ReadStored("slot_4"));
-            var effects = (Array)run.Get("effect");
-            int portal = Enumerable.Range(1, effects.Length - 1).First(e => run.At("effect", e, "port") is var p && Convert.ToInt32(p.GetType().GetField("zone").GetValue(p)) == 0);
-            run.Call("cast", portal, -1, 4, 1f);
-            run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 0 && GameRun.ReadStored("slot_4") != null, "autosave");
+            CastPortal(run, 0);
+            run.Until(() => GameRun.ReadStored("slot_4") != null, "autosave");
         }
     
         static object Party(GameRun run, string field) => run.Of("party", field);
@@ -205,5 +198,85 @@ namespace TalraRio.Tests
 
         static string[] Texts(GameRun run) => ((Array)run.Get("button")).Cast<object>()
             .Where(b => (bool)b.GetType().GetField("active").GetValue(b)).Select(b => (string)b.GetType().GetField("text").GetValue(b)).ToArray();
+    
+        static bool Open(GameRun run, int type) => Enumerable.Range(1, 18).Any(w => (bool)run.At("window", w, "active") && (int)run.At("window", w, "type") == type);
+
+        [Fact]
+        public void OptionsToggleSaveAndSurviveARestart()
+        {
+            var run = new GameRun();
+            int[] toggles = { 0, 1, 2, 6, 7, 10 };   // music, sound, fast battle, auto rebuff, D-pad, cloud save
+            var before = toggles.Select(j => (int)run.At("setting", j, "val")).ToArray();
+            run.Press(4);   // Options
+            foreach (int j in toggles)
+            {
+                run.Press(8, j);
+                Assert.Equal(1 - before[Array.IndexOf(toggles, j)], run.At("setting", j, "val"));
+                Assert.Equal((int)run.At("setting", j, "val") == 1 ? "X" : "", Button(run, 8, j, "text"));
+            }
+            foreach (int type in new[] { 17, 15, 16 })   // What's New, About, Credits open and close
+            {
+                run.Press(type);
+                int wt = type == 17 ? 10 : type == 15 ? 3 : 7;
+                Assert.True(Open(run, wt), "window " + wt);
+                run.Press(1);
+                run.Frames(15);
+                Assert.False(Open(run, wt), "window " + wt);
+            }
+            run.Press(4);
+            run.Press(9);   // Done
+            var stored = GameRun.ReadStored("settings").Split(';');
+            foreach (int j in toggles) Assert.Equal((1 - before[Array.IndexOf(toggles, j)]).ToString(), stored[3 + j]);
+
+            run = new GameRun(clearStorage: false);
+            foreach (int j in toggles) Assert.Equal(1 - before[Array.IndexOf(toggles, j)], run.At("setting", j, "val"));
+
+            run.Press(12);
+            run.Until(() => run.Mode == 3, "Create Your Party");
+            Talked(Begin(run));
+            run.Press(4);
+            run.Press(7);   // Main Menu
+            run.Press(63, 2);   // Yes
+            run.Until(() => run.Mode == 2 && run.FindButton(12) >= 0, "title");
+        }
+    
+        static int Titled(GameRun run, string title) => Enumerable.Range(1, 18).FirstOrDefault(w => (bool)run.At("window", w, "active") && (string)run.At("window", w, "title") == title);
+
+        static void CastPortal(GameRun run, int zone)
+        {
+            var effects = (Array)run.Get("effect");
+            int portal = Enumerable.Range(1, effects.Length - 1).First(e => run.At("effect", e, "port") is var p && Convert.ToInt32(p.GetType().GetField("zone").GetValue(p)) == zone);
+            run.Call("cast", portal, -1, 4, 1f);
+            run.Until(() => Convert.ToInt32(Party(run, "zone")) == zone && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "zone " + zone);
+        }
+
+        [Fact]
+        public void ZoneMapNeedsAMapAndQuestLogOpenFromTheMapScreen()
+        {
+            var run = Talked(Begin(NewParty()));
+            run.Press(100);   // Map: Larkwood has its own
+            Assert.True(Open(run, 61));
+            run.Press(1);
+            run.Frames(15);
+            Assert.False(Open(run, 61));
+            run.Press(117);   // Quest log
+            Assert.True(Titled(run, "Quest Log") > 0);
+            run.Press(1);
+            run.Frames(15);
+            Assert.Equal(0, Titled(run, "Quest Log"));
+
+            // The Underworld has no map of its own: past Sharkuk Camp's edge, the map needs one found.
+            CastPortal(run, 40);
+            for (int i = 0; i < 300 && Convert.ToSingle(run.Of("mode", "hold")) <= 0; i++) Hold(run, 5, 1);
+            run.Until(() => Convert.ToInt32(Party(run, "zone")) == 39 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "the Underworld");
+            run.Press(100);
+            Assert.False(Open(run, 61));
+            Assert.Contains(Enumerable.Range(1, 18), w => (bool)run.At("window", w, "active") && ((string)run.At("window", w, "prompt")).StartsWith("You have not yet found a map"));
+            run.Press(1);
+            ((int[])Party(run, "has_map"))[39] = 1;   // as a map found in battle marks it
+            run.Frames(15);
+            run.Press(100);
+            Assert.True(Open(run, 61));
+        }
     }
 }

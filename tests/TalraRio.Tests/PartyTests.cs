@@ -6,11 +6,16 @@ namespace TalraRio.Tests
 {
     public class PartyTests
     {
-        static GameRun NewParty()
+        static GameRun NewParty(GameRun run = null)
         {
-            var run = new GameRun();
+            run ??= new GameRun();
             run.Press(12);   // New Game
             run.Until(() => run.Mode == 3, "Create Your Party");
+            run.Frames(30);
+            Tap(run, run.Int("GAME_W") / 2, run.Int("GAME_H") / 2);   // the welcome text over it, then its OK
+            run.Press(3);
+            run.Frames(15);
+            Assert.Equal(1, Enumerable.Range(1, 18).Count(w => (bool)run.At("window", w, "active")));
             return run;
         }
 
@@ -231,9 +236,7 @@ namespace TalraRio.Tests
             run = new GameRun(clearStorage: false);
             foreach (int j in toggles) Assert.Equal(1 - before[Array.IndexOf(toggles, j)], run.At("setting", j, "val"));
 
-            run.Press(12);
-            run.Until(() => run.Mode == 3, "Create Your Party");
-            Talked(Begin(run));
+            Talked(Begin(NewParty(run)));
             run.Press(4);
             run.Press(7);   // Main Menu
             run.Press(63, 2);   // Yes

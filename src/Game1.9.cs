@@ -398,11 +398,7 @@ namespace TalraRio
                         ft_use.text = pc[a].name + " earns " + d + " experience!";
                         ft_use.wait_time = 0;
                         next_thread = insert_fight_thread(next_thread);
-                        // The amount shown in the log (d) is granted here, and ex is then granted
-                        // as well by the next call.
                         give_exp(a, d);
-
-                        give_exp(a, ex);
                     }
                 }
 
@@ -624,8 +620,8 @@ namespace TalraRio
                     capped = true;
                     break;
                 }
-                pc[p].stat[11] += ex;
-                pc[p].stat[11] -= pc[p].stat_base[11];
+                // level_pc clears stat[11], so what is left over after the line is kept in ex.
+                ex -= (int)Math.Ceiling(pc[p].stat_base[11] - pc[p].stat[11]);
 
                 // Level-up messages are queued only in mode 5. The thread inserted after level_pc
                 // waits for a press.

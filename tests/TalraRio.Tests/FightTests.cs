@@ -1,0 +1,177 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace TalraRio.Tests
+{
+    public class FightTests
+    {
+        /// <summary>New Game, Begin, the story's pages through to the map in zone 0.</summary>
+        internal static GameRun OnMap()
+        {
+            var run = new GameRun();
+            run.Press(12);
+            run.Until(() => run.FindButton(55) >= 0, "Create Your Party");
+            run.Press(55);
+            run.Until(() => run.Mode == 6, "story");
+            for (int k = 0; k < 6 && run.Mode == 6; k++)
+            {
+                run.Until(() => run.FindButton(3) >= 0 || run.Mode != 6, "story page");
+                if (run.Mode == 6) run.Press(3);
+            }
+            run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "map");
+            // NPC 39's opening talk comes from load_npcs; while the table lacks it the party stays engaged.
+            if (Convert.ToInt32(run.At("npc", 39, "status")) == 0) SetOf(run, "party", "engaged_npc", 0);
+            return run;
+        }
+
+        internal static void SetOf(GameRun run, string structField, string field, object value)
+        {
+            var s = run.Get(structField);
+            var f = s.GetType().GetField(field);
+            f.SetValue(s, Convert.ChangeType(value, f.FieldType));
+            run.Set(structField, s);
+        }
+
+        internal static object F(object o, string field) => o.GetType().GetField(field).GetValue(o);
+
+        internal static int Bag(GameRun run) => ((Array)run.Of("party", "inv")).Cast<object>().Count(x => Convert.ToInt32(F(x, "num")) > 0);
+
+        internal static float[] Stat(GameRun run, int p, string which = "stat") => (float[])run.At("pc", p, which);
+
+        /// <summary>The prompts of the open notices.</summary>
+        internal static string Notice(GameRun run)
+        {
+            var w = (Array)run.Get("window");
+            return string.Join("|", w.Cast<object>()
+                .Where(x => (bool)x.GetType().GetField("active").GetValue(x)).Select(x => (string)x.GetType().GetField("prompt").GetValue(x)));
+        }
+
+        internal static bool Enabled(GameRun run, int type, int? val1 = null)
+        {
+            int i = run.FindButton(type, val1);
+            if (i < 0) return false;
+            var b = ((Array)run.Get("button")).GetValue(i);
+            return !(bool)b.GetType().GetField("disabled").GetValue(b);
+        }
+
+        /// <summary>Walks the D-pad right and left in zone 1 (unsafe) until an encounter starts a fight.</summary>
+        static GameRun Encounter(GameRun run)
+        {
+            run.Set("hold_zone", 1); run.Set("hold_x", 261); run.Set("hold_y", 321);   // zone 0's exit into zone 1
+            SetOf(run, "mode", "hold", 1f); SetOf(run, "mode", "hold_id", 4); SetOf(run, "mode", "fade_out", true);
+            run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 1 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "zone 1");
+            for (int i = 0; i < 3000 && run.Mode == 4; i++)
+            {
+                run.Call("get_input");
+                ((int[])run.Get("input_button"))[i / 100 % 2 == 0 ? 5 : 4] = 1;   // D-pad right, then left
+                run.Call("game_loop", 1f, 1 / 30f);
+            }
+            Assert.Equal(5, run.Mode);
+            Assert.True((bool)run.Get("createFightBG"));
+            run.Frame();   // Draw builds the backdrop
+            Assert.False((bool)run.Get("createFightBG"));
+            return run;
+        }
+
+        /// <summary>Waits for a member's turn, closing the first battle's help and an ambush's OK.</summary>
+        static void Turn(GameRun run)
+        {
+            run.Until(() =>
+            {
+                if (run.FindButton(3) >= 0) run.Press(3);
+                if (run.FindButton(82) >= 0) run.Press(82);
+                return run.Int("fight_mode") == 20 && run.FindButton(4) >= 0 && !Notice(run).Any(char.IsLetter) || run.Mode != 5;
+            }, "a member's turn");
+        }
+
+        /// <summary>Plays on by Auto, OK and Take All until the fight is over.</summary>
+        static void PlayOut(GameRun run, bool takeAll = true)
+        {
+            run.Until(() =>
+            {
+                if (run.FindButton(3) >= 0) run.Press(3);
+                else if (takeAll && Enabled(run, 102, -1)) run.Press(102, -1);
+                else if (Enabled(run, 97)) run.Press(97);
+                else if (run.Int("fight_mode") == 20 && run.FindButton(96) >= 0) run.Press(96);
+                return run.Mode != 5;
+            }, "the fight's end", 6000);
+        }
+
+        [Fact]
+        public void EncounterFightOffersEachActionAndIsWonWithExpAndALevel()
+        {
+            var run = OnMap();
+            run.Set("random", new Random(5));
+            Stat(run, 0)[11] = Stat(run, 0, "stat_base")[11] - 1;   // a point short of level 2
+            Encounter(run);
+            Turn(run);
+            int logged = ((Array)run.Get("fight_text")).Cast<object>().Count(t => (bool)t.GetType().GetField("active").GetValue(t));
+            Assert.Equal(0, run.Int("fight_pc"));
+            foreach (int t in new[] { 84, 86, 76, 88, 85, 96 }) Assert.True(run.FindButton(t) >= 0, "button " + t);
+            int enemy = Convert.ToInt32(F(run.At("button", run.FindButton(90), "val"), "val1"));
+            run.Press(90, enemy);   // tap on an enemy
+            Turn(run);
+            Assert.Equal(1, run.Int("fight_pc"));
+            Assert.Equal(enemy, Convert.ToInt32(F(run.At("pc", 0, "battle"), "action_target")));
+            run.Press(83);   // Back to the first member
+            Turn(run);
+            Assert.Equal(0, run.Int("fight_pc"));
+            run.Press(84);   // Attack
+            Turn(run);
+            run.Press(88);   // Defend
+            Turn(run);
+            Assert.Equal(2, run.Int("fight_pc"));
+            Assert.True(Enabled(run, 123));
+            run.Press(123);   // the spell bar
+            Turn(run);
+            run.Press(92);
+            Assert.Contains("Choose a target for", Notice(run));
+            run.Press(66, 0);   // heal the first member
+            Turn(run);
+            Assert.Equal(3, run.Int("fight_pc"));
+            run.Press(96);   // Auto for the rest
+            PlayOut(run);
+            Assert.True(((Array)run.Get("fight_text")).Cast<object>().Count(t => (bool)t.GetType().GetField("active").GetValue(t)) > logged);
+            run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "back on the map");
+            Assert.Equal(2, Convert.ToInt32(run.At("pc", 0, "level")));
+            Assert.Equal(1, Convert.ToInt32(run.At("pc", 1, "level")));
+            Assert.True(Stat(run, 1)[11] > 1);
+            Assert.Equal(Stat(run, 1)[11] - 1, Stat(run, 0)[11]);   // what was left over the line, once
+            Assert.True(Convert.ToInt32(run.Of("party", "gold")) > 0);
+            Assert.Equal(1, Convert.ToInt32(F(run.Of("party", "history"), "battles_win")));
+        }
+    
+
+        [Fact]
+        public void LootIsRefusedWithAFullBagAndTakenWithRoom()
+        {
+            var run = OnMap();
+            InventoryTests.FillBag(run);
+            run.Set("random", new Random(12));
+            Encounter(run);
+            Turn(run);
+            run.Press(96);
+            run.Until(() =>
+            {
+                if (run.FindButton(3) >= 0) run.Press(3);
+                else if (Enabled(run, 97)) run.Press(97);
+                else if (run.Int("fight_mode") == 20 && run.FindButton(96) >= 0) run.Press(96);
+                return Enabled(run, 102, -1);
+            }, "loot", 3000);
+            run.Press(102, -1);   // Take All
+            Assert.Contains("Your inventory is full", Notice(run));
+            var loot = (Array)run.Of("fight", "loot");
+            Assert.Contains(loot.Cast<object>(), x => Convert.ToInt32(F(x, "num")) > 0);
+            InventoryTests.CloseNotices(run);
+
+            var inv = (Array)run.Of("party", "inv");
+            for (int i = 0; i < inv.Length; i++) { var x = inv.GetValue(i); x.GetType().GetField("num").SetValue(x, 0); inv.SetValue(x, i); }   // the bag emptied again
+            run.Press(102, -1);
+            Assert.DoesNotContain(loot.Cast<object>(), x => Convert.ToInt32(F(x, "num")) > 0);
+            Assert.True(Bag(run) > 0);
+            PlayOut(run);
+            Assert.True(Bag(run) > 0);
+        }
+    }
+}

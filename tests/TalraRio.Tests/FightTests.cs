@@ -173,5 +173,79 @@ namespace TalraRio.Tests
             PlayOut(run);
             Assert.True(Bag(run) > 0);
         }
+    
+
+        /// <summary>An object's premade fight, as closing its fight window starts it (prepare_npc_fight, start_fight).</summary>
+        static GameRun NpcFight(int premade)
+        {
+            var run = OnMap();
+            Encounter(run);   // the party in zone 1, the first battle's help seen
+            Turn(run);
+            run.Press(85);
+            run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "fled");
+            run.SetAt("npc", 2000, "fight_premade", premade);
+            run.Call("prepare_npc_fight", 2000);
+            run.Call("start_fight");
+            run.Until(() => run.Mode == 5, "the fight");
+            return run;
+        }
+
+        [Fact]
+        public void RunFleesToTheMapButNotFromAnNpcFight()
+        {
+            var run = OnMap();
+            run.Set("random", new Random(3));
+            Encounter(run);
+            Turn(run);
+            run.Press(85);   // Run
+            run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "back on the map");
+            Assert.Equal(1, Convert.ToInt32(F(run.Of("party", "history"), "battles_flee")));
+            Assert.Equal(1, Convert.ToInt32(run.Of("party", "zone")));
+
+            run = NpcFight(1);
+            Turn(run);
+            run.Press(85);
+            Turn(run);
+            Assert.Equal(5, run.Mode);
+            Assert.Contains(((Array)run.Get("fight_text")).Cast<object>(), t => (bool)F(t, "active") && ((string)F(t, "text")).Contains("escape is impossible"));
+        }
+
+        [Fact]
+        public void ALostFightWakesThePartyAtTheSafeSpotWithLessGold()
+        {
+            var run = NpcFight(2);
+            SetOf(run, "party", "gold", 100);
+            for (int p = 0; p < 4; p++) Stat(run, p)[8] = 1;
+            Turn(run);
+            run.Press(88);   // each member defends
+            Turn(run); run.Press(88);
+            Turn(run); run.Press(88);
+            Turn(run); run.Press(88);
+            PlayOut(run);
+            run.Until(() => run.Mode == 6, "the story");
+            for (int k = 0; k < 6 && run.Mode == 6; k++)
+            {
+                run.Until(() => run.FindButton(3) >= 0 || run.Mode != 6, "story page");
+                if (run.Mode == 6) run.Press(3);
+            }
+            run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "the map");
+            Assert.Equal(0, Convert.ToInt32(run.Of("party", "zone")));
+            Assert.Equal(85, Convert.ToInt32(run.Of("party", "gold")));
+            Assert.Equal(2f, Stat(run, 0)[8]);
+        }
+
+        [Fact]
+        public void ActingOutOfTurnIsRefused()
+        {
+            var run = OnMap();
+            run.Set("random", new Random(5));
+            Encounter(run);
+            Turn(run);
+            Assert.Equal(0, run.Int("fight_pc"));
+            run.Press(76, 0);   // the first member's sheet
+            run.Press(76, 1);   // the second member's
+            InventoryTests.Tap(run, 79, 0, 1);   // the second member's weapon
+            Assert.Contains("You can only do that on their turn.", Notice(run));
+        }
     }
 }

@@ -39,13 +39,13 @@ namespace TalraRio.Tests
         }
 
         /// <summary>Presses the active button of this type whose val fields match, as a tap does.</summary>
-        internal static void Tap(GameRun run, int type, int val1, int val2)
+        internal static void Tap(GameRun run, int type, int val1, int val2, int? val3 = null)
         {
             var buttons = (Array)run.Get("button");
             int b = Enumerable.Range(0, buttons.Length).First(i =>
             {
                 var x = buttons.GetValue(i); var v = F(x, "val");
-                return (bool)F(x, "active") && (int)F(x, "type") == type && (int)F(v, "val1") == val1 && (int)F(v, "val2") == val2;
+                return (bool)F(x, "active") && (int)F(x, "type") == type && (int)F(v, "val1") == val1 && (int)F(v, "val2") == val2 && (val3 == null || (int)F(v, "val3") == val3);
             });
             var val = F(buttons.GetValue(b), "val");
             var windows = (Array)run.Get("window");
@@ -116,6 +116,39 @@ namespace TalraRio.Tests
 
             run.Press(105);   // Sort: potions first
             Assert.Equal(4, Convert.ToInt32(F(((Array)run.Of("party", "inv")).GetValue(0), "item_type")));
+        }
+    
+
+        [Fact]
+        public void AFullBagRefusesUnequipAndHandsThatMustEmpty()
+        {
+            var run = OnMap();
+            AddItem(run, 16, 2);   // a staff, two-handed
+            AddItem(run, 19, 2);   // a shortsword
+            FillBag(run);
+            int staff = Slot(run, x => Convert.ToInt32(F(x, "item_type")) == 16);
+            int sword = Slot(run, x => Convert.ToInt32(F(x, "item_type")) == 19);
+
+            run.Press(77);
+            run.Press(57, staff);
+            Tap(run, 103, 1, 0);   // the rogue has a sword in the other hand
+            Assert.Contains("not enough room in your inventory to remove the item from your other hand", Notice(run));
+            Assert.Equal(15, Convert.ToInt32(F(((Array)run.At("pc", 1, "equip")).GetValue(0), "item_type")));   // still the dagger
+            CloseNotices(run);
+
+            run.Press(77);
+            run.Press(57, sword);
+            Tap(run, 57, sword, 0, 2);   // the off-hand slot
+            Tap(run, 103, 2, 1);   // the mage holds a staff
+            Assert.Contains("not enough room in your inventory to remove the heavy weapon", Notice(run));
+            Assert.Equal(0, Convert.ToInt32(F(((Array)run.At("pc", 2, "equip")).GetValue(1), "num")));
+            CloseNotices(run);
+
+            run.Press(76, 0);
+            Tap(run, 79, 0, 0);   // the warrior's sword
+            run.Press(65);   // Un-Equip
+            Assert.Contains("not enough room in your inventory to remove that", Notice(run));
+            Assert.Equal(1, Convert.ToInt32(F(((Array)run.At("pc", 0, "equip")).GetValue(0), "num")));
         }
     }
 }

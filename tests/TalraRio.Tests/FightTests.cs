@@ -6,17 +6,10 @@ namespace TalraRio.Tests
 {
     public class FightTests
     {
-        /// <summary>
-        /// The games stay referenced: a collected game's finalizers free its device resources
-        /// off the game's thread, which corrupts the native heap of the games still running.
-        /// </summary>
-        static readonly System.Collections.Generic.List<GameRun> kept = new();
-
         /// <summary>New Game, Begin, the story's pages through to the map in zone 0.</summary>
         internal static GameRun OnMap()
         {
             var run = new GameRun();
-            kept.Add(run);
             run.Press(12);
             run.Until(() => run.FindButton(55) >= 0, "Create Your Party");
             run.Press(55);

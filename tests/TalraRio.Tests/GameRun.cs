@@ -8,9 +8,21 @@ using Microsoft.Xna.Framework;
 using TalraRio;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: Xunit.TestCollectionOrderer("TalraRio.Tests.StartFirst", "TalraRio.Tests")]
 
 namespace TalraRio.Tests
 {
+    /// <summary>
+    /// The start test runs the game's own loop, which stops on Exit only while it is the one game
+    /// of the process, so its class runs before the others.
+    /// </summary>
+    public class StartFirst : Xunit.ITestCollectionOrderer
+    {
+        public System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> OrderTestCollections(
+            System.Collections.Generic.IEnumerable<Xunit.Abstractions.ITestCollection> collections)
+            => collections.OrderBy(c => c.DisplayName.Contains(nameof(StartTests)) ? 0 : 1);
+    }
+
     /// <summary>
     /// One game, started the way the program starts it, stepped frame by frame with a fixed frame
     /// time. Game1's members are private, so they are reached by name.
@@ -20,6 +32,9 @@ namespace TalraRio.Tests
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         public readonly Game1 G;
         double total;
+        // A game the garbage collector finalizes frees its graphics and sound from the wrong
+        // thread and brings the process down, so every game is kept until the tests end.
+        static readonly System.Collections.Generic.List<Game1> Kept = new System.Collections.Generic.List<Game1>();
 
         [ModuleInitializer]
         internal static void OwnStorage()
@@ -53,13 +68,14 @@ namespace TalraRio.Tests
             if (clearStorage) ClearStorage();
             UseThisThread();
             G = new Game1();
+            Kept.Add(G);
             G.RunOneFrame();   // Initialize and LoadContent, then one frame
             Set("random", new Random(seed));
             Until(() => Int("load_complete") == -1 && Mode == 2, "start-up");
         }
 
         /// <summary>Wraps a game that something else started.</summary>
-        public GameRun(Game1 game) { G = game; }
+        public GameRun(Game1 game) { G = game; Kept.Add(G); }
 
         public object Get(string name) => Member(name) is FieldInfo f ? f.GetValue(G) : ((PropertyInfo)Member(name)).GetValue(G);
         public int Int(string name) => Convert.ToInt32(Get(name));

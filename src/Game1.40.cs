@@ -360,6 +360,13 @@ namespace TalraRio
                     this.button[num].tile_alpha[0] = 0.5f;
                     this.button[num].tile_stretch[0] = true;
                 }
+                // The fishing button waits off screen; play_loop moves it to the centre while the
+                // leader faces water in zone 1.
+                rect = new Rectangle(-100, 0x50, 0x30, 0x30);
+                this.fish_button = this.add_button(BTN_FISH_START, 0, ref rect, false, 12, "Fish", 1, 0);
+                this.button[this.fish_button].tile_alpha[0] = 0.5f;
+                this.button[this.fish_button].tile_stretch[0] = true;
+                this.button[this.fish_button].text_size = 0;
                 if (this.game_type == 1 || this.admin > 0)
                 {
                     num18 = 0f;

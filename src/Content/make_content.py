@@ -108,7 +108,7 @@ for name, (w, h) in TEXTURES.items():
 
 # zone: map size (load_zone_data); every cell the walkable floor colour of base tile 19
 FLOOR = (117, 76, 36, 255)
-WATER = (122, 204, 200, 255)   # base tile 16, whose layer-1 tile play_loop counts as water
+WATER = (0, 114, 188, 255)     # base tile 21, shallow water: walkable, and play_loop counts it as water
 SIZES = {0: 64, 1: 512, 2: 32, 3: 32, 4: 64, 5: 32, 6: 64, 7: 64, 8: 64, 9: 32, 10: 64, 11: 16, 12: 64,
          13: 128, 14: 128, 15: 128, 16: 256, 17: 64, 18: 32, 19: 32, 20: 256, 21: 64, 22: 64, 23: 64,
          24: 256, 25: 256, 26: 128, 27: 128, 29: 64, 30: 128, 31: 128, 32: 128, 33: 64, 34: 128,

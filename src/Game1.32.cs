@@ -410,7 +410,7 @@ else if (btn_type == 5)
 
   return;
 }
-else if (btn_type == 25)
+else if (btn_type == 25 || btn_type == 24)
 {
   Log ("Launch url: "+sval);
   kochava_event("Launch URL", sval);
@@ -425,8 +425,9 @@ else if (btn_type == 25)
     }  
     return;
   }
-  else if (btn_type == 24 || btn_type == 26)
+  else if (btn_type == 26)
   {
+    RequestReview();
   }
   else if (btn_type == BTN_FISH_START)
   {

@@ -541,7 +541,19 @@ namespace TalraRio {
         #endregion
 
 
+        /// <summary>
+        /// Hands each save of the older version to parse_legacy_uwp_save, which writes it to save
+        /// slot n - 1. The old text of slot number n is kept under "legacy_slot_n" and is deleted
+        /// before parsing, so the same save is never migrated twice.
+        /// </summary>
         public void migrate_legacy_saves() {
+            for (var n = 0; n <= 5; n++) {
+                if (DiskHasString("legacy_slot_" + n)) {
+                    var text = ReadStringFromDisk("legacy_slot_" + n);
+                    DeleteFromDisk("legacy_slot_" + n);
+                    parse_legacy_uwp_save(n, text);
+                }
+            }
         }
 
     }

@@ -53,6 +53,7 @@ namespace TalraRio.Tests
             if (clearStorage) ClearStorage();
             UseThisThread();
             G = new Game1();
+            Kept.Add(G);
             G.RunOneFrame();   // Initialize and LoadContent, then one frame
             Set("random", new Random(seed));
             Until(() => Int("load_complete") == -1 && Mode == 2, "start-up");
@@ -160,5 +161,9 @@ namespace TalraRio.Tests
         // MonoGame shuts sound down with a disposed game and cannot start it again in the same
         // process, so the games stay until the tests end.
         public void Dispose() { }
+
+        // Every game stays referenced: a game left to the garbage collector has its window and
+        // device finalized on another thread while a later game runs, which crashes the process.
+        static readonly System.Collections.Generic.List<Game1> Kept = new System.Collections.Generic.List<Game1>();
     }
 }

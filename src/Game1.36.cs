@@ -234,7 +234,13 @@ namespace TalraRio
                         button[btn].val.sval = "You can only use this option while adventuring and out of battle.";
                     }
                 }
-                
+
+                // The sixth slot opens Help and Information (button type 6).
+                puty -= (tile[17].rect.Height + breite);
+                i = 17; //big button back
+                br.X = (int)putx; br.Y = (int)puty;
+                br.Width = 0; br.Height = 0;
+                btn = add_button(6, 0, ref br, false, i, "Help", 1, w);
             }
             else if (wt == 14) //about
             {

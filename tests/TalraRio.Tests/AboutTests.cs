@@ -14,11 +14,7 @@ namespace TalraRio.Tests
             var run = new GameRun();
             int before = CrossStoreReview.Current.Requests;
             run.Press(4);    // Options
-            run.Press(15);   // About
-            // Rate It sits in the Help and Information window (type 14), which the Help
-            // button's handler (type 6) opens.
-            run.Call("do_button", 6, 0, 0, 0, "", -1, -1);
-            run.Frame();
+            run.Press(6);    // Help: the Help and Information window holds Rate It
             run.Press(26);
             Assert.Equal(before + 1, CrossStoreReview.Current.Requests);
             Assert.Equal("a", GameRun.ReadStored("reviewed"));

@@ -189,9 +189,5 @@ namespace TalraRio.Tests
         // MonoGame shuts sound down with a disposed game and cannot start it again in the same
         // process, so the games stay until the tests end.
         public void Dispose() { }
-
-        // Every game stays referenced: a game left to the garbage collector has its window and
-        // device finalized on another thread while a later game runs, which crashes the process.
-        static readonly System.Collections.Generic.List<Game1> Kept = new System.Collections.Generic.List<Game1>();
     }
 }

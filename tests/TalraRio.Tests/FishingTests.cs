@@ -61,6 +61,7 @@ namespace TalraRio.Tests
         /// <summary>Fish button, then Begin Cast, Cast Now, Stop Line and Reel until the catch window.</summary>
         static void Catch(GameRun run)
         {
+            run.Set("random", new Random(2));   // the fish's chances, whatever the walk drew
             int fish = (int)run.Get("fish_button");
             Assert.True(((Rectangle)run.At("button", fish, "rect")).X >= 0, "the fish button is on screen");
             run.Press(FishStart);

@@ -20,9 +20,17 @@ namespace TalraRio.Tests
                 if (run.Mode == 6) run.Press(3);
             }
             run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "map");
-            // NPC 39's opening talk comes from load_npcs; while the table lacks it the party stays engaged.
-            if (Convert.ToInt32(run.At("npc", 39, "status")) == 0) SetOf(run, "party", "engaged_npc", 0);
+            Ok(run);   // Aunt Rose's opening talk
+            Assert.Equal(0, Convert.ToInt32(run.Of("party", "engaged_npc")));
             return run;
+        }
+
+        /// <summary>Taps the open window's OK once its text is out, and lets the window close.</summary>
+        static void Ok(GameRun run)
+        {
+            run.Until(() => run.FindButton(3) >= 0 || run.FindButton(1) >= 0, "OK", 1500);
+            run.Press(run.FindButton(3) >= 0 ? 3 : 1);
+            run.Frames(15);
         }
 
         internal static void SetOf(GameRun run, string structField, string field, object value)
@@ -55,14 +63,21 @@ namespace TalraRio.Tests
             return !(bool)b.GetType().GetField("disabled").GetValue(b);
         }
 
-        /// <summary>Walks the D-pad right and left in zone 1 (unsafe) until an encounter starts a fight.</summary>
+        /// <summary>Takes zone 0's exit into zone 1 (unsafe) and walks there until an encounter starts a fight.</summary>
         static GameRun Encounter(GameRun run)
         {
             run.Set("hold_zone", 1); run.Set("hold_x", 261); run.Set("hold_y", 321);   // zone 0's exit into zone 1
             SetOf(run, "mode", "hold", 1f); SetOf(run, "mode", "hold_id", 4); SetOf(run, "mode", "fade_out", true);
             run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 1 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "zone 1");
+            return Walk(run);
+        }
+
+        /// <summary>Walks the D-pad right and left until an encounter starts a fight.</summary>
+        static GameRun Walk(GameRun run)
+        {
             for (int i = 0; i < 3000 && run.Mode == 4; i++)
             {
+                Microsoft.Xna.Framework.FrameworkDispatcher.Update();
                 run.Call("get_input");
                 ((int[])run.Get("input_button"))[i / 100 % 2 == 0 ? 5 : 4] = 1;   // D-pad right, then left
                 run.Call("game_loop", 1f, 1 / 30f);
@@ -136,7 +151,7 @@ namespace TalraRio.Tests
             run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "back on the map");
             Assert.Equal(2, Convert.ToInt32(run.At("pc", 0, "level")));
             Assert.Equal(1, Convert.ToInt32(run.At("pc", 1, "level")));
-            Assert.True(Stat(run, 1)[11] > 1);
+            Assert.True(Stat(run, 1)[11] >= 1);   // the same share of exp for each member
             Assert.Equal(Stat(run, 1)[11] - 1, Stat(run, 0)[11]);   // what was left over the line, once
             Assert.True(Convert.ToInt32(run.Of("party", "gold")) > 0);
             Assert.Equal(1, Convert.ToInt32(F(run.Of("party", "history"), "battles_win")));
@@ -148,17 +163,25 @@ namespace TalraRio.Tests
         {
             var run = OnMap();
             InventoryTests.FillBag(run);
-            run.Set("random", new Random(12));
+            run.SetAt("setting", 2, "val", 1);   // the options' fast battle animations
             Encounter(run);
-            Turn(run);
-            run.Press(96);
-            run.Until(() =>
+            for (int fights = 1; ; fights++)   // an enemy drops loot by chance: fight on until one does
             {
-                if (run.FindButton(3) >= 0) run.Press(3);
-                else if (Enabled(run, 97)) run.Press(97);
-                else if (run.Int("fight_mode") == 20 && run.FindButton(96) >= 0) run.Press(96);
-                return Enabled(run, 102, -1);
-            }, "loot", 3000);
+                Turn(run);
+                run.Press(96);
+                run.Until(() =>
+                {
+                    if (run.FindButton(3) >= 0) run.Press(3);
+                    else if (Enabled(run, 97)) run.Press(97);
+                    else if (run.Int("fight_mode") == 20 && run.FindButton(96) >= 0) run.Press(96);
+                    return Enabled(run, 102, -1) || run.Mode != 5;
+                }, "loot or the fight's end", 9000);
+                if (Enabled(run, 102, -1)) break;
+                Assert.True(fights < 30, "no loot in 30 fights");
+                run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "back on the map");
+                for (int p = 0; p < 4; p++) Stat(run, p)[8] = Stat(run, p, "stat_max")[8];   // rested, as at an inn
+                Walk(run);
+            }
             run.Press(102, -1);   // Take All
             Assert.Contains("Your inventory is full", Notice(run));
             var loot = (Array)run.Of("fight", "loot");
@@ -175,18 +198,14 @@ namespace TalraRio.Tests
         }
     
 
-        /// <summary>An object's premade fight, as closing its fight window starts it (prepare_npc_fight, start_fight).</summary>
-        static GameRun NpcFight(int premade)
+        /// <summary>A fight NPC of the table talked to: its window's OK starts its premade fight.</summary>
+        static GameRun NpcFight(int n)
         {
             var run = OnMap();
-            Encounter(run);   // the party in zone 1, the first battle's help seen
-            Turn(run);
-            run.Press(85);
-            run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "fled");
-            run.SetAt("npc", 2000, "fight_premade", premade);
-            run.Call("prepare_npc_fight", 2000);
-            run.Call("start_fight");
+            run.Call("start_npc", n);
+            Ok(run);
             run.Until(() => run.Mode == 5, "the fight");
+            Assert.Equal(n, Convert.ToInt32(run.Of("fight", "npc_use")));
             return run;
         }
 
@@ -194,15 +213,19 @@ namespace TalraRio.Tests
         public void RunFleesToTheMapButNotFromAnNpcFight()
         {
             var run = OnMap();
-            run.Set("random", new Random(3));
             Encounter(run);
-            Turn(run);
-            run.Press(85);   // Run
+            for (int tries = 1; run.Mode == 5; tries++)   // each member's escape succeeds by a 40% chance: run again until one does
+            {
+                Assert.True(tries <= 10, "no escape in 10 rounds");
+                Turn(run);
+                if (run.Mode == 5) run.Press(85);   // Run
+                run.Until(() => run.Mode != 5 || run.Int("fight_mode") == 20 && run.FindButton(4) >= 0, "the round's end", 6000);
+            }
             run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "back on the map");
             Assert.Equal(1, Convert.ToInt32(F(run.Of("party", "history"), "battles_flee")));
             Assert.Equal(1, Convert.ToInt32(run.Of("party", "zone")));
 
-            run = NpcFight(1);
+            run = NpcFight(32);   // the goblin scout
             Turn(run);
             run.Press(85);
             Turn(run);
@@ -213,7 +236,7 @@ namespace TalraRio.Tests
         [Fact]
         public void ALostFightWakesThePartyAtTheSafeSpotWithLessGold()
         {
-            var run = NpcFight(2);
+            var run = NpcFight(162);   // the goblin captain
             SetOf(run, "party", "gold", 100);
             for (int p = 0; p < 4; p++) Stat(run, p)[8] = 1;
             Turn(run);

@@ -120,6 +120,7 @@ namespace TalraRio.Tests
         public void Frame(float frameTime = 1 / 30f)
         {
             var gt = new GameTime(TimeSpan.FromSeconds(total += frameTime), TimeSpan.FromSeconds(frameTime));
+            FrameworkDispatcher.Update();   // as Game.Tick does before Update: finished sounds go back to the pool
             typeof(Game1).GetMethod("Update", All).Invoke(G, new object[] { gt });
             typeof(Game1).GetMethod("Draw", All).Invoke(G, new object[] { gt });
         }
@@ -178,6 +179,7 @@ namespace TalraRio.Tests
         public void FrameWith(Action input, float frameTime = 1 / 30f)
         {
             var gt = new GameTime(TimeSpan.FromSeconds(total += frameTime), TimeSpan.FromSeconds(frameTime));
+            FrameworkDispatcher.Update();
             Call("get_input");
             input();
             Call("game_loop", (float)total, frameTime);

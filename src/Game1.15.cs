@@ -1084,8 +1084,8 @@ namespace TalraRio
 							{
 								this.pc[i].equip[slot].stat[10] = 2f;
 							}
-							float base_val = this.gval_base(this.pc[i].equip[slot].material, (int)this.item_type[(int)this.pc[i].equip[slot].item_type].weight);
-							float top_val = this.gval_base(this.pc[i].equip[slot].material + 1, (int)this.item_type[(int)this.pc[i].equip[slot].item_type].weight);
+							float base_val = this.gval_base(this.pc[i].equip[slot].material, this.item_type[(int)this.pc[i].equip[slot].item_type].weight);
+							float top_val = this.gval_base(this.pc[i].equip[slot].material + 1, this.item_type[(int)this.pc[i].equip[slot].item_type].weight);
 							if (this.item_type[(int)this.pc[i].equip[slot].item_type].type == 1)
 							{
 								base_val *= this.item_type[(int)this.pc[i].equip[slot].item_type].stat[0];

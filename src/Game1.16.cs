@@ -308,6 +308,7 @@ namespace TalraRio {
 			baseRenderTarget2D = new RenderTarget2D(GraphicsDevice, (int)GAME_W, (int)GAME_H);
 			renderFightBG = new RenderTarget2D(GraphicsDevice, (int)GAME_W, (int)GAME_H);
 			renderScratch = new RenderTarget2D(GraphicsDevice, (int)GAME_W, (int)GAME_H);
+			renderChat = new RenderTarget2D(GraphicsDevice, (int)GAME_W, (int)GAME_H);
 
 			base.Initialize();
 		}

@@ -755,7 +755,7 @@ namespace TalraRio
 						var content = new StringContent(this.import_code, System.Text.Encoding.UTF8, "application/json");
 						try
 						{
-							var response = await client.PostAsync("https://cloud.example/talrario/api.php?do=load_cloud", content);
+							var response = await client.PostAsync(server_address("https://cloud.example") + "/talrario/api.php?do=load_cloud", content);
 							string result = null;
 							if (response.IsSuccessStatusCode)
 							{
@@ -876,7 +876,7 @@ namespace TalraRio
 						{
 							// The save code and description go in the query string, while the save
 							// data goes in the body.
-							var response = await client.PostAsync("https://cloud.example/talrario/api.php?do=save_cloud&code=" + this.save_guid + "&d=" + this.backupDesc64, content);
+							var response = await client.PostAsync(server_address("https://cloud.example") + "/talrario/api.php?do=save_cloud&code=" + this.save_guid + "&d=" + this.backupDesc64, content);
 							string result = null;
 							if (response.IsSuccessStatusCode)
 							{

@@ -184,6 +184,13 @@ namespace TalraRio {
 
 		public string http_server = "http://dragonsblade.example";
 		public string http_page = "action_game.php";
+
+		// The environment variable TALRARIO_SERVER, when set, replaces the game server's and the
+		// cloud's address (e.g. http://127.0.0.1:8080 for the stand-in in stubs/server).
+		string server_address(string addr)
+		{
+			return Environment.GetEnvironmentVariable("TALRARIO_SERVER") ?? addr;
+		}
 		public object cloud_lock = new object();
 		public string rvr_guild = "";
 		public string rvr_area = "";

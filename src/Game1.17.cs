@@ -173,7 +173,7 @@ namespace TalraRio
 
             if (login == 1)
             {
-                addr = "http://game-server.example/conn.php";
+                addr = server_address("http://game-server.example") + "/conn.php";
                 url = http_page + "?_k=" + game_key + "&_n=" + online_name + "&_g=" + game_id + "&_dn=dn:spdm";
                 
             }
@@ -200,7 +200,12 @@ namespace TalraRio
 
         private void send_update(string update_req)
         {
-
+            HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(string.Format("{0}/{1}", http_server, http_page + "?" + update_req));
+            request.Method = "GET";
+            request.BeginGetResponse(new AsyncCallback(Response_Completed), request);
+            http_response_sent = http_response_recd = 0;
+            http_response = "";
+            http_status = 1;
         }
 
 

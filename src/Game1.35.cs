@@ -516,7 +516,7 @@ namespace TalraRio {
 			admin_x = 258;
 			admin_y = 322;
 			
-			http_server = "http://game-server.example";
+			http_server = server_address("http://game-server.example");
 			if (game_type == 1) {
 				version_type = "BETA";
 			} else if (game_type == 0) {

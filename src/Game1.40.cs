@@ -313,15 +313,16 @@ namespace TalraRio
                 this.button[num].clickable = true;
                 this.button[num].val.val2 = 1;
                 this.button[num].key_shortcut = 8;
+                // Chat side buttons stack upward 64 px at a time from the bottom of the chat
+                // box, clamped so the first one never hangs below it. The online toggle (18)
+                // takes the bottom place while offline and tops the stack while online.
+                rect = new Rectangle((int)((float)this.GAME_W - 64f), (this.chat_y + this.chat_h) - 64, 0x40, 0x40);
+                if (rect.Y > (this.chat_box.Y + this.chat_box.Height) - rect.Height)
+                {
+                    rect.Y = (this.chat_box.Y + this.chat_box.Height) - rect.Height;
+                }
                 if (this.show_chat == 1)
                 {
-                    // Chat side buttons stack upward 64 px at a time from the bottom of the chat
-                    // box, clamped so the first one never hangs below it.
-                    rect = new Rectangle((int)((float)this.GAME_W - 64f), (this.chat_y + this.chat_h) - 64, 0x40, 0x40);
-                    if (rect.Y > (this.chat_box.Y + this.chat_box.Height) - rect.Height)
-                    {
-                        rect.Y = (this.chat_box.Y + this.chat_box.Height) - rect.Height;
-                    }
                     num = this.add_button(19, 0, ref rect, false, 12, "", 2, 0);
                     this.button[num].clickable = true;
                     this.button[num].tile_alpha[0] = 0.9f;
@@ -350,7 +351,13 @@ namespace TalraRio
                     {
                         this.button[num].disabled = true;
                     }
+                    rect.Y -= 0x40;
                 }
+                num = this.add_button(18, 0, ref rect, false, 12, (this.show_chat == 1) ? "Offline" : "Online", 1, 0);
+                this.button[num].text_size = 0;
+                this.button[num].tile_alpha[0] = 0.75f;
+                this.button[num].tile_stretch[0] = true;
+                this.button[num].clickable = true;
                 if (this.party.vehicle == 2 || this.hold_vehicle == 2)
                 {
                     // The Land button only shows while on, or holding, vehicle 2; it is centered

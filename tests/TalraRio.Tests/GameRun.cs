@@ -20,6 +20,9 @@ namespace TalraRio.Tests
         const BindingFlags All = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         public readonly Game1 G;
         double total;
+        // Every game stays referenced: a collected game's render targets would be finalized
+        // through the UI thread queue, which another game then runs on its own GL context.
+        static readonly System.Collections.Generic.List<Game1> Kept = new System.Collections.Generic.List<Game1>();
 
         [ModuleInitializer]
         internal static void OwnStorage()
@@ -53,6 +56,7 @@ namespace TalraRio.Tests
             if (clearStorage) ClearStorage();
             UseThisThread();
             G = new Game1();
+            Kept.Add(G);
             G.RunOneFrame();   // Initialize and LoadContent, then one frame
             Set("random", new Random(seed));
             Until(() => Int("load_complete") == -1 && Mode == 2, "start-up");
@@ -160,5 +164,17 @@ namespace TalraRio.Tests
         // MonoGame shuts sound down with a disposed game and cannot start it again in the same
         // process, so the games stay until the tests end.
         public void Dispose() { }
+
+        /// <summary>
+        /// Makes this game's GL context the current one; tests that step two games in turn call it
+        /// before stepping the other game (each game draws into targets of its own context).
+        /// </summary>
+        public GameRun Current()
+        {
+            var context = typeof(Microsoft.Xna.Framework.Graphics.GraphicsDevice).GetProperty("Context", All).GetValue(G.GraphicsDevice);
+            var window = typeof(Game).Assembly.GetType("MonoGame.OpenGL.WindowInfo").GetConstructor(new[] { typeof(IntPtr) }).Invoke(new object[] { G.Window.Handle });
+            context.GetType().GetMethod("MakeCurrent").Invoke(context, new[] { window });
+            return this;
+        }
     }
 }

@@ -1,0 +1,210 @@
+using System;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using TalraRio.Server;
+using Xunit;
+
+namespace TalraRio.Tests
+{
+    /// <summary>Online play and cloud saves against the stand-in server (stubs/server) on this machine.</summary>
+    public class OnlineTests
+    {
+        static readonly Lazy<StandIn> Server = new Lazy<StandIn>(() =>
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            var server = new StandIn(port);
+            server.Start();
+            Environment.SetEnvironmentVariable("TALRARIO_SERVER", server.BaseUrl);
+            return server;
+        });
+
+        static GameRun NewGame()
+        {
+            _ = Server.Value;
+            return new GameRun();
+        }
+
+        static void ToMap(GameRun run)
+        {
+            run.Current();
+            run.Press(12);   // New Game
+            run.Until(() => run.Mode == 3 && run.FindButton(55) >= 0, "Create Your Party");
+            run.Press(55);   // Begin
+            run.Until(() => run.Mode == 6, "story");
+            while (run.Mode == 6)
+            {
+                run.Until(() => run.FindButton(3) >= 0 || run.Mode != 6, "story page");
+                if (run.Mode == 6) run.Press(3);   // next page
+            }
+            run.Until(() => run.Mode == 4 && run.FindButton(18) >= 0, "map");
+        }
+
+        static void GoOnline(GameRun run)
+        {
+            run.Current();
+            run.Press(18);      // Online
+            run.Press(63, 5);   // Yes, I am 13 or older
+            run.Until(() => run.Int("waiting_for_login") != 1 && run.Int("waiting_for_login") != 2, "login reply");
+        }
+
+        static bool ChatHas(GameRun run, string text) =>
+            run.Get("chat") is Array chat && chat.Cast<object>().Any(c => (c.GetType().GetField("text").GetValue(c) as string)?.Contains(text) == true);
+
+        /// <summary>The prompt of the open window with this title, or null.</summary>
+        static string Window(GameRun run, string title) => ((Array)run.Get("window")).Cast<object>()
+            .Where(w => (bool)w.GetType().GetField("active").GetValue(w) && (string)w.GetType().GetField("title").GetValue(w) == title)
+            .Select(w => (string)w.GetType().GetField("prompt").GetValue(w)).FirstOrDefault();
+
+        static void Type(GameRun run, string text)
+        {
+            run.Current();
+            foreach (char c in text) run.Press(34, ((string)run.Get("keyboard_chars")).IndexOf(c));
+            run.Press(35);   // Done
+        }
+
+        static void Both(GameRun a, GameRun b, Func<bool> done, string what)
+        {
+            for (int i = 0; i < 600 && !done(); i++) { a.Current().Frame(); b.Current().Frame(); }
+            Assert.True(done(), "never reached: " + what);
+        }
+
+        [Fact]
+        public void ToggleGoesOnlineAndOffline()
+        {
+            var run = NewGame();
+            ToMap(run);
+            GoOnline(run);
+            Assert.Equal(0, run.Int("waiting_for_login"));
+            Assert.True(ChatHas(run, "Login Successful!"));
+            Assert.Equal(Server.Value.BaseUrl, run.Get("http_server"));
+            run.Until(() => run.Int("http_last_time") > 1 && run.Int("use_online") == 1, "first update");
+
+            run.Press(18);   // Offline
+            Assert.Equal(0, run.Int("show_chat"));
+            Assert.Equal(0, run.Int("use_online"));
+            Assert.True(run.FindButton(19) < 0, "chat buttons gone");
+            Assert.True(run.FindButton(18) >= 0, "toggle still there");
+        }
+
+        [Fact]
+        public void RefusedLoginGoesBackOffline()
+        {
+            var run = NewGame();
+            ToMap(run);
+            run.Set("game_key", "not-a-key");
+            GoOnline(run);
+            Assert.Equal(-1, run.Int("waiting_for_login"));
+            Assert.Equal(0, run.Int("show_chat"));
+            Assert.NotNull(Window(run, "Login Failed"));
+        }
+
+        [Fact]
+        public void ChatLineReachesTheOtherPlayer()
+        {
+            var a = NewGame();
+            var b = NewGame();
+            ToMap(a);
+            ToMap(b);
+            GoOnline(a);
+            GoOnline(b);
+            a.Current().Press(19, 0);   // chat
+            Type(a, "HELLO THERE");
+            Both(a, b, () => ChatHas(b, "HELLO THERE") && ChatHas(a, "HELLO THERE"), "chat line on both");
+            Assert.True(ChatHas(b, a.Get("online_name") + ": HELLO THERE"));
+        }
+
+        [Fact]
+        public void OtherPlayerIsSeenAndItsWindowOpens()
+        {
+            var a = NewGame();
+            var b = NewGame();
+            ToMap(a);
+            ToMap(b);
+            GoOnline(a);
+            GoOnline(b);
+            string key = (string)a.Get("game_key");
+            Both(a, b, () => Enumerable.Range(0, 50).Any(i => (int)b.At("online_pc", i, "active") == 1 && (string)b.At("online_pc", i, "key") == key), "A seen by B");
+            Assert.NotEqual(a.Get("online_name"), b.Get("online_name"));
+
+            b.Current().Press(31, 0);   // the chat column's list menu: players online
+            Both(a, b, () => b.FindButton(32) >= 0, "player list");
+            b.Press(32);      // A's name
+            Both(a, b, () => Window(b, (string)a.Get("online_name")) != null, "A's player window");
+            var texts = ((Array)b.Get("button")).Cast<object>().Where(x => (bool)x.GetType().GetField("active").GetValue(x))
+                .Select(x => (string)x.GetType().GetField("text").GetValue(x)).ToList();
+            Assert.Contains(texts, t => t != null && t.StartsWith((string)a.At("pc", 0, "name") + ", Lv "));
+        }
+
+        [Fact]
+        public void ReplyWithAnotherClientCodeIsNotApplied()
+        {
+            var a = NewGame();
+            var b = NewGame();
+            ToMap(a);
+            ToMap(b);
+            GoOnline(a);
+            GoOnline(b);
+            b.Press(19, 0);
+            Type(b, "PING");
+            b.Until(() => ChatHas(b, "PING"), "B's own line");
+
+            a.Current().Frame();
+            a.Until(() => a.Int("last_send_dur") == 0, "A sends");   // its reply is read on the next frame
+            int chatId = a.Int("last_chat_id");
+            a.Set("http_client_code", a.Int("http_client_code") + 1);
+            for (int i = 0; i < 500 && a.Int("http_status") != 3; i++) Thread.Sleep(10);
+            Assert.Contains("PING", (string)a.Get("http_response"));
+            a.Frame();
+            Assert.False(ChatHas(a, "PING"));
+            Assert.Equal(chatId, a.Int("last_chat_id"));
+            a.Until(() => ChatHas(a, "PING"), "the line under the right code");
+        }
+
+        [Fact]
+        public void CloudSaveImportsOnAnotherDevice()
+        {
+            var a = NewGame();
+            ToMap(a);
+            a.Press(4);      // Options
+            a.Press(8, 10);  // Enable Cloud Save
+            Assert.Equal(1, a.At("setting", 10, "val"));
+            a.Press(9);      // Done
+            a.Call("open_window", 55, 0);   // the save list, as resting at an inn opens it
+            a.Press(73, 0);  // slot 1
+            a.Press(63, 1);  // Yes
+            a.Until(() => Window(a, "Cloud Save") != null, "cloud notice");
+            string code = (string)a.Get("save_guid");
+            Assert.Contains(code, Window(a, "Cloud Save"));
+
+            var b = NewGame();   // its own, empty storage
+            b.Press(10);     // Load Game
+            b.Press(29);     // Cloud Save
+            b.Press(30);     // Enter Code
+            Type(b, code);
+            b.Until(() => b.Mode == 4 && b.Int("import_now") == 0, "imported game on the map");
+            Assert.Equal(a.At("pc", 0, "name"), b.At("pc", 0, "name"));
+            Assert.Equal(a.Of("party", "zone"), b.Of("party", "zone"));
+        }
+
+        [Fact]
+        public void UnknownCloudCodeFailsAndEmptyDoesNothing()
+        {
+            var run = NewGame();
+            run.Press(10);
+            run.Press(29);
+            run.Press(30);
+            run.Press(35);   // Done with no code
+            Assert.Equal(0, run.Int("import_now"));
+            run.Press(30);
+            Type(run, "ABCDE12345");
+            run.Until(() => Window(run, "Cloud Import Failed") != null, "import failure");
+            Assert.Contains("ABCDE12345", Window(run, "Cloud Import Failed"));
+            Assert.Equal(2, run.Mode);
+        }
+    }
+}

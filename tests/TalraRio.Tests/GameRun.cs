@@ -63,7 +63,7 @@ namespace TalraRio.Tests
         }
 
         /// <summary>Wraps a game that something else started.</summary>
-        public GameRun(Game1 game) { G = game; }
+        public GameRun(Game1 game) { G = game; Kept.Add(game); }
 
         public object Get(string name) => Member(name) is FieldInfo f ? f.GetValue(G) : ((PropertyInfo)Member(name)).GetValue(G);
         public int Int(string name) => Convert.ToInt32(Get(name));

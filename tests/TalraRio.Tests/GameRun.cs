@@ -191,5 +191,17 @@ namespace TalraRio.Tests
         // MonoGame shuts sound down with a disposed game and cannot start it again in the same
         // process, so the games stay until the tests end.
         public void Dispose() { }
+
+        /// <summary>
+        /// Makes this game's GL context the current one; tests that step two games in turn call it
+        /// before stepping the other game (each game draws into targets of its own context).
+        /// </summary>
+        public GameRun Current()
+        {
+            var context = typeof(Microsoft.Xna.Framework.Graphics.GraphicsDevice).GetProperty("Context", All).GetValue(G.GraphicsDevice);
+            var window = typeof(Game).Assembly.GetType("MonoGame.OpenGL.WindowInfo").GetConstructor(new[] { typeof(IntPtr) }).Invoke(new object[] { G.Window.Handle });
+            context.GetType().GetMethod("MakeCurrent").Invoke(context, new[] { window });
+            return this;
+        }
     }
 }

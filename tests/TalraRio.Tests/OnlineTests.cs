@@ -52,6 +52,18 @@ namespace TalraRio.Tests
             run.Until(() => run.Int("waiting_for_login") != 1 && run.Int("waiting_for_login") != 2, "login reply");
         }
 
+        /// <summary>Two games, each on its map and online.</summary>
+        static (GameRun, GameRun) TwoOnline()
+        {
+            var a = NewGame();
+            var b = NewGame();
+            ToMap(a);
+            ToMap(b);
+            GoOnline(a);
+            GoOnline(b);
+            return (a, b);
+        }
+
         static bool ChatHas(GameRun run, string text) =>
             run.Get("chat") is Array chat && chat.Cast<object>().Any(c => (c.GetType().GetField("text").GetValue(c) as string)?.Contains(text) == true);
 
@@ -106,12 +118,7 @@ namespace TalraRio.Tests
         [Fact]
         public void ChatLineReachesTheOtherPlayer()
         {
-            var a = NewGame();
-            var b = NewGame();
-            ToMap(a);
-            ToMap(b);
-            GoOnline(a);
-            GoOnline(b);
+            var (a, b) = TwoOnline();
             a.Current().Press(19, 0);   // chat
             Type(a, "HELLO THERE");
             Both(a, b, () => ChatHas(b, "HELLO THERE") && ChatHas(a, "HELLO THERE"), "chat line on both");
@@ -121,12 +128,7 @@ namespace TalraRio.Tests
         [Fact]
         public void OtherPlayerIsSeenAndItsWindowOpens()
         {
-            var a = NewGame();
-            var b = NewGame();
-            ToMap(a);
-            ToMap(b);
-            GoOnline(a);
-            GoOnline(b);
+            var (a, b) = TwoOnline();
             string key = (string)a.Get("game_key");
             Both(a, b, () => Enumerable.Range(0, 50).Any(i => (int)b.At("online_pc", i, "active") == 1 && (string)b.At("online_pc", i, "key") == key), "A seen by B");
             Assert.NotEqual(a.Get("online_name"), b.Get("online_name"));
@@ -143,12 +145,7 @@ namespace TalraRio.Tests
         [Fact]
         public void ReplyWithAnotherClientCodeIsNotApplied()
         {
-            var a = NewGame();
-            var b = NewGame();
-            ToMap(a);
-            ToMap(b);
-            GoOnline(a);
-            GoOnline(b);
+            var (a, b) = TwoOnline();
             b.Press(19, 0);
             Type(b, "PING");
             b.Until(() => ChatHas(b, "PING"), "B's own line");

@@ -113,7 +113,7 @@ namespace TalraRio
                 d = add_button(0, 0, ref rect, false, h, "", 1, b);
                 button[d].clickable = false;
                 rect = new Rectangle(gold_x + 32 + 8, gold_y - 1, 100, 32);
-                d = add_button(BTN_GOLD, 0, ref rect, false, 0, "Gold", 0, b);
+                d = add_button(0, 0, ref rect, false, 0, "Gold", 0, b);
                 button[d].text_color = 1;
                 button[d].text_align = 0;
                 button[d].text_valign = 0;

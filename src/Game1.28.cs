@@ -1071,7 +1071,7 @@ namespace TalraRio
                 button[new_button].clickable = false;
 
                 new_rect = new Rectangle((int)x2 + 32 + 8, (int)y2 - 1 - 6, 100, 44);
-                new_button = add_button(BTN_GOLD, 0, ref new_rect, false, 0, "Gold", 0, i);
+                new_button = add_button(0, 0, ref new_rect, false, 0, "Gold", 0, i);
                 button[new_button].text_color = 1;
                 button[new_button].text_align = 0;
                 button[new_button].text_valign = 0;
@@ -1212,7 +1212,7 @@ namespace TalraRio
                 button[new_button].clickable = false;
 
                 new_rect = new Rectangle((int)x2 + 32 + 8, (int)y2 - 1 - 6, 100, 44);
-                new_button = add_button(BTN_GOLD, 0, ref new_rect, false, 0, "Gold", 0, i);
+                new_button = add_button(0, 0, ref new_rect, false, 0, "Gold", 0, i);
                 button[new_button].text_color = 1;
                 button[new_button].text_align = 0;
                 button[new_button].text_valign = 0;

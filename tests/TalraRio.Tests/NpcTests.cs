@@ -156,6 +156,7 @@ namespace TalraRio.Tests
             r.Press(60);
             Assert.Equal(350, Gold(r));
             Assert.Equal(1, Held(r, 12));
+            Assert.Contains("Gold350", Texts(r));   // the label, then the new amount below it
         }
 
         [Fact]

@@ -272,6 +272,10 @@ namespace TalraRio {
 			// Capped so a long frame cannot move the hero far enough to skip a wall tile.
 			if (speed > MAX_SPEED)
 				speed = MAX_SPEED;
+			// The action click probes the next tile: a step under one unit would truncate back into
+			// the hero's own tile when facing down or right.
+			if (click_on == 4 && speed < 1f)
+				speed = 1f;
 
 			new_pos = new vector2 ();
 			

@@ -160,6 +160,22 @@ namespace TalraRio.Tests
         }
 
         [Fact]
+        public void TheActionButtonUsesTheNpcBelowAndRightOfTheLeaderAtAHighFrameRate()
+        {
+            var r = NewGame();
+            Ok(r);
+            foreach (var (x, y, face) in new[] { (38, 23, 0), (37, 24, 2) })   // above and left of the inn keeper
+            {
+                r.SetAt("pc", 0, "loc", new Microsoft.Xna.Framework.Vector2(x * 32, y * 32));
+                r.SetAt("pc", 0, "face", face);
+                r.FrameWith(() => ((int[])r.Get("input_button"))[1] = 1, 1 / 200f);   // the D-pad's action button
+                r.Frames(2);
+                Assert.Contains("Welcome to the inn.", Texts(r));
+                CloseAll(r);
+            }
+        }
+
+        [Fact]
         public void TheInnRestsForItsCostAndOpensSaveAndManage()
         {
             var r = NewGame();

@@ -93,7 +93,7 @@ namespace TalraRio
 			npc[162].on_use_npc[1] = 183;
 			npc[162].on_use_npc_status[1] = 2;
 
-			// Overworld (1): vehicles, docks, the wind and the warp stone.
+			// Overworld (1): vehicles, docks, the wind, the warp stone and the towns' doors.
 			NPC_VEHICLE_BOAT = 20;
 			NPC_VEHICLE_AIR = 21;
 			add_npc_object(20, 1, 0, 0, 3789);
@@ -107,6 +107,13 @@ namespace TalraRio
 			add_npc_object(1856, 1, 425, 348, 430);
 			npc[1856].text_str = add_strpack("The crystal glows and the sands begin to shift...");
 			npc[1856].status_after_use = 0;
+			// Each town's door stands on its exit spot. A party arriving there is not taken back
+			// in: play_loop notes the NPC stepped on during the pause after a zone loads and starts
+			// it only when stepped onto again. No port x/y: the town's enter_face for the way the
+			// leader faces is the way in.
+			int[] towns = { 0, 10, 17, 22, 29, 33 };	// Larkwood, Brymor, Rygoran, Stonebrook, Gargutan, Cragshore
+			for (i = 0; i < towns.Length; i++)
+				add_npc_portal(60 + i, 1, zone[towns[i]].exit.x, zone[towns[i]].exit.y, 261, towns[i], 0, 0);
 
 			// Cabin of Mirgis (12). 593 and 954 are started with the party at 32,35.
 			add_npc(576, 12, 32, 34, 3812, "My scrying stone was stolen by the witch of the southern desert. Please find it.");

@@ -115,9 +115,14 @@ namespace TalraRio.Tests
             run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 1 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "zone 0's exit");
             Assert.Equal((261, 321), Tile(run));
 
-            // Into a safe zone (Larkwood, by its portal spell) from an unsafe one: the autosave slot is written.
+            // Arriving on Larkwood's door did not take the party back in; off it and on again,
+            // walking south, does: in at Larkwood's entry point for that facing. Into a safe zone
+            // from an unsafe one: the autosave slot is written.
             Assert.Null(GameRun.ReadStored("slot_4"));
-            CastPortal(run, 0);
+            Hold(run, 2, 15);
+            for (int i = 0; i < 60 && Convert.ToSingle(run.Of("mode", "hold")) <= 0; i++) Hold(run, 3, 1);
+            run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 0 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "Larkwood's door");
+            Assert.Equal((24, 2), Tile(run));
             run.Until(() => GameRun.ReadStored("slot_4") != null, "autosave");
         }
     

@@ -108,7 +108,9 @@ for name, (w, h) in TEXTURES.items():
 
 # zone: map size (load_zone_data); every cell the walkable floor colour of base tile 19
 FLOOR = (117, 76, 36, 255)
-WATER = (0, 114, 188, 255)     # base tile 21, shallow water: walkable, and play_loop counts it as water
+# sea: a colour of no base tile, drawn as the zone's tile_bg; solid on foot in zone 1, open to a boat,
+# and play_loop counts it as water for fishing
+SEA = (0, 60, 140, 255)
 SIZES = {0: 64, 1: 512, 2: 32, 3: 32, 4: 64, 5: 32, 6: 64, 7: 64, 8: 64, 9: 32, 10: 64, 11: 16, 12: 64,
          13: 128, 14: 128, 15: 128, 16: 256, 17: 64, 18: 32, 19: 32, 20: 256, 21: 64, 22: 64, 23: 64,
          24: 256, 25: 256, 26: 128, 27: 128, 29: 64, 30: 128, 31: 128, 32: 128, 33: 64, 34: 128,
@@ -116,8 +118,9 @@ SIZES = {0: 64, 1: 512, 2: 32, 3: 32, 4: 64, 5: 32, 6: 64, 7: 64, 8: 64, 9: 32, 
          46: 32, 47: 64, 48: 32, 49: 64, 50: 256}
 for z, size in SIZES.items():
     paint = None
-    if z == 1:   # a pond south of where the party enters the overworld (261, 321)
-        paint = lambda x, y: WATER if 255 <= x <= 267 and 326 <= y <= 332 else None
+    if z == 1:   # a pond south of where the party enters the overworld (261, 321); Larkwood's dock
+        # (256, 325) is on its north shore, the boat's spot below it, with land west of that spot
+        paint = lambda x, y: SEA if 256 <= x <= 267 and 326 <= y <= 332 else None
     write('maps/map_%d.png' % z, png(size, size, FLOOR, paint))
 
 SOUNDS = ['button', 'text', 'unlock', 'item', 'coins', 'break_barrel', 'explode', 'door', 'run',

@@ -111,9 +111,7 @@ namespace TalraRio.Tests
             Assert.Equal((44, 32), Tile(run));
 
             run.SetAt("setting", 7, "val", 1);
-            for (int i = 0; i < 300 && Convert.ToSingle(run.Of("mode", "hold")) <= 0; i++) Hold(run, 3, 1);   // down to the edge
-            run.Until(() => Convert.ToInt32(run.Of("party", "zone")) == 1 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "zone 0's exit");
-            Assert.Equal((261, 321), Tile(run));
+            ToOverworld(run);
 
             // Into a safe zone (Larkwood, by its portal spell) from an unsafe one: the autosave slot is written.
             Assert.Null(GameRun.ReadStored("slot_4"));
@@ -280,6 +278,46 @@ namespace TalraRio.Tests
             run.Frames(15);
             run.Press(100);
             Assert.True(Open(run, 61));
+        }
+
+        /// <summary>The D-pad held down to Larkwood's south edge, which leads into the Overworld (zone 1).</summary>
+        static void ToOverworld(GameRun run)
+        {
+            for (int i = 0; i < 300 && Convert.ToSingle(run.Of("mode", "hold")) <= 0; i++) Hold(run, 3, 1);
+            run.Until(() => Convert.ToInt32(Party(run, "zone")) == 1 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "zone 0's exit");
+            Assert.Equal((261, 321), Tile(run));
+        }
+
+        [Fact]
+        public void BoatSailsThePondAndLandsAtTheDockAirshipFliesAndLands()
+        {
+            var run = Talked(Begin(NewParty()));
+            void Aboard(int vehicle) => run.Until(() => Convert.ToInt32(Party(run, "vehicle")) == vehicle && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "vehicle " + vehicle, 900);
+            SetParty(run, "boat_x", 256); SetParty(run, "boat_y", 326); SetParty(run, "boat_z", 1);   // below Larkwood's dock (256,325)
+            SetParty(run, "air_x", 254); SetParty(run, "air_y", 328); SetParty(run, "air_z", 1);   // west of the pond
+            run.SetAt("setting", 7, "val", 0);   // tap-to-walk
+            ToOverworld(run);
+            run.Call("find_path", 261, 321, 256, 326, 0);   // as a tap on the boat: walked to, then boarded
+            Aboard(1);
+            Assert.Equal((256, 326), Tile(run));
+            Hold(run, 5, 15);
+            Assert.Equal((259, 326), Tile(run));
+            Hold(run, 5, 60);   // the pond's east shore stops it
+            Assert.Equal((267, 326), Tile(run));
+            Hold(run, 4, 90);
+            Assert.Equal((256, 326), Tile(run));
+            Tap(run, run.Int("GAME_W") / 2, run.Int("GAME_H") / 2 - (int)(32 * Convert.ToSingle(run.Of("camera", "zoom"))));   // the dock
+            Aboard(0);
+            Assert.Equal((256, 325), Tile(run));
+            Assert.Equal((256, 326), ((int)Party(run, "boat_x"), (int)Party(run, "boat_y")));
+
+            run.Call("find_path", 256, 325, 254, 328, 0);   // the airship
+            Aboard(2);
+            Hold(run, 5, 45);   // across the pond
+            Assert.Equal((269, 328), Tile(run));
+            run.Press(101);   // Land
+            Aboard(0);
+            Assert.Equal((269, 328), ((int)Party(run, "air_x"), (int)Party(run, "air_y")));
         }
     }
 }

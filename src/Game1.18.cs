@@ -595,7 +595,7 @@ namespace TalraRio
 					if (j == 0)
 					{
 						dest = new Microsoft.Xna.Framework.Rectangle((int)GAME_W / 2, (int)GAME_H / 2, 800, 480);
-						k = add_window(ref dest, true, true, -1, "", null);
+						k = add_window(ref dest, false, true, -1, "", null);
 						window[k].title = s[2];
 						window[k].show_title = true;
 						window[k].type = (int)WND.CLASSES_SCR;

@@ -1,5 +1,6 @@
 // Stands in for TalraRio's game server (login, updates, chat and player relay) and its cloud-save
 // service, on 127.0.0.1. Usage: TalraRio.Server <port> [folder for cloud saves; else in memory]
+// [newest version of the game: older clients are sent to Store to update]
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,9 +16,10 @@ namespace TalraRio.Server
         class Player { public string Key, Name, Game, Cc, Loc, Status, Party; public int Zone = -1; public DateTime Seen; }
         class Line { public int Id; public string To, From = "", Handle = "", Game = "", Cdata = "-1,-1,-1,-1,-1", Time, Text, Color = "255_255_255"; public int Type; }
 
+        public const string Store = "https://store.example/talrario";
         public readonly string BaseUrl;
         readonly HttpListener listener = new HttpListener();
-        readonly string folder;
+        readonly string folder, newest;
         readonly Dictionary<string, Player> players = new Dictionary<string, Player>();
         readonly List<Line> lines = new List<Line>();
         readonly Dictionary<string, string> saves = new Dictionary<string, string>();
@@ -26,16 +28,17 @@ namespace TalraRio.Server
 
         public static void Main(string[] args)
         {
-            var server = new StandIn(int.Parse(args[0]), args.Length > 1 ? args[1] : null);
+            var server = new StandIn(int.Parse(args[0]), args.Length > 1 ? args[1] : null, args.Length > 2 ? args[2] : null);
             server.Start();
             Console.WriteLine("TalraRio stand-in server on " + server.BaseUrl + " (set TALRARIO_SERVER=" + server.BaseUrl + ")");
             Thread.Sleep(Timeout.Infinite);
         }
 
-        public StandIn(int port, string folder = null)
+        public StandIn(int port, string folder = null, string newest = null)
         {
             BaseUrl = "http://127.0.0.1:" + port;
             this.folder = folder;
+            this.newest = newest;
             listener.Prefixes.Add(BaseUrl + "/");
         }
 
@@ -161,6 +164,8 @@ namespace TalraRio.Server
                         l.Color, "0", l.Type, l.Game, l.Handle, l.From, l.Cdata, Pack(l.Time), Pack(l.Text), "", "0", "", "", ""))));
             }
             records.AddRange(answers);
+            // Last: the game counts no record after an OLD one.
+            if (newest != null && Version.TryParse(V("_v"), out var v) && v < Version.Parse(newest)) records.Add("OLD|" + Store + "|" + newest);
             return (int)(now - started).TotalSeconds + 1 + "|-|_SERVER_talrario|-|CC_" + V("_cc") + "|-|" + string.Join("|-|", records) + "|-|";
         }
 

@@ -1,9 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using Microsoft.Xna.Framework;
 using TalraRio.Server;
+using Xamarin.Essentials;
 using Xunit;
 
 namespace TalraRio.Tests
@@ -11,21 +14,23 @@ namespace TalraRio.Tests
     /// <summary>Online play and cloud saves against the stand-in server (stubs/server) on this machine.</summary>
     public class OnlineTests
     {
-        static readonly Lazy<StandIn> Server = new Lazy<StandIn>(() =>
+        static readonly Lazy<StandIn> Server = new Lazy<StandIn>(() => Start());
+
+        /// <summary>A stand-in on a free port; newest is the newest version of the game it knows.</summary>
+        static StandIn Start(string newest = null)
         {
             var free = new TcpListener(IPAddress.Loopback, 0);
             free.Start();
             int port = ((IPEndPoint)free.LocalEndpoint).Port;
             free.Stop();
-            var server = new StandIn(port);
+            var server = new StandIn(port, null, newest);
             server.Start();
-            Environment.SetEnvironmentVariable("TALRARIO_SERVER", server.BaseUrl);
             return server;
-        });
+        }
 
         static GameRun NewGame()
         {
-            _ = Server.Value;
+            Environment.SetEnvironmentVariable("TALRARIO_SERVER", Server.Value.BaseUrl);
             return new GameRun();
         }
 
@@ -67,10 +72,13 @@ namespace TalraRio.Tests
         static bool ChatHas(GameRun run, string text) =>
             run.Get("chat") is Array chat && chat.Cast<object>().Any(c => (c.GetType().GetField("text").GetValue(c) as string)?.Contains(text) == true);
 
-        /// <summary>The prompt of the open window with this title, or null.</summary>
-        static string Window(GameRun run, string title) => ((Array)run.Get("window")).Cast<object>()
+        /// <summary>The prompts of the open windows with this title.</summary>
+        static IEnumerable<string> Prompts(GameRun run, string title) => ((Array)run.Get("window")).Cast<object>()
             .Where(w => (bool)w.GetType().GetField("active").GetValue(w) && (string)w.GetType().GetField("title").GetValue(w) == title)
-            .Select(w => (string)w.GetType().GetField("prompt").GetValue(w)).FirstOrDefault();
+            .Select(w => (string)w.GetType().GetField("prompt").GetValue(w));
+
+        /// <summary>The prompt of the open window with this title, or null.</summary>
+        static string Window(GameRun run, string title) => Prompts(run, title).FirstOrDefault();
 
         static void Type(GameRun run, string text)
         {
@@ -134,8 +142,13 @@ namespace TalraRio.Tests
             Assert.NotEqual(a.Get("online_name"), b.Get("online_name"));
 
             b.Current().Press(31, 0);   // the chat column's list menu: players online
-            Both(a, b, () => b.FindButton(32) >= 0, "player list");
-            b.Press(32);      // A's name
+            object F(object o, string field) => o.GetType().GetField(field).GetValue(o);
+            object list = null;
+            Both(a, b, () => b.FindButton(32) >= 0 && (float)b.Of("mode", "hold") <= 0 && (list = ((Array)b.Get("window")).Cast<object>()
+                .FirstOrDefault(w => (bool)F(w, "active") && (string)F(w, "title") == "Players Online" && (int)F(w, "status") == 0)) != null, "player list open");
+            var at = ((Rectangle)F(list, "rect")).Location + ((Rectangle)F(((Array)b.Get("button")).GetValue(b.FindButton(32)), "rect")).Center;
+            Assert.True(new Rectangle(0, 0, b.Int("GAME_W"), b.Int("GAME_H")).Contains(at), "A's name on screen at " + at);
+            b.FrameWith(() => { b.Set("click", 1); b.Set("click_x", at.X); b.Set("click_y", at.Y); });   // tap A's name
             Both(a, b, () => Window(b, (string)a.Get("online_name")) != null, "A's player window");
             var texts = ((Array)b.Get("button")).Cast<object>().Where(x => (bool)x.GetType().GetField("active").GetValue(x))
                 .Select(x => (string)x.GetType().GetField("text").GetValue(x)).ToList();
@@ -202,6 +215,20 @@ namespace TalraRio.Tests
             run.Until(() => Window(run, "Cloud Import Failed") != null, "import failure");
             Assert.Contains("ABCDE12345", Window(run, "Cloud Import Failed"));
             Assert.Equal(2, run.Mode);
+        }
+
+        [Fact]
+        public void AnOldVersionNoticeOpensTheStoreOnUpdate()
+        {
+            var run = NewGame();
+            ToMap(run);
+            Environment.SetEnvironmentVariable("TALRARIO_SERVER", Start("21.4.01").BaseUrl);
+            GoOnline(run);
+            run.Until(() => run.FindButton(24) >= 0, "Update");
+            Assert.Contains(Prompts(run, ""), p => p.StartsWith("A newer version of the game is available") && p.Contains("Newest version: v21.4.01"));
+            Assert.Equal(0, run.Int("show_chat"));   // offline
+            run.Press(24);
+            lock (Launcher.Opened) Assert.Equal(new Uri(StandIn.Store), Launcher.Opened.Last());
         }
     }
 }

@@ -98,7 +98,7 @@ namespace TalraRio
 			NPC_VEHICLE_AIR = 21;
 			add_npc_object(20, 1, 0, 0, 3789);
 			add_npc_object(21, 1, 0, 0, 4281);
-			add_npc_object(23, 1, 256, 325, 526);	// Larkwood's dock, on the pond
+			add_npc_object(23, 1, 256, 325, 526);	// Larkwood's dock, on the pond's shore
 			add_npc_object(440, 1, 424, 305, 526);
 			add_npc_object(956, 1, 354, 109, 526);
 			add_npc_object(957, 1, 353, 115, 526);

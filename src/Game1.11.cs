@@ -225,9 +225,10 @@ namespace TalraRio {
                             }
 
                             // Each character read here is marked active. Characters with an index
-                            // at or beyond pcs keep their previous active flag and data.
+                            // at or beyond pcs are marked inactive.
                             pcs = 0;
                             if (ms.Read(b_int, 0, 4) > 0) { pcs = System.BitConverter.ToInt32(b_int, 0); }
+                            for (i = pcs; i < pc.Length; i++) { pc[i].active = 0; }
                             for (i = 0; i < pcs; i++) {       // total pcs
                                 pc[i].active = 1;
 

@@ -1049,7 +1049,7 @@ namespace TalraRio
                         if (a3 > 0 && a2 > 0 && a4 > 0)
                         {
                             i = base_tile[t].tile + 12;
-                            if (base_tile[t].exit_cap_group > 0 && grid[x - 2, y - 2].tile[0] == 0)
+                            if (base_tile[t].exit_cap_group > 0 && grid[x, y - 2].tile[0] == 0)
                             {
                                 i = base_tile[t].tile + 9;
                                 grid[x, y - 1].tile[0] = base_tile[t].exit_cap_group + 2;

@@ -468,6 +468,7 @@ namespace TalraRio
                         value = edited.ToString() + ";";
                         for (i = 0; i < 4; i++)
                         {
+                            if (i > 0) { value += ";"; }
                             value += pc[i].level.ToString() + ";" +
                                             ((int)pc[i].stat_max[8]).ToString() + ";" +
                                             ((int)pc[i].stat_max[9]).ToString() + ";" +

@@ -769,10 +769,10 @@ namespace TalraRio
                             x = get_spell_mod(i, t);
 
                         // The roll is 1 to 100, and the cast fails when the roll is above
-                        // cast_chance. A failed roll still charges the full mana. This check runs
-                        // even when there was not enough mana, but in that case nothing is charged
-                        // because e is already 0.
-                        if (random.Next() % 100 + 1 > cast_chance(i, t))
+                        // cast_chance. A failed roll still charges the full mana. This check is
+                        // skipped when there was not enough mana, so nothing is charged in that
+                        // case.
+                        if (e == 1 && random.Next() % 100 + 1 > cast_chance(i, t))
                         {
                             e = 0;
                             item_name = pc[t].name + " lost their concentration and the spell failed.";
@@ -887,7 +887,7 @@ namespace TalraRio
                 camera.zoom = camera.zoom_target * 4;
             }
 
-            if (u >= 1)
+            if (w >= 1)
             {
                 que_sound(23);
                 rest(1);

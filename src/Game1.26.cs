@@ -266,7 +266,7 @@ namespace TalraRio
                 if (item_type[item.item_type].weight >= 0)
                 {
                     u = (int)((double)e * 1.5 * 4 + 30);
-                    w = (int)get_weight_pct(ref item);
+                    w = get_weight_pct(ref item);
                     // An item with an attack or defence stat is named by its weight class compared
                     // with gs_med. Otherwise, the banner names the last slot the item fits.
                     if (item.stat[0] != 0 || item.stat[1] != 0)

@@ -1109,7 +1109,7 @@ else if (btn_type == 25 || btn_type == 24)
                   pc[val1].equip[count].num = 0;
                 }
               }
-              if (z == 1)
+              else if (z == 1)
               {
                 result = 0;
                 if (add_item(ref pc[val1].equip[count], 1, true) > 0)

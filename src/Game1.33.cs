@@ -268,10 +268,13 @@ namespace TalraRio
 				else if (npc[route_end_npc].face_required == SScreen.FACE_RIGHT)
 					dest_x = dest_x + 1;
 
-				// The goal has moved, so recompute its window-relative coordinates. The adjusted
-				// goal is not range-checked again before indexing.
+				// The goal has moved, so recompute its window-relative coordinates and check them
+				// against the window again before indexing.
 				p = dest_x - start_x;
 				r = dest_y - start_y;
+
+				if (p < 0 || r < 0 || p >= 80 || r >= 60)
+					return;
 
 				path[p, r].solid = BLOCK_NONE;  //give temporary extra space here for the final dest
 			}
@@ -406,6 +409,21 @@ namespace TalraRio
 			{
 				// we had a route
 
+				// count the steps back to the centre; a route that does not fit the route array is not used
+				i = 0;
+				next_x = x;
+				next_y = y;
+				while (!(next_x == center_x && next_y == center_y))
+				{
+					j = path[next_x, next_y].parent_x;
+					next_y = path[next_x, next_y].parent_y;
+					next_x = j;
+					i++;
+				}
+
+				if (i >= 250)
+					return;
+
 				party.route = new route_struct[250];
 
 				for (step = 0; step < 250; step++)
@@ -421,7 +439,7 @@ namespace TalraRio
 				path_done = true;
 
 				// Walk parents from the goal back to the centre. party.route is therefore filled
-				// goal first, start last. Routes over 250 steps would overrun the array.
+				// goal first, start last. Routes over 250 steps were turned away above.
 				while (true)
 				{
 					path[x, y].routed = step;

@@ -493,6 +493,7 @@ namespace TalraRio
                                     draw_tile(3783, ll, tt, tile[j].rect.Width * de, tile[j].rect.Height * de, alpha, 0, 0);
                                 }
                                 draw_tile(j, ll, tt, tile[j].rect.Width * de, tile[j].rect.Height * de, alpha, 0, 0);
+                                g = j;
                                 if (online_pc[i].status > 0)
                                 {
                                     if (online_pc[i].status == 1)
@@ -515,6 +516,7 @@ namespace TalraRio
                                         draw_tile(j, ll, tt - 20 - tile[j].rect.Height, tile[j].rect.Width, tile[j].rect.Height, alpha, 0, 0);
                                     }
                                 }
+                                j = g;
                                 // The name box is 12 sprite widths wide and centred on the sprite.
                                 // Title and guild lines stack upward in 14-pixel steps above the
                                 // name.

@@ -781,7 +781,6 @@ namespace TalraRio
                 {
 
                     clear_fight_thread();
-                    ft_use.text = pc[k].name + " looks for an escape...";
                     ft_use.source = fight_thread[b].source;
                     ft_use.wait_time = 1.5f;
                     next_thread = insert_fight_thread(b + 1);
@@ -793,7 +792,7 @@ namespace TalraRio
                         ft_use.source = fight_thread[b].source;
                         ft_use.end_fight = 16;
                         ft_use.wait_time = 0.5f;
-                        next_thread = insert_fight_thread(b + 1);
+                        next_thread = insert_fight_thread(next_thread);
                     }
                     else
                     {
@@ -804,7 +803,7 @@ namespace TalraRio
                             ft_use.text = "But escape is impossible!";
                         ft_use.source = fight_thread[b].source;
                         ft_use.wait_time = 0.5f;
-                        next_thread = insert_fight_thread(b + 1);
+                        next_thread = insert_fight_thread(next_thread);
                     }
                 }
                 // ---------------------------
@@ -844,6 +843,7 @@ namespace TalraRio
 
                     if (k < 4 && pc[k].stat[(int)STAT.MANA] < effect[r].cost && fight_thread[b].action == 3)
                     {
+                        bs = 0;
                         clear_fight_thread();
                         ft_use.text = pc[k].name + " does not have enough mana to cast " + strpack[effect[r].name_str].text + "!";
                         ft_use.source = fight_thread[b].source;
@@ -873,6 +873,7 @@ namespace TalraRio
                             blank_item.num = 1;
                             if (remove_item(ref blank_item, 1, false) > 0)  // If we can't remove, then the battle item is no longer in the party.inv structure, so stop.
                             {
+                                bs = 0;
                                 clear_fight_thread();  // Item use for battle
                                 ft_use.text = "...but there were none left.";
                                 ft_use.wait_time = 1.0f;

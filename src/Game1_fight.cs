@@ -392,6 +392,7 @@ namespace TalraRio
                 }
                 else
                 {
+                    pp = 1;
                     dmg = material[pc[who].equip[slot].material].mod;
                 }
                 if (dw_check(who))

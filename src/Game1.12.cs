@@ -128,6 +128,7 @@ namespace TalraRio
             }
 
             m = Convert.ToInt32(param[k]); k++; // pc
+            for (i = m; i < pc.Length; i++) { pc[i].active = 0; }
             for (i = 0; i < m; i++)
             {
                 // Every pc present in the text is marked active, whatever was skipped as pc_active

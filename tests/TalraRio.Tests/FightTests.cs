@@ -221,6 +221,9 @@ namespace TalraRio.Tests
                 if (run.Mode == 5) run.Press(85);   // Run
                 run.Until(() => run.Mode != 5 || run.Int("fight_mode") == 20 && run.FindButton(4) >= 0, "the round's end", 6000);
             }
+            var log = ((Array)run.Get("fight_text")).Cast<object>().Where(t => (bool)F(t, "active")).Select(t => (string)F(t, "text")).ToList();
+            foreach (int i in Enumerable.Range(1, log.Count - 1).Where(i => log[i].Contains("looks for an escape")))
+                Assert.Matches("escape failed!$|leads the party to safety!$", log[i - 1]);   // once, then its outcome: the log is newest first
             run.Until(() => run.Mode == 4 && Convert.ToSingle(run.Of("mode", "hold")) <= 0, "back on the map");
             Assert.Equal(1, Convert.ToInt32(F(run.Of("party", "history"), "battles_flee")));
             Assert.Equal(1, Convert.ToInt32(run.Of("party", "zone")));
@@ -231,6 +234,30 @@ namespace TalraRio.Tests
             Turn(run);
             Assert.Equal(5, run.Mode);
             Assert.Contains(((Array)run.Get("fight_text")).Cast<object>(), t => (bool)F(t, "active") && ((string)F(t, "text")).Contains("escape is impossible"));
+        }
+
+        [Fact]
+        public void TheLastPotionChosenTwiceIsUsedOnceAndThenFoundGone()
+        {
+            var run = OnMap();
+            InventoryTests.AddItem(run, 4, 1, (int)run.Call("spell", 4, 1, 7, 0), 3);   // one healing potion
+            int p = InventoryTests.Slot(run, x => Convert.ToInt32(F(x, "item_type")) == 4);
+            Encounter(run);
+            Stat(run, 1)[8] = 1;   // the second member nearly down
+            for (int m = 0; m < 2; m++)   // the first two members each choose it for the second member
+            {
+                Turn(run);
+                run.Press(86);   // the bag
+                run.Press(57, p);
+                run.Press(59);   // Use
+                run.Press(66, 1);
+            }
+            Turn(run); run.Press(88);   // the others defend
+            Turn(run); run.Press(88);
+            Turn(run);
+            var log = ((Array)run.Get("fight_text")).Cast<object>().Where(t => (bool)F(t, "active")).ToList();
+            Assert.Equal(0, Convert.ToInt32(F(log.Single(t => (string)F(t, "text") == "...but there were none left."), "healed")));
+            Assert.Equal(1, log.Count(t => Convert.ToInt32(F(t, "healed")) > 0));
         }
 
         [Fact]

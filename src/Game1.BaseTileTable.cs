@@ -53,10 +53,7 @@ namespace TalraRio
             // layer[0].
             base_tile[b].layer[0] = b;
             base_tile[b].r = 64;
-            // Some colour channels and indices are set from named Game1 constants rather than
-            // literals. Changing one of those constants changes the terrain colour or table slot
-            // as well.
-            base_tile[b].g = Game1.BTN_LOOT;
+            base_tile[b].g = 102;
             base_tile[b].b = 24;
             base_tile[b].layout = 2;
             base_tile[b].tile = 347;
@@ -68,7 +65,7 @@ namespace TalraRio
             base_tile[b].layer[0] = 1;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 0;
-            base_tile[b].g = Game1.BTN_SPELL_FORGET;
+            base_tile[b].g = 94;
             base_tile[b].b = 32;
             base_tile[b].layout = 1;
             base_tile[b].tile = 304;
@@ -100,7 +97,7 @@ namespace TalraRio
             base_tile[b].active = true;
             base_tile[b].layer[0] = b;
             base_tile[b].r = 140;
-            base_tile[b].g = Game1.BTN_FIGHT_RESTART;
+            base_tile[b].g = 98;
             base_tile[b].b = 57;
             base_tile[b].layout = 7;
             base_tile[b].tile = 401;
@@ -120,7 +117,7 @@ namespace TalraRio
             base_tile[b].layer[1] = b;
             base_tile[b].r = 198;
             base_tile[b].g = 156;
-            base_tile[b].b = Game1.BTN_UPGRADE;
+            base_tile[b].b = 109;
             base_tile[b].layout = 6;
             base_tile[b].tile = 378;
             base_tile[b].solid = 0;
@@ -190,8 +187,8 @@ namespace TalraRio
             base_tile[b].obj = true;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 242;
-            base_tile[b].g = Game1.BTN_TINKER_INV;
-            base_tile[b].b = Game1.BTN_EQUIP;
+            base_tile[b].g = 108;
+            base_tile[b].b = 79;
             base_tile[b].layout = 5;
             base_tile[b].tile = 466;
 
@@ -201,7 +198,7 @@ namespace TalraRio
             base_tile[b].layer[1] = b;
             base_tile[b].r = 237;
             base_tile[b].g = 28;
-            base_tile[b].b = Game1.BTN_RESUME_SAVE_STATE;
+            base_tile[b].b = 36;
             base_tile[b].tile = 467;
 
             b = 15;
@@ -237,7 +234,7 @@ namespace TalraRio
             base_tile[b].layer[1] = b;
             base_tile[b].r = 246;
             base_tile[b].g = 142;
-            base_tile[b].b = Game1.BTN_FIGHT_USE;
+            base_tile[b].b = 86;
             base_tile[b].tile = 494;
             // rise is set instead of sink and pairs with a speed_mod below 1. Entry 18 doubles the
             // rise to 8 and lowers speed_mod to 0.5.
@@ -359,7 +356,7 @@ namespace TalraRio
             base_tile[b].layer[1] = b;
             base_tile[b].r = 57;
             base_tile[b].g = 181;
-            base_tile[b].b = Game1.BTN_LOAD_NOW;
+            base_tile[b].b = 74;
             base_tile[b].layout = 5;
             base_tile[b].tile = 530;
 
@@ -368,7 +365,7 @@ namespace TalraRio
             base_tile[b].layer[1] = b;
             base_tile[b].r = 255;
             base_tile[b].g = 245;
-            base_tile[b].b = Game1.BTN_GOLD;
+            base_tile[b].b = 104;
             base_tile[b].layout = 5;
             base_tile[b].tile = 532;
 
@@ -383,7 +380,7 @@ namespace TalraRio
 
             // This index is taken from a Game1 constant, so the slot it fills depends on that
             // constant's value.
-            b = Game1.BTN_GET_LIST;
+            b = 31;
             base_tile[b].active = true;
             base_tile[b].layer[0] = b;
             base_tile[b].r = 96;
@@ -402,7 +399,7 @@ namespace TalraRio
             base_tile[b].layout = 4;
             base_tile[b].tile = 568;
 
-            b = Game1.BTN_ACTIVE_TEXT_INPUT;
+            b = 33;
             base_tile[b].active = true;
             base_tile[b].layer[0] = b;
             base_tile[b].r = 99;
@@ -411,7 +408,7 @@ namespace TalraRio
             base_tile[b].tile = 141;
             base_tile[b].solid = 0;
 
-            b = Game1.BTN_TEXT_CHAR;
+            b = 34;
             base_tile[b].active = true;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 123;
@@ -420,7 +417,7 @@ namespace TalraRio
             base_tile[b].layout = 4;
             base_tile[b].tile = 580;
 
-            b = Game1.BTN_TEXT_DONE;
+            b = 35;
             base_tile[b].active = true;
             base_tile[b].layer[0] = b;
             base_tile[b].r = 0;
@@ -430,7 +427,7 @@ namespace TalraRio
             base_tile[b].tile = 598;
             base_tile[b].solid = 3;
 
-            b = Game1.BTN_RESUME_SAVE_STATE;
+            b = 36;
             base_tile[b].active = true;
             base_tile[b].layer[0] = b;
             base_tile[b].r = 163;
@@ -444,9 +441,9 @@ namespace TalraRio
 
             b = 37;
             base_tile[b].active = true;
-            // layer[0] points to the entry indexed by BTN_RESUME_SAVE_STATE, which is defined just
-            // above. That entry therefore has to be set up before this one is used.
-            base_tile[b].layer[0] = Game1.BTN_RESUME_SAVE_STATE;
+            // layer[0] points to entry 36, which is defined just above. That entry therefore has
+            // to be set up before this one is used.
+            base_tile[b].layer[0] = 36;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 197;
             base_tile[b].g = 236;
@@ -458,11 +455,11 @@ namespace TalraRio
 
             b = 38;
             base_tile[b].active = true;
-            base_tile[b].layer[0] = Game1.BTN_RESUME_SAVE_STATE;
+            base_tile[b].layer[0] = 36;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 28;
             base_tile[b].g = 187;
-            base_tile[b].b = Game1.BTN_OPEN_MANAGE;
+            base_tile[b].b = 110;
             base_tile[b].layout = 1;
             base_tile[b].tile = 676;
             base_tile[b].solid = 0;
@@ -478,7 +475,7 @@ namespace TalraRio
             base_tile[b].tile = 646;
             base_tile[b].solid = 0;
 
-            b = Game1.MAX_STORE_INV;
+            b = 40;
             base_tile[b].active = true;
             base_tile[b].layer[0] = b;
             base_tile[b].r = 122;
@@ -500,7 +497,7 @@ namespace TalraRio
 
             b = 42;
             base_tile[b].active = true;
-            base_tile[b].layer[0] = Game1.BTN_RESUME_SAVE_STATE;
+            base_tile[b].layer[0] = 36;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 165;
             base_tile[b].g = 242;
@@ -513,7 +510,7 @@ namespace TalraRio
 
             b = 43;
             base_tile[b].active = true;
-            base_tile[b].layer[0] = Game1.BTN_RESUME_SAVE_STATE;
+            base_tile[b].layer[0] = 36;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 77;
             base_tile[b].g = 80;
@@ -567,9 +564,7 @@ namespace TalraRio
             base_tile[b].layout = 6;
             base_tile[b].tile = 794;
 
-            // The index comes from TILE_SIZE. If TILE_SIZE changes, this definition moves to a
-            // different slot.
-            b = Game1.TILE_SIZE;
+            b = 48;
             base_tile[b].active = true;
             base_tile[b].layer[0] = 44;
             base_tile[b].layer[1] = b;
@@ -581,7 +576,7 @@ namespace TalraRio
             base_tile[b].tile_under = 722;
             base_tile[b].exit_cap_group = 834;
 
-            b = Game1.BTN_EXIT;
+            b = 49;
             base_tile[b].active = true;
             base_tile[b].layer[1] = b;
             base_tile[b].r = 48;

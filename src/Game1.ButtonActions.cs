@@ -125,17 +125,17 @@ if (btn_type == 14)
     place_npc(39);
     npc[50].status = 0;
     place_npc(50);
-    npc[BTN_FIGHT_DEFEND].status = 2;
-    place_npc(BTN_FIGHT_DEFEND);
-    npc[MAX_STORE_INV].status = 4;
-    place_npc(MAX_STORE_INV);
+    npc[88].status = 2;
+    place_npc(88);
+    npc[40].status = 4;
+    place_npc(40);
     npc[186].status = 0;
     npc[187].status = 0;
     npc[188].status = 0;
-    npc[BTN_ACTIVE_TEXT_INPUT].status = 0;
+    npc[33].status = 0;
     party.vehicle = 0;
     npc[183].status = 4;
-    npc[MAX_STORE_INV].status = 0;
+    npc[40].status = 0;
     npc[162].status = 0;
     hold_vehicle = 0;
     if (val1 == 26)
@@ -186,7 +186,7 @@ if (btn_type == 14)
       hold_x = 263;
       hold_y = 321;
     }
-    else if (val1 == BTN_GET_LIST)
+    else if (val1 == 31)
     {
       hold_zone = 1;
       hold_x = 423;
@@ -196,7 +196,7 @@ if (btn_type == 14)
     {
       hold_zone = 12;
       hold_x = 32;
-      hold_y = BTN_RESUME_SAVE_STATE;
+      hold_y = 36;
     }
     mode.hold = 1;
     mode.hold_id = 4;
@@ -574,7 +574,7 @@ else if (btn_type == 25 || btn_type == 24)
       button[i].text_align = 2;
       button[i].tile_stretch[0] = true;
       tile_id = 291;
-      win_rect = new Rectangle(window[z].wbase.Width - 64, BTN_FIGHT_AUTO, 64, 64);
+      win_rect = new Rectangle(window[z].wbase.Width - 64, 96, 64, 64);
       i = add_button(22, chat_box.Height/18, ref win_rect, false, tile_id, "", 1, z);
       button[i].tile_stretch[0] = true;
       tile_id = 292;
@@ -588,7 +588,7 @@ else if (btn_type == 25 || btn_type == 24)
       button[i].tile_stretch[0] = true;
       button[i].val.sval = ".g ";
       button[i].text_size = 0;
-      tile_id = BTN_FISH_ACTION;
+      tile_id = 118;
       win_rect = new Rectangle(window[z].wbase.Width - 64, window[z].wbase.Height - 80 - 64 - 64 - 64, 64, 64);
       i = add_button(19, 2, ref win_rect, false, tile_id, "", 1, z);
       button[i].tile_stretch[0] = true;
@@ -599,7 +599,7 @@ else if (btn_type == 25 || btn_type == 24)
       else 
         button[i].val.sval = ".t " + chat_reply + " "; 
       button[i].text_size = 0;
-      tile_id = BTN_LOG;
+      tile_id = 117;
       win_rect = new Rectangle(window[z].wbase.Width - 64, window[z].wbase.Height - 80 - 64, 64, 64);
       i = add_button(19, 0, ref win_rect, false, tile_id, "", 1, z);
       button[i].tile_stretch[0] = true;
@@ -837,7 +837,7 @@ else if (btn_type == 25 || btn_type == 24)
         }
         
         if (temp_item.stat[10] == 0)
-          max_val = cur_val + (max_val - cur_val)*SHAKE_DUR;
+          max_val = cur_val + (max_val - cur_val)*0.33f;
         else 
           max_val = cur_val + (max_val - cur_val)*0.67f;
           
@@ -1776,7 +1776,7 @@ else if (btn_type == BTN_FIGHT_AUTO)
         pc[i].battle.action_target = random.Next()%27;
         count++;
       }
-      while (count < MAX_DISP && (pc[(int)pc[i].battle.action_target].active == 0 || pc[(int)pc[i].battle.action_target].stat[8] < 1));
+      while (count < 1000 && (pc[(int)pc[i].battle.action_target].active == 0 || pc[(int)pc[i].battle.action_target].stat[8] < 1));
 
       pc[i].battle.action = 1;
       pc[i].battle.action_name = "CONFUSED\n"; 

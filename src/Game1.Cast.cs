@@ -546,7 +546,7 @@ namespace TalraRio
             {
                 update_stats();
                 fight_mode = -1;
-                itemId = gs_chatty; // Fight music
+                itemId = 3; // Fight music
                 if (fight.boss >= 2) itemId = 9;  // Boss battle music
                 cur_music = itemId;
             }
@@ -647,7 +647,7 @@ namespace TalraRio
                 }
                 if (zone_in_dialogue != null && zone_in_dialogue.Length > 1)
                 {
-                    r1 = new Rectangle((int)(GAME_W / 2), (int)(GAME_H / 2), (int)(GAME_W * WEIGHT_MED_HVY), (int)(GAME_H / 2));
+                    r1 = new Rectangle((int)(GAME_W / 2), (int)(GAME_H / 2), (int)(GAME_W * 0.75f), (int)(GAME_H / 2));
                     itemId = add_window(ref r1, true, true, -1, zone_in_dialogue, null);
                     zone_in_dialogue = "";
                 }
@@ -699,7 +699,7 @@ namespace TalraRio
             else if (m == gs_default_selection_menu)
             {
                 mode.fade_in = true;
-                r1 = new Rectangle((int)(GAME_W / 2), (int)(GAME_H / 2), (int)(GAME_W * WEIGHT_MED_HVY), (int)(GAME_H * WEIGHT_MED_HVY));
+                r1 = new Rectangle((int)(GAME_W / 2), (int)(GAME_H / 2), (int)(GAME_W * 0.75f), (int)(GAME_H * 0.75f));
                 itemId = add_window(ref r1, true, true, -1, story_dialogue, null);
                 window[itemId].type = 6; // Just dialogue
                 window[itemId].can_cancel = false;
@@ -735,7 +735,7 @@ namespace TalraRio
                 //Drawing background layer
                 Log("fightBG m = " + m.ToString());
                 // The first layer is 41 times the normal size (growth 40). Growth shrinks by
-                // WEIGHT_MED_HVY each step and alpha follows i, so only the last layers stay near
+                // 0.75 each step and alpha follows i, so only the last layers stay near
                 // full size and strength.
                 float width = renderFightBG.Width * (1 + m);
                 float height = renderFightBG.Height * (1 + m);
@@ -749,7 +749,7 @@ namespace TalraRio
                     );
 
                 i -= 0.04f; // Smooth levels of background scaling
-                growth_speed *= WEIGHT_MED_HVY;
+                growth_speed *= 0.75f;
             }
             spriteBatch.End();
 
@@ -835,7 +835,7 @@ namespace TalraRio
                 k = add_button(BTN_FIGHT_ATTACK, 0, ref r1, false, mini_button, "", 2, found);
                 
                 button[k].tile[1] = 908;
-                button[k].tile_size[1] = WEIGHT_MED_HVY;
+                button[k].tile_size[1] = 0.75f;
                 // j keeps the button that matches the action already chosen so the selection can
                 // be restored at the end.
                 if (pc[fight_pc].battle.action == 1 || pc[fight_pc].battle.action == 0)
@@ -844,7 +844,7 @@ namespace TalraRio
                 
                 k = add_button(BTN_FIGHT_CAST, 0, ref r1, false, mini_button, "", 2, found);
                 button[k].tile[1] = 909;
-                button[k].tile_size[1] = WEIGHT_MED_HVY;
+                button[k].tile_size[1] = 0.75f;
                 if (pc[fight_pc].battle.action == 3)
                     j = window[found].selected_button;
                 // Cast is disabled when the member knows no spells.
@@ -853,7 +853,7 @@ namespace TalraRio
                 
                 k = add_button(BTN_FIGHT_USE, 0, ref r1, false, mini_button, "", 2, found);
                 button[k].tile[1] = 910;
-                button[k].tile_size[1] = WEIGHT_MED_HVY;
+                button[k].tile_size[1] = 0.75f;
                 if (pc[fight_pc].battle.action == 2 || pc[fight_pc].battle.action == 5)
                     j = window[found].selected_button;
                 r1.X -= (w + sw);
@@ -866,7 +866,7 @@ namespace TalraRio
 
                 k = add_button(BTN_FIGHT_DEFEND, 0, ref r1, false, mini_button, "", 2, found);
                 button[k].tile[1] = 911;
-                button[k].tile_size[1] = WEIGHT_MED_HVY;
+                button[k].tile_size[1] = 0.75f;
                 if (pc[fight_pc].battle.action == 6) j = window[found].selected_button;
                 r1.X -= (w + sw);
                 
@@ -882,13 +882,13 @@ namespace TalraRio
                 {
                     k = add_button(BTN_FIGHT_RUN, 0, ref r1, false, mini_button, "", 2, found);
                     button[k].tile[1] = 912;
-                    button[k].tile_size[1] = WEIGHT_MED_HVY;
+                    button[k].tile_size[1] = 0.75f;
                 }
                 r1.X -= (w + sw);
 
                 k = add_button(BTN_FIGHT_AUTO, 0, ref r1, false, mini_button, "", 2, found);
                 button[k].tile[1] = 913;
-                button[k].tile_size[1] = WEIGHT_MED_HVY;
+                button[k].tile_size[1] = 0.75f;
                 r1.X -= (sw + 8 + sw);
             }
             else if (fight_opt == 2) // Spell options

@@ -417,9 +417,8 @@ namespace TalraRio
                 button[i].text_size = 0;
                 button[i].clickable = false;
 
-                // BTN_INV_SELL (72) serves as the row height here, so changing that button id
-                // would change the spacing.
-                wbase.Y += BTN_INV_SELL;
+                // Rows are 72 px apart.
+                wbase.Y += 72;
             }
 
 

@@ -100,7 +100,7 @@ namespace TalraRio
                     tile_id = 12;
                     draw_tile(tile_id, x, y + 1f, w, 12, 0.5f, 0, 0f, 1.0f);
                     tile_id = 210;
-                    draw_tile(tile_id, x, y + 1f, xx, 12, WEIGHT_MED_HVY, 0, 0f, 1.0f);
+                    draw_tile(tile_id, x, y + 1f, xx, 12, 0.75f, 0, 0f, 1.0f);
 
                     if (pc[b].stat_max[9] > 0)
                     {
@@ -108,7 +108,7 @@ namespace TalraRio
                         tile_id = 12;
                         draw_tile(tile_id, x, y + 12, w, 8, 0.5f, 0, 0f, 1.0f);
                         tile_id = 213;
-                        draw_tile(tile_id, x, y + 12, xx, 8, WEIGHT_MED_HVY, 0, 0f, 1.0f);
+                        draw_tile(tile_id, x, y + 12, xx, 8, 0.75f, 0, 0f, 1.0f);
                     }
 
                     //draw buffs
@@ -130,7 +130,7 @@ namespace TalraRio
 
                             float tth = th * 2;
                             float j;
-                            for (j = 0; j < pc[b].buff[i].dur && tth >= 4 && a > 0; tth -= 3, a -= TRANSITION_TIME_WINDOW, j++)
+                            for (j = 0; j < pc[b].buff[i].dur && tth >= 4 && a > 0; tth -= 3, a -= 0.2f, j++)
                             {
                                 draw_tile(pc[b].buff[i].bad ? 843 : 842, tx, ty + th + (j * 3) + 1, 16, 4, a, 0, 0, 1.0f);
                             }
@@ -236,7 +236,7 @@ namespace TalraRio
                                     rrs.Width = (int)GAME_W;
                                     rrs.Height = (int)(96 * mod_y);
 
-                                    draw_text(bigtxt, rrs, 1, 2, WEIGHT_MED_HVY, 0, q, 1.0f, true);
+                                    draw_text(bigtxt, rrs, 1, 2, 0.75f, 0, q, 1.0f, true);
                                 }
                             }
 
@@ -298,7 +298,7 @@ namespace TalraRio
 
                             if (pc[a].stat[8] > 0)
                             {
-                                draw_tile(223, (x + (w * 0.15f)) * mod_x, (y + ((h) - (h / 3f)) + pc[a].battle.rise * zoom + 5) * mod_y, w * 0.7f * mod_x, (h / 3f) * mod_y, WEIGHT_MED_HVY, 0, 0, depth - 0.00111f);
+                                draw_tile(223, (x + (w * 0.15f)) * mod_x, (y + ((h) - (h / 3f)) + pc[a].battle.rise * zoom + 5) * mod_y, w * 0.7f * mod_x, (h / 3f) * mod_y, 0.75f, 0, 0, depth - 0.00111f);
                             }
 
                             if (fight_pc == a)
@@ -363,7 +363,7 @@ namespace TalraRio
 
                                 if (a >= 4 && pc[a].battle.action_ready > 0 && pc[a].stat[8] > 0)
                                 {
-                                    draw_tile(185, (x + tile[pc[a].tile].rect.Width / 2) * mod_x, (y + tile[pc[a].tile].rect.Height * zoom) * mod_y, 16 * mod_x, 16 * mod_y, WEIGHT_MED_HVY, 1, 0, depth - 0.0011f);
+                                    draw_tile(185, (x + tile[pc[a].tile].rect.Width / 2) * mod_x, (y + tile[pc[a].tile].rect.Height * zoom) * mod_y, 16 * mod_x, 16 * mod_y, 0.75f, 1, 0, depth - 0.0011f);
                                 }
                             }
 
@@ -427,7 +427,7 @@ namespace TalraRio
 
                                     if (q == 1)
                                     {
-                                        draw_tile(EFF_TILES + BTN_EXIT, (x + (20 * zoom) - ((tile[m].cx * zoom)) - 36) * mod_x, (y + (22 * zoom) - ((tile[m].cy * zoom))) * mod_y, FISH_TS * mod_x, FISH_TS * mod_y, 1.0f, 0, -p, depth + 0.0011f);
+                                        draw_tile(EFF_TILES + 49, (x + (20 * zoom) - ((tile[m].cx * zoom)) - 36) * mod_x, (y + (22 * zoom) - ((tile[m].cy * zoom))) * mod_y, FISH_TS * mod_x, FISH_TS * mod_y, 1.0f, 0, -p, depth + 0.0011f);
                                     }
                                     else if (q == 2)
                                     {
@@ -463,7 +463,7 @@ namespace TalraRio
                                     {
                                         m = effect[pc[a].buff[c].effect].tile;
 
-                                        draw_tile(907, r + (p / 2) - 9, s + (p / 2) - 9, 18, 18, DW_1, 0, 0, 0.98f);
+                                        draw_tile(907, r + (p / 2) - 9, s + (p / 2) - 9, 18, 18, 0.65f, 0, 0, 0.98f);
 
                                         draw_tile(m, r, s, p, p, 1.0f, 0, 0, 0.99f);
                                         i++;
@@ -531,7 +531,7 @@ namespace TalraRio
             {
                 if (mode.id == 4 || mode.id == 5)
                 {
-                    draw_tile(12, (float)chat_box.X, (float)chat_box.Y, (float)chat_box.Width, (float)chat_box.Height, WEIGHT_MED_HVY, 0, 0, 1.0f);
+                    draw_tile(12, (float)chat_box.X, (float)chat_box.Y, (float)chat_box.Width, (float)chat_box.Height, 0.75f, 0, 0, 1.0f);
 
                     spriteBatch.Draw(
                         renderChat,
@@ -551,7 +551,7 @@ namespace TalraRio
                 x = chat_x;
                 y = chat_y + chat_h;
 
-                draw_tile(3786, x, y, 200, 48, WEIGHT_MED_HVY, 0, 0f, 1.0f);
+                draw_tile(3786, x, y, 200, 48, 0.75f, 0, 0f, 1.0f);
 
                 rs = new Rectangle((int)x, (int)y + 16, 32, 32);
                 draw_text(rvr_online.ToString() ?? "", rs, 1, 1, 1.0f, 0, 0, 1.0f, true);
@@ -562,13 +562,13 @@ namespace TalraRio
                 if(rvr_pct>0)
                 {
                     w = 158f * rvr_pct;
-                    draw_tile(220, x + 34, y + 25, w, 17, WEIGHT_MED_HVY, 0, 0f, 1.0f);
-                    rs = new Rectangle((int)x + BTN_TEXT_CHAR, (int)y + 25, 158, 17);
+                    draw_tile(220, x + 34, y + 25, w, 17, 0.75f, 0, 0f, 1.0f);
+                    rs = new Rectangle((int)x + 34, (int)y + 25, 158, 17);
                     draw_text(rvr_guild, rs, 1, 1, 1.0f, 0, 6, 1.0f, true);
                 }
                 else if (rvr_pct != -1)
                 {
-                    rs = new Rectangle((int)x + BTN_TEXT_CHAR, (int)y + 25, 158, 17);
+                    rs = new Rectangle((int)x + 34, (int)y + 25, 158, 17);
                     draw_text("(unclaimed)", rs, 1, 1, 1.0f, 0, 6, 1.0f, true);
                 }
 
@@ -596,7 +596,7 @@ namespace TalraRio
                         else
                         {
                             q = 137;
-                            sa = SHAKE_DUR;
+                            sa = 0.33f;
                         }
                         draw_tile(q, x + 8 + (w *b) / 2, y, w, h, sa, 1, 0f, 1.0f);
                     }

@@ -55,7 +55,7 @@ namespace TalraRio
             float lx, ly;
             if (zone[zone_no].map_tile > 0)
                 {
-                draw_tile(zone[zone_no].map_tile, cx, cy, 400, 400, WEIGHT_MED_HVY, 1, 0, 1.0f);
+                draw_tile(zone[zone_no].map_tile, cx, cy, 400, 400, 0.75f, 1, 0, 1.0f);
                 // On the static map every marker is a fixed 16-pixel sprite, regardless of the
                 // zoom set above.
                 t2 = (16);
@@ -251,9 +251,8 @@ namespace TalraRio
                   if (rvr[c].active == 1)
                       {
                       x = -20;
-                      // Rows are spaced by MAX_STORE_INV pixels per outpost slot, counting from y
-                      // = 32.
-                      y = 32 + c * MAX_STORE_INV;
+                      // Rows are spaced by 40 pixels per outpost slot, counting from y = 32.
+                      y = 32 + c * 40;
                       r3 = new Rectangle((int)x + 32, (int)y + 2, 160, 24);
                       d = 1;
                       draw_text(rvr[c].name, r3, 0, 1, 1, 0, d);

@@ -72,7 +72,7 @@ namespace TalraRio
             else if (party.vehicle == 2)
             {
                 party.tile = 4281;
-                offset = BTN_INV_SELL;
+                offset = 72;
             }
             else
             {
@@ -190,19 +190,19 @@ namespace TalraRio
                             }
                             if (ae == 1 && verti == 1)
                             {
-                                edge = BTN_TOGGLE_OPTIONAL_SHOW;
+                                edge = 122;
                             }
                             else if (ae == 1)
                             {
-                                edge = BTN_FIGHT_CAST;
+                                edge = 123;
                             }
                             else if (verti == 1)
                             {
-                                edge = BTN_FIGHT_LOG;
+                                edge = 125;
                             }
                             else
                             {
-                                edge = BTN_FIGHT_MEMBER_RESET;
+                                edge = 124;
                             }
                             draw_tile(edge, ll, tt, local_size, local_size, alpha, 0, show_rot);
                         }
@@ -323,7 +323,7 @@ namespace TalraRio
                                         {
                                             // Walk frames switch on an 80-step cycle of
                                             // `dur_moving*100`.
-                                            if ((int)(npc[j].dur_moving * 100) % 80 < MAX_STORE_INV)
+                                            if ((int)(npc[j].dur_moving * 100) % 80 < 40)
                                             {
                                                 g -= 1;
                                             }
@@ -466,7 +466,7 @@ namespace TalraRio
                                 }
                                 if (online_pc[i].vehicle == 2)
                                 {
-                                    z = BTN_INV_SELL;
+                                    z = 72;
                                     // Tile 223 is drawn lower by a quarter of the sprite height.
                                     // The sprite itself is then raised by `z`.
                                     tt = opy - (camera.loc.Y - (online_pc[i].y + (tile[j].rect.Height / 4))) * camera.zoom;
@@ -498,11 +498,11 @@ namespace TalraRio
                                 {
                                     if (online_pc[i].status == 1)
                                     {
-                                        j = BTN_MANAGE_PC;
+                                        j = 113;
                                     }
                                     else if (online_pc[i].status == 2)
                                     {
-                                        j = BTN_PC_DELETE;
+                                        j = 114;
                                     }
                                     else
                                     {
@@ -595,7 +595,7 @@ namespace TalraRio
             {
                 ll = chat_x;
                 tt = chat_y - TILE_SIZE;
-                draw_tile(3786, ll, tt, 200, 48, WEIGHT_MED_HVY, 0, 0);
+                draw_tile(3786, ll, tt, 200, 48, 0.75f, 0, 0);
                 ret = new Rectangle((int)ll, (int)tt + 16, 32, 32);
                 draw_text(rvr_online.ToString() + "", ret, 1, 1, 1, 0, 0);
                 ret = new Rectangle((int)ll + 32, (int)tt + 2, 160, 24);
@@ -605,13 +605,13 @@ namespace TalraRio
                     // `rvr_pct` is used as a fraction of the 158-pixel bar. A value of -1 shows no
                     // bar and no "unclaimed" text.
                     cc = (158) * rvr_pct;
-                    draw_tile(220, ll + 34, tt + 25, cc, 17, WEIGHT_MED_HVY, 0, 0);
-                    ret = new Rectangle((int)ll + BTN_TEXT_CHAR, (int)tt + 25, 158, 17);
+                    draw_tile(220, ll + 34, tt + 25, cc, 17, 0.75f, 0, 0);
+                    ret = new Rectangle((int)ll + 34, (int)tt + 25, 158, 17);
                     draw_text(rvr_guild, ret, 1, 1, 1, 0, 6);
                 }
                 else if (rvr_pct != -1)
                 {
-                    ret = new Rectangle((int)ll + BTN_TEXT_CHAR, (int)tt + 25, 158, 17);
+                    ret = new Rectangle((int)ll + 34, (int)tt + 25, 158, 17);
                     draw_text("(unclaimed)", ret, 1, 1, 1, 0, 6);
                 }
                 tt += 5;

@@ -188,8 +188,8 @@ namespace TalraRio
             // by the active pass.
             for (i = 0; i < MAX_EFFECT; i++)
             {
-                // The default tile is MAX_EFFECT, not 0. Camp sets tile 0 explicitly.
-                effect[i].tile = MAX_EFFECT;
+                // The default tile is 3000, not 0. Camp sets tile 0 explicitly.
+                effect[i].tile = 3000;
                 effect[i].particle = PARTICLE_WHITE;
                 effect[i].active = false;
                 effect[i].bad = false;

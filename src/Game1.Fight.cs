@@ -128,7 +128,7 @@ namespace TalraRio
                 hh = mob[ll].level;
                 // This mob scales to the lead party member's level, and mob 150 always uses the
                 // level cap.
-                if (ll == BTN_FISH_ACTION)
+                if (ll == 118)
                 {
                     hh = pc[0].level;
                 }
@@ -180,7 +180,7 @@ namespace TalraRio
                 disp[hh].loc.move_angle = -(4 * (jj + 1)) + (jj % 2) * (((4 * (jj + 1)) * 2) + 1);
                 disp[hh].loc.acc.y = 700 * camera.zoom;
                 disp[hh].loc.showing_rot = true;
-                disp[hh].loc.show_rot = -15 + random.Next() % BTN_GET_LIST;
+                disp[hh].loc.show_rot = -15 + random.Next() % 31;
                 disp[hh].loc.spin_ps = -30 + ((61 * random.Next() % 2));
                 disp[hh].loc.fade_in = true;
                 disp[hh].loc.fade_in_dur = 0.15F;
@@ -437,7 +437,7 @@ namespace TalraRio
                 {
                     mul -= 1;
                 }
-                if (rand >= BTN_REST_NOW)
+                if (rand >= 75)
                 {
                     mul += 1;
                 }
@@ -525,7 +525,7 @@ namespace TalraRio
             }
             if (pc[who].cls == 9)
             {
-                dmg *= DW_1;
+                dmg *= 0.65f;
             }
             if (pc[who].cls == 2)
             {
@@ -720,7 +720,7 @@ namespace TalraRio
                 }
                 // If no heal was cast, classes 7 and 9 defend when low on HP. Class 3 falls
                 // through to the later checks.
-                if (pc[p].cls != 3 && (pc[p].stat[8] / pc[p].stat_max[8]) < WEIGHT_MED_HVY)
+                if (pc[p].cls != 3 && (pc[p].stat[8] / pc[p].stat_max[8]) < 0.75f)
                 {
                     pc[p].battle.action = 6;
                     return;
@@ -784,15 +784,15 @@ namespace TalraRio
                         }
                     }
                 }
-                if ((pc[p].stat[8] / pc[p].stat_max[8]) < WEIGHT_MED_HVY)
+                if ((pc[p].stat[8] / pc[p].stat_max[8]) < 0.75f)
                 {
                     pc[p].battle.action = 6;
                     return;
                 }
             }
-            // Any remaining party member defends below the SHAKE_DUR HP fraction and otherwise
+            // Any remaining party member defends below a third of its HP and otherwise
             // attacks, starting from the first enemy slot.
-            if ((pc[p].stat[8] / pc[p].stat_max[8]) < SHAKE_DUR)
+            if ((pc[p].stat[8] / pc[p].stat_max[8]) < 0.33f)
             {
                 pc[p].battle.action = 6;
                 pc[p].battle.action_name = "Defend\n";

@@ -290,7 +290,7 @@ namespace TalraRio
                 clear_fight_thread();
                 ft_use.will_trigger_disp_when_started = s = next_disp_pair;   // Sortingfield ... s=next_disp_pair;
                 ft_use.target = ft_use.source = k;
-                ft_use.wait_time = DW_2;  // Wait until the entity moves before we kick off the next fight thread
+                ft_use.wait_time = 0.35f;  // Wait until the entity moves before we kick off the next fight thread
                 if (k < 4)
                 {
                     ft_use.target_x = pc[0].battle.anchor.X + 48.0F;  // Setting the entity x coordonate in a new thread, to shift it back to where it was
@@ -388,7 +388,7 @@ namespace TalraRio
                             break;
                         }
 
-                        ft_use.wait_time = WEIGHT_MED_HVY;  // Particle effects for attack happen at this point, wait there for the attack particles to dissipate
+                        ft_use.wait_time = 0.75f;  // Particle effects for attack happen at this point, wait there for the attack particles to dissipate
                         next_thread = insert_fight_thread(next_thread);
 
                         // Do the armed attacks
@@ -473,7 +473,7 @@ namespace TalraRio
                                                 bm++;
                                         }
                                         else if (admin == 0)
-                                            bm = get_spread_result(bm, TRANSITION_TIME_WINDOW);
+                                            bm = get_spread_result(bm, 0.2f);
 
                                         if (bm < 1) bm = 1;
                                     }
@@ -887,7 +887,7 @@ namespace TalraRio
                         {
                             clear_fight_thread();
                             ft_use.will_trigger_disp_when_started = next_disp_pair;
-                            ft_use.wait_time = WEIGHT_MED_HVY;
+                            ft_use.wait_time = 0.75f;
                             ft_use.sound = 12;  // Chant sound
                             next_thread = insert_fight_thread(next_thread);
                             @as = pc[k].battle.target.X + 16;  // Source target
@@ -926,7 +926,7 @@ namespace TalraRio
                                 bf = new Rectangle((int)(@as - 12 + random.Next() % 25), (int)bc, 16, 16);
                                 e = add_disp(ref bf, g, "", 1.5f, 1.0f, 2.0f);
                                 disp[e].world = true;
-                                disp[e].loc.alpha = WEIGHT_MED_HVY;
+                                disp[e].loc.alpha = 0.75f;
                                 disp[e].loc.show_rot = 1.0f;
                                 disp[e].loc.spin_ps = 300.0f;
                                 disp[e].loc.speed_pps = 0.0f;
@@ -1300,7 +1300,7 @@ namespace TalraRio
                         bt = NUMBER_RED;  // Display RED only
                         bounce_text(pc[i].battle.target.X + tile[pc[i].tile].rect.Width, pc[i].battle.target.Y - pc[i].battle.next_bounce, bw, bt, bu, e_dmg);
                         pc[i].battle.last_bounce = thread_wait;
-                        w = FISH_TS;
+                        w = 32f;
                         pc[i].battle.next_bounce += w;
                         if (pc[i].battle.next_bounce > (w * 12))
                             pc[i].battle.next_bounce = 0;
@@ -1333,7 +1333,7 @@ namespace TalraRio
                         }
                         bounce_text(pc[i].battle.target.X + tile[pc[i].tile].rect.Width, pc[i].battle.target.Y - pc[i].battle.next_bounce, bw, bt, bu, e_dmg);
                         pc[i].battle.last_bounce = thread_wait;
-                        w = FISH_TS;
+                        w = 32f;
                         pc[i].battle.next_bounce += w;
                         if (pc[i].battle.next_bounce > (w * 12))
                             pc[i].battle.next_bounce = 0;
@@ -1355,7 +1355,7 @@ namespace TalraRio
                         bt = NUMBER_BLUE;
                         bounce_text(pc[i].battle.target.X + tile[pc[i].tile].rect.Width, pc[i].battle.target.Y - pc[i].battle.next_bounce, bw, bt, bu, e_dmg);
                         pc[i].battle.last_bounce = thread_wait;
-                        w = FISH_TS;
+                        w = 32f;
                         pc[i].battle.next_bounce += w;
                         if (pc[i].battle.next_bounce > (w * 12))
                             pc[i].battle.next_bounce = 0;
@@ -1438,7 +1438,7 @@ namespace TalraRio
                         f = 2;
 
                         // Post battle loot screen section
-                        z = (int)(GAME_H - 10 - FISH_TS - tile[11].rect.Height / 2);
+                        z = (int)(GAME_H - 10 - 32f - tile[11].rect.Height / 2);
                         bf = new Rectangle((int)(GAME_W - tile[11].rect.Width - 10 - tile[11].rect.Width), (int)z, 0, 0);
                         ae = bf.X;
                         // Done

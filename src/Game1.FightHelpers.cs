@@ -497,8 +497,8 @@ namespace TalraRio
                             {
                                 // Certain fight.list entries force a fixed item for that enemy and
                                 // skip the random roll.
-                                if (fight.list[a - 7] == BTN_OPEN_MANAGE) { d = 22; }
-                                else if (fight.list[a - 7] == BTN_UPGRADE) { d = 23; }
+                                if (fight.list[a - 7] == 110) { d = 22; }
+                                else if (fight.list[a - 7] == 109) { d = 23; }
                             }
                             if (d == 0)
                             {
@@ -520,11 +520,11 @@ namespace TalraRio
                                 {
                                     b = random.Next() % 1000 + 1;
                                     // The roll is 1..1000, so the drop chance is 12.5%. Admin is
-                                    // guaranteed one drop per fight. Rolls up to MAX_STORE_INV use
+                                    // guaranteed one drop per fight. Rolls up to 40 use
                                     // one generator type and the rest use another.
                                     if (b <= 125 || (anyloot == 0 && admin > 0))
                                     {
-                                        if ((b <= MAX_STORE_INV) || (admin > 0 && anyloot == 0))
+                                        if ((b <= 40) || (admin > 0 && anyloot == 0))
                                         {
                                             d = gen_item(-6, pc[a].level, 0, 0);
                                             if (show_chat == 1)

@@ -151,7 +151,7 @@ namespace TalraRio
 										this.disp[index10].loc.move_angle = 0.0f;
 										this.disp[index10].loc.spin_ps = (float) (-800 + this.random.Next() % 1600);
 										this.disp[index10].loc.showing_rot = true;
-										this.disp[index10].loc.alpha = Game1.DW_2;
+										this.disp[index10].loc.alpha = 0.35f;
 										this.disp[index10].loc.fade_in = true;
 										this.disp[index10].loc.fade_in_dur = 1f;
 									}
@@ -204,7 +204,7 @@ namespace TalraRio
 										this.disp[index13].loc.move_angle = 0.0f;
 										this.disp[index13].loc.spin_ps = (float) (-800 + this.random.Next() % 1600);
 										this.disp[index13].loc.showing_rot = true;
-										this.disp[index13].loc.alpha = Game1.DW_2;
+										this.disp[index13].loc.alpha = 0.35f;
 										this.disp[index13].loc.fade_in = true;
 										this.disp[index13].loc.fade_in_dur = 1f;
 									}
@@ -281,7 +281,7 @@ namespace TalraRio
 							str4 = "You catch your enemies off guard and gain first strike!";
 						this.add_fight_text(1, 0, str4);
 						float num46 = GAME_W * 0.7f;
-						rectangle = new Rectangle((int) ((double) GAME_W / 2.0 - (double) num46 / 2.0), 150, (int) num46, this.tile[index14].rect.Height + Game1.MAX_STORE_INV);
+						rectangle = new Rectangle((int) ((double) GAME_W / 2.0 - (double) num46 / 2.0), 150, (int) num46, this.tile[index14].rect.Height + 40);
 						int index15 = this.add_window(ref rectangle, false, true, -1, "");
 						this.window[index15].can_cancel = false;
 						rectangle = new Rectangle(this.window[index15].wbase.Width / 2, this.window[index15].wbase.Height / 2, this.window[index15].wbase.Width - (this.tile[index14].rect.Width + 20) * 2, this.tile[index14].rect.Height);
@@ -421,12 +421,12 @@ namespace TalraRio
 							int index19 = 0;
 							do
 							{
-								// The random retry is capped at MAX_DISP tries; if it runs out,
+								// The random retry is capped at 1000 tries; if it runs out,
 								// the last pick stands even if that slot is dead or inactive.
 								this.pc[index18].battle.action_target = this.random.Next() % 27;
 								++index19;
 							}
-							while (index19 < Game1.MAX_DISP && (this.pc[this.pc[index18].battle.action_target].active == 0 || (double) this.pc[this.pc[index18].battle.action_target].stat[8] < 1.0));
+							while (index19 < 1000 && (this.pc[this.pc[index18].battle.action_target].active == 0 || (double) this.pc[this.pc[index18].battle.action_target].stat[8] < 1.0));
 							this.pc[index18].battle.action = 1;
 							this.pc[index18].battle.action_name = "CONFUSED\n";
 							this.pc[index18].battle.action_ready = 1;
@@ -496,11 +496,11 @@ namespace TalraRio
 						num58 = (int) this.pc[this.fight_pc].spell[this.pc[this.fight_pc].battle.action_val];
 						str1 = str1 + " for < " + this.strpack[this.effect[num58].name_str].text + " >";
 					}
-					rectangle = new Rectangle(0, (int) GAME_H - 64, (int) GAME_W, Game1.MAX_STORE_INV);
+					rectangle = new Rectangle(0, (int) GAME_H - 64, (int) GAME_W, 40);
 					int num59 = this.add_button(0, 0, ref rectangle, false, 12, str1, 1, this.fight_win);
 					this.button[num59].text_color = 1;
 					this.button[num59].tile_stretch[0] = true;
-					this.button[num59].tile_alpha[0] = Game1.DW_1;
+					this.button[num59].tile_alpha[0] = 0.65f;
 					this.button[num59].clickable = false;
 					int index16 = 15;
 					rectangle = new Rectangle(this.window[index14].wbase.Width - this.tile[index16].rect.Width - 10, this.window[index14].wbase.Height - this.tile[index16].rect.Height - 10, 0, 0);
@@ -588,7 +588,7 @@ namespace TalraRio
 								num69 = this.random.Next() % 27;
 								++index26;
 							}
-							while (index26 < Game1.MAX_DISP && (this.pc[num69].active == 0 || (double) this.pc[num69].stat[8] < 1.0));
+							while (index26 < 1000 && (this.pc[num69].active == 0 || (double) this.pc[num69].stat[8] < 1.0));
 							this.pc[index25].battle.action = 1;
 							this.pc[index25].battle.action_target = num69;
 							this.pc[index25].battle.action_ready = 1;
@@ -601,11 +601,11 @@ namespace TalraRio
 							do
 							{
 								// Weighted pick among the four party slots from a roll of 1-1600.
-								// The boundary at MAX_DISP chooses between slots 0 and 1, then 533
+								// The boundary at 1000 chooses between slots 0 and 1, then 533
 								// and 200: slot 2 covers 200-532 (about 21%) and slot 3 covers
 								// 1-199 (about 12%).
 								int num73 = this.random.Next() % 1600 + 1;
-								if (num73 >= Game1.MAX_DISP)
+								if (num73 >= 1000)
 									num72 = 0;
 								else if (num73 >= 533)
 									num72 = 1;
@@ -615,7 +615,7 @@ namespace TalraRio
 									num72 = 3;
 								++index27;
 							}
-							while (index27 < Game1.MAX_DISP && ((double) this.pc[num72].stat[8] < 1.0 || this.pc[num72].active == 0));
+							while (index27 < 1000 && ((double) this.pc[num72].stat[8] < 1.0 || this.pc[num72].active == 0));
 							this.pc[index25].battle.action = 1;
 							this.pc[index25].battle.action_target = num72;
 							// An enemy with a spell in slot 0 casts with cast_chance percent.
@@ -634,7 +634,7 @@ namespace TalraRio
 										index29 = this.random.Next() % 8;
 										++index28;
 									}
-									while (index28 < Game1.MAX_DISP && (int) this.pc[index25].spell[index29] < 1);
+									while (index28 < 1000 && (int) this.pc[index25].spell[index29] < 1);
 									this.pc[index25].battle.action = 3;
 									this.pc[index25].battle.action_val = index29;
 									if (this.effect[(int) this.pc[index25].spell[index29]].bad)
@@ -646,7 +646,7 @@ namespace TalraRio
 											index31 = this.random.Next() % 4;
 											++num74;
 										}
-										while (num74 < Game1.MAX_DISP && (double) this.pc[index31].stat[8] < 1.0);
+										while (num74 < 1000 && (double) this.pc[index31].stat[8] < 1.0);
 										if (this.effect[(int) this.pc[index25].spell[index29]].target == 4)
 											this.pc[index25].battle.action_target = 4;
 										else
@@ -660,14 +660,14 @@ namespace TalraRio
 										{
 											index32 = this.random.Next() % 27;
 											++num75;
-											if (num75 < Game1.MAX_DISP)
+											if (num75 < 1000)
 											{
 												if (index32 < 7)
 													continue;
 												if (index32 >= 27)
 													continue;
 											}
-											if (num75 >= Game1.MAX_DISP || !((double) this.pc[index32].stat[8] < 1.0) && this.pc[index32].active != (byte) 0)
+											if (num75 >= 1000 || !((double) this.pc[index32].stat[8] < 1.0) && this.pc[index32].active != (byte) 0)
 												break;
 										}
 										if (this.effect[(int) this.pc[index25].spell[index29]].target == 2)

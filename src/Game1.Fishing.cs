@@ -683,20 +683,20 @@ namespace TalraRio
                         {
                             int use_percent;
 
-                            // The bite chance comes from BTN_TARGET (66). Fish larger than size
+                            // Fish larger than size
                             // 1.75 bite at 16 percent, those larger than 1.33 at 33 percent, and
                             // the rest at 66 percent. admin above 0 makes every check succeed.
                             if (fish[k].mod_size > 1.75f)
                             {
-                                use_percent = BTN_TARGET - 50;
+                                use_percent = 66 - 50;
                             }
                             else if (fish[k].mod_size > 1.33f)
                             {
-                                use_percent = BTN_TARGET - 33;
+                                use_percent = 66 - 33;
                             }
                             else
                             {
-                                use_percent = BTN_TARGET;
+                                use_percent = 66;
                             }
 
                             if ((random.Next() % 100) + 1 <= use_percent || admin > 0)
@@ -785,7 +785,7 @@ namespace TalraRio
                         if (fish[k].cur.x != fish[k].dest.x || fish[k].cur.y != fish[k].dest.y)
                         {
                             // Moving fish give off bubble sprites from in front of the mouth every
-                            // TRANSITION_TIME_WINDOW seconds. The bubble size scales with the
+                            // 0.2 seconds. The bubble size scales with the
                             // fish's size.
                             int fish_balloon_tile = 1327;
 
@@ -817,7 +817,7 @@ namespace TalraRio
                                 disp[s].loc.fade_in = true;
                                 disp[s].loc.fade_in_dur = TRANSITION_TIME_WINDOW;
 
-                                fish[k].next_bubble = TRANSITION_TIME_WINDOW;
+                                fish[k].next_bubble = 0.2f;
                             }
                             else
                             {
@@ -1146,7 +1146,7 @@ namespace TalraRio
 
                 k = fish_blocked(i, x, y, check_dest);
 
-                if (fish[i].mod_size > 1.75f && y < GAME_H * WEIGHT_MED_HVY)
+                if (fish[i].mod_size > 1.75f && y < GAME_H * 0.75f)
                 {
                     k = 1;
                 }

@@ -189,7 +189,7 @@ namespace TalraRio
                 button[n].border_label = "Effects";
 
                 //spells learned
-                my2 = mh + x + win_rect.Y + MAX_SPEED;
+                my2 = mh + x + win_rect.Y + 28f;
                 mh = 212;
                 mw = 320;
                 Rectangle win_rect_spell = new Rectangle(x, (int)my2, (int)mw, (int)mh);
@@ -227,7 +227,7 @@ namespace TalraRio
                 {
                     // Two rating tiles side by side: k=0 is defense on the left of centre, and k=1
                     // is the attack estimate 10 px right of centre.
-                    new_rect = new Rectangle(window[i].wbase.Width / 2 - 10 - BTN_INV_SELL, (int)y, BTN_INV_SELL, 64);
+                    new_rect = new Rectangle(window[i].wbase.Width / 2 - 10 - 72, (int)y, 72, 64);
                     mw3 = 0;
                     if (k == 1)
                     {
@@ -385,7 +385,7 @@ namespace TalraRio
                 button[n].text_size = 0;
                 button[n].tile_stretch[0] = true;
                 button[n].clickable = false;
-                button[n].tile_alpha[0] = WEIGHT_MED_HVY;
+                button[n].tile_alpha[0] = 0.75f;
                 new_rect = new Rectangle(window[i].wbase.Width / 2 - 90 - 7, (int)y + 16, 194, 22);
                 if (cls[pc[j].cls].armor_weight == gs_low)
                 {
@@ -417,7 +417,7 @@ namespace TalraRio
                 button[n].text_size = 0;
                 button[n].clickable = false;
                 button[n].tile_stretch[0] = true;
-                button[n].tile_alpha[0] = WEIGHT_MED_HVY;
+                button[n].tile_alpha[0] = 0.75f;
                 new_rect = new Rectangle(window[i].wbase.Width / 2 - 90 - 7, (int)y + 16, 194, 22);
                 if (cls[pc[j].cls].weapon_weight == gs_low)
                 {
@@ -515,7 +515,7 @@ namespace TalraRio
                             {
                                 new_button = add_button(BTN_NOTICE, 0, ref new_rect, false, 245, "", 1, i);
                                 button[new_button].val.sval = "When you learn a spell it will appear here.\n\nOnce you have found a spell book, select it from your inventory and click the Learn button to learn it.";
-                                button[new_button].tile_alpha[0] = WEIGHT_MED_HVY;
+                                button[new_button].tile_alpha[0] = 0.75f;
                                 button[new_button].text_color = 8;
                                 button[new_button].text_size = 0;
                             }
@@ -610,7 +610,7 @@ namespace TalraRio
                                 //empty slot
                                 new_button = add_button(BTN_NOTICE, 0, ref new_rect, false, 244, "", 1, i);
                                 button[new_button].val.sval = "When you equip an item of this type (" + slot[k].name + ") it will be placed into this slot. You must always equip weapons and armor to benefit from them.\n\nOnce you have found a piece of equipment, select it from your inventory and click the Equip button.";
-                                button[new_button].tile_alpha[0] = WEIGHT_MED_HVY;
+                                button[new_button].tile_alpha[0] = 0.75f;
                                 button[new_button].text_color = 8;
                                 button[new_button].text_size = 0;
                                 new_rect.X = new_rect.X + (int)(mw + my);
@@ -676,7 +676,7 @@ namespace TalraRio
                     {
                         new_button = add_button(BTN_BUFF, j, ref new_rect, false, 12, "", 1, i);
                         button[new_button].val.val2 = x;
-                        button[new_button].tile_alpha[0] = DW_2;
+                        button[new_button].tile_alpha[0] = 0.35f;
                         effect_button(pc[j].buff[x].effect, ref new_rect, false, i, false, false);
                         new_button = add_button(0, j, ref new_rect, false, 0, " " + pc[j].buff[x].dur, 1, i);
                         button[new_button].clickable = false;
@@ -697,7 +697,7 @@ namespace TalraRio
                     else if (n > 0)
                     {
                         new_button = add_button(0, 0, ref new_rect, false, 12, "", 1, i);
-                        button[new_button].tile_alpha[0] = TRANSITION_TIME_WINDOW;
+                        button[new_button].tile_alpha[0] = 0.2f;
                         button[new_button].clickable = false;
                         button[new_button].border_style = 2;
                         button[new_button].border_color = new Color(196,173,146);
@@ -856,7 +856,7 @@ namespace TalraRio
                             else
                             {
                                 new_button = add_button(BTN_NOTICE, 0, ref new_rect, false, 245, "", 1, i);
-                                button[new_button].tile_alpha[0] = WEIGHT_MED_HVY;
+                                button[new_button].tile_alpha[0] = 0.75f;
                                 button[new_button].val.sval = "When you learn a spell it will be placed into this slot. Learned spells may be cast indefinitely, as long as you have enough mana.\n\nOnce you have found a spell book, select it from your inventory and click the Learn button.";
                             }
                         }
@@ -865,7 +865,7 @@ namespace TalraRio
                 }
 
                 //mp
-                new_rect = new Rectangle(20, window[i].wbase.Height - BTN_REST_NOW, MAX_DISP, 64);
+                new_rect = new Rectangle(20, window[i].wbase.Height - 75, 1000, 64);
                 m = (int)pc[val].stat[9];
                 n = (int)pc[val].stat_max[9];
                 txt = "Current MP:  " + m + " / " + n;
@@ -1339,7 +1339,7 @@ namespace TalraRio
 
                 // The x2 variable above still holds the hide count at this point, so it must not
                 // be reused for layout in this block.
-                mx = FISH_TS;
+                mx = 32f;
                 my2 = 330;
                 k = 0;
                 // Each active member gets three upgrade cells: slots 0 and 1 side by side, with
@@ -1352,7 +1352,7 @@ namespace TalraRio
                         n = add_button(0, 0, ref new_rect, false, cls[pc[k].cls].tile, "", 1, i);
                         button[n].clickable = false;
                         new_rect = new Rectangle((int)(mx + k * 160), (int)my2, square, square);
-                        new_rect.X += BTN_RESUME_SAVE_STATE;
+                        new_rect.X += 36;
                         x = 0;
                         if (pc[k].equip[x].num > 0)
                         {
@@ -1498,7 +1498,7 @@ namespace TalraRio
                 // OK.
                 if (inv_count == 0)
                 {
-                    new_rect = new Rectangle((int)(GAME_W / 2), (int)(GAME_H / 2), 400, BTN_FISH_END);
+                    new_rect = new Rectangle((int)(GAME_W / 2), (int)(GAME_H / 2), 400, 120);
                     i = add_window(ref new_rect, true, true, -1, "", null);
                     window[i].prompt = "It looks like you don't have enough raw materials to upgrade anything. Come back when you have found more raw materials such as ore, wood, and hide.";
                     j = 15;

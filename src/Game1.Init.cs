@@ -539,9 +539,9 @@ namespace TalraRio {
 					}
 					i = find_button(8, 7, 1, 0);
 					if (i >= 0 && setting[7].val == 1) {
-						button[i].tile[0] = BTN_FIGHT_PARTY_RENDER;
+						button[i].tile[0] = 127;
 					} else if (i >= 0) {
-						button[i].tile[0] = BTN_FIGHT_LOG_RENDER;
+						button[i].tile[0] = 126;
 					}
 					load_complete = 2;
 				} else if (load_complete == 2) {
@@ -649,11 +649,10 @@ namespace TalraRio {
 		}
 
 		/// <summary>
-		/// The array length comes from BTN_EXIT, and slots 0 through 50 are written here, so it
-		/// must allow at least 51 entries. Slots 8 and 9 are left empty.
+		/// Slots 0 through 50 are written here, so the array must allow at least 51 entries. Slots 8 and 9 are left empty.
 		/// </summary>
 		public void init_ads() {
-			ads = BTN_EXIT + 2;
+			ads = 49 + 2;
 			ad = new ad_struct[ads];
 
 			var i = 0;

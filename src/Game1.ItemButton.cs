@@ -107,8 +107,8 @@ namespace TalraRio
             if (m > 0)
             {
                 button[index].tile_elem[j] = m;
-                button[index].tile_size[j] = Game1.WEIGHT_MED_HVY;
-                button[index].tile_alpha[j] = Game1.DW_1;
+                button[index].tile_size[j] = 0.75f;
+                button[index].tile_alpha[j] = 0.65f;
                 j++;
             }
 

@@ -521,7 +521,7 @@ namespace TalraRio
 			gs_wpn_dmg_start = 0.25f;
 			gs_mat_mod_start = 2f * gs_dpl;
 			gs_extra_increase = 0.025f;
-			gval_spell_pow = WEIGHT_MED_HVY;
+			gval_spell_pow = 0.75f;
 			gval_fights_per_lv_base = 25f;
 			gval_fights_per_lv_inc = 10f;
 			gs_weight_max = 4f;
@@ -529,7 +529,7 @@ namespace TalraRio
 			start_stat_mod = gs_dpl;
 			stat_per_level = gs_dpl;
 			start_stat_minimum = 1f;
-			tiles_per_fight = BTN_TEXT_CHAR;
+			tiles_per_fight = 34;
 			gs_spell_dmg = 1f;
 			gs_spell_cost = 3f;
 			gs_survive = 6f;

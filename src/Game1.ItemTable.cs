@@ -314,8 +314,7 @@ namespace TalraRio
             item_type[t].tile = 1580;
             item_type[t].tile_21 = 2000;
             item_type[t].slot[i] = 1;
-            // The staff's main-hand stat is slot 0's mod multiplied by WEIGHT_MED_HVY.
-            item_type[t].stat[i] = slot[i].mod * WEIGHT_MED_HVY; // +75% Hand boost
+            item_type[t].stat[i] = slot[i].mod * 0.75f; // +75% Hand boost
             item_type[t].type = 1; // Weapon
             item_type[t].weight = gs_high;
             item_type[t].value = 3f;
@@ -728,9 +727,7 @@ namespace TalraRio
             item[t].name = "Ruby Guild Token";
             item[t].description = "This rare guild token can be used to redeem points for your guild when playing online. You must play online to use this.";
 
-            // Some item IDs take the values of button and display constants, so changing those
-            // constants also moves these items to other slots in the item array.
-            t = BTN_GET_LIST; // Acid...
+            t = 31; // Acid...
             set_item(ref item[t], ITEM_STACK, 1, 0, 0, 0, 0, t);
             item[t].value = -1;
             item[t].tile = 3782;
@@ -744,21 +741,21 @@ namespace TalraRio
             item[t].name = "Blood Crystal";
             item[t].description = "This rare crystal could be used by craftsman...";
 
-            t = BTN_ACTIVE_TEXT_INPUT;
+            t = 33;
             set_item(ref item[t], ITEM_STACK, 1, 0, 0, 0, 0, t);
-            item[t].value = MAX_DISP;
+            item[t].value = 1000;
             item[t].tile = 2501; // file
             item[t].name = "Bluerock Ore";
             item[t].description = "This rare ore could be used by craftsman...";
 
-            t = BTN_TEXT_CHAR;
+            t = 34;
             set_item(ref item[t], ITEM_STACK, 1, 0, 0, 0, 0, t);
             item[t].value = 1500;
             item[t].tile = 2502; // file
             item[t].name = "Odium";
             item[t].description = "This rare mineral could be used by craftsman...";
 
-            t = BTN_TEXT_DONE;
+            t = 35;
             set_item(ref item[t], ITEM_STACK, 1, 0, 0, 0, 0, t);
             item[t].value = 2000;
             item[t].tile = 2503; // file

@@ -177,7 +177,7 @@ namespace TalraRio
             Rectangle rect1 = new Rectangle(l, a, (int)((float)m * 0.37f), 1);
             Rectangle rect2 = new Rectangle(window[b].wbase.Width - l - rect1.Width, a, rect1.Width, 1);
             Rectangle rectd = new Rectangle(rect1.X + rect1.Width + l, a, m - rect1.Width * 2, 1);
-            rect = new Rectangle(rectd.X + rectd.Width / 2 - TILE_SIZE, rectd.Y, BTN_FIGHT_AUTO, BTN_FIGHT_AUTO);
+            rect = new Rectangle(rectd.X + rectd.Width / 2 - TILE_SIZE, rectd.Y, 96, 96);
             Rectangle rect3 = rect;
             d = item_button(ref item, 0, 0, b, 0, rect, 0);
             // rect4 is the type banner under the item icon. Its height stays 0 unless a weight or
@@ -195,7 +195,7 @@ namespace TalraRio
                     t -= 25;
                     strB = "Weight: " + item.elem_power + " pounds\n" + item.description;
                 }
-                rect = new Rectangle(20, (int)t, window[b].wbase.Width - MAX_STORE_INV, 64);
+                rect = new Rectangle(20, (int)t, window[b].wbase.Width - 40, 64);
                 d = add_button(0, 0, ref rect, false, 0, strB, 0, b);
                 button[d].text_color = 5;
                 button[d].text_align = 1;
@@ -244,7 +244,7 @@ namespace TalraRio
             }
             e = 44;
             o = 10;
-            r = FISH_TS;
+            r = 32f;
             p = 400;
             // Only weapons (type 1) and armor (type 2) get the stat and element comparison.
             if (item_type[item.item_type].type == 1 || item_type[item.item_type].type == 2)
@@ -474,7 +474,7 @@ namespace TalraRio
                             if (showCompare == true)
                             {
                                 d = add_button(0, 0, ref rect, false, 12, str, 1, b);
-                                button[d].tile_alpha[0] = TRANSITION_TIME_WINDOW;
+                                button[d].tile_alpha[0] = 0.2f;
                                 button[d].tile_stretch[0] = true;
                                 button[d].clickable = false;
                                 button[d].text_color = g;
@@ -484,7 +484,7 @@ namespace TalraRio
                                     if (item.stat[c] != 0)
                                     {
                                         button[d].text_align = 2;
-                                        button[d].tile_alpha[0] = TRANSITION_TIME_WINDOW;
+                                        button[d].tile_alpha[0] = 0.2f;
                                         if (c == 0)
                                         {
                                             a = (int)(get_wpn_dmg(ref item, i));
@@ -593,7 +593,7 @@ namespace TalraRio
                             if (showCompare == true)
                             {
                                 d = add_button(0, 0, ref rect, false, 12, str, 1, b);
-                                button[d].tile_alpha[0] = TRANSITION_TIME_WINDOW;
+                                button[d].tile_alpha[0] = 0.2f;
                                 button[d].tile_stretch[0] = true;
                                 button[d].clickable = false;
                                 button[d].text_color = g;
@@ -701,7 +701,7 @@ namespace TalraRio
                             else
                             {
                                 button[d].clickable = false;
-                                button[d].tile_alpha[0] = WEIGHT_MED_HVY;
+                                button[d].tile_alpha[0] = 0.75f;
                                 button[d].border_style = 2;
                             }
                             button[d].val.val3 = c + 1;
@@ -770,7 +770,7 @@ namespace TalraRio
                     str = elem[item.elem].pre_name + " Infusion";
                 else
                     str = elem[item.elem].pre_name + " Defense";
-                rect = new Rectangle((int)s + BTN_RESUME_SAVE_STATE, (int)t, (int)u, 32);
+                rect = new Rectangle((int)s + 36, (int)t, (int)u, 32);
                 d = add_button(0, 0, ref rect, false, 0, str, 0, b);
                 button[d].clickable = false;
                 button[d].text_valign = 1;
@@ -878,13 +878,13 @@ namespace TalraRio
                 if (item_type[item.item_type].gear)
                     t += 18;
                 else
-                    t += MAX_SPEED;
+                    t += 28f;
                 rect = new Rectangle((int)s, (int)t, 32, 32);
                 d = add_button(0, 0, ref rect, false, effect[item.effect].tile, "", 1, b);
                 button[d].clickable = false;
                 if (item_type[item.item_type].gear)
                     button[d].tile_size[0] = 0.5f;
-                rect = new Rectangle((int)s + BTN_RESUME_SAVE_STATE, (int)t, (int)u, 32);
+                rect = new Rectangle((int)s + 36, (int)t, (int)u, 32);
                 // Learnable items, books and effects with a set name string use name_str. Other
                 // effects use name_post_str.
                 if (item.use_type == 5 || item.item_type == ITEM_BOOK || effect[item.effect].name_str > 0)

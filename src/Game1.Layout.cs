@@ -107,7 +107,7 @@ namespace TalraRio
                     rect = new Rectangle((int)((float)this.GAME_W - 64f), 128, 0x40, 0x40);
                     // The reply button reads ".t " plus the last reply target; with fewer than 2
                     // characters it stays visible but disabled.
-                    num = this.add_button(19, 1, ref rect, false, BTN_FISH_ACTION, "", 1, i);
+                    num = this.add_button(19, 1, ref rect, false, 118, "", 1, i);
                     this.button[num].clickable = true;
                     this.button[num].val.sval = ".t " + this.chat_reply + " ";
                     if (this.chat_reply.Length < 2)
@@ -116,7 +116,7 @@ namespace TalraRio
                     }
                     rect = new Rectangle((int)((float)this.GAME_W - 64f), 0, 0x40, 0x40);
                     num = this.add_button(19, 0, ref rect, false, 12, "", 2, i);
-                    this.button[num].tile[1] = BTN_LOG;
+                    this.button[num].tile[1] = 117;
                     this.button[num].tile_alpha[0] = 0.9f;
                     this.button[num].clickable = true;
                 }
@@ -326,7 +326,7 @@ namespace TalraRio
                     num = this.add_button(19, 0, ref rect, false, 12, "", 2, 0);
                     this.button[num].clickable = true;
                     this.button[num].tile_alpha[0] = 0.9f;
-                    this.button[num].tile[1] = BTN_LOG;
+                    this.button[num].tile[1] = 117;
                     rect.Y -= 0x40;
                     num = this.add_button(31, 0, ref rect, false, 12, "", 2, 0);
                     this.button[num].text_size = 0;
@@ -361,8 +361,8 @@ namespace TalraRio
                 if (this.party.vehicle == 2 || this.hold_vehicle == 2)
                 {
                     // The Land button only shows while on, or holding, vehicle 2; it is centered
-                    // by subtracting FISH_TS from the screen middle.
-                    rect = new Rectangle((int)((float)this.GAME_W / 2f - FISH_TS), 0x50, 0x40, 0x30);
+                    // by subtracting 32 from the screen middle.
+                    rect = new Rectangle((int)((float)this.GAME_W / 2f - 32f), 0x50, 0x40, 0x30);
                     num = this.add_button(0x65, 0, ref rect, false, 12, "Land", 1, 0);
                     this.button[num].tile_alpha[0] = 0.5f;
                     this.button[num].tile_stretch[0] = true;

@@ -60,7 +60,7 @@ namespace TalraRio
 				mob_group[mg].x1 = 13;
 				mob_group[mg].y1 = 6;
 				mob_group[mg].x2 = 37;
-				mob_group[mg].y2 = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].y2 = 36;
 				// Each group block restarts i at 0 and then increments it once per entry. If a new
 				// entry is inserted without its own i ++, it overwrites the entry before it.
 				i = 0;
@@ -83,13 +83,13 @@ namespace TalraRio
 				mob_group[mg].y2 = 334;
 				i = 0;
 				mob_group[mg].list[i] = 20;
-				mob_group[mg].chance[i] = BTN_FIGHT_RUN;
+				mob_group[mg].chance[i] = 85;
 				i ++;
 				mob_group[mg].list[i] = 21;
-				mob_group[mg].chance[i] = BTN_OPEN_SAVE;
+				mob_group[mg].chance[i] = 70;
 				i ++;
 				mob_group[mg].list[i] = 22;
-				mob_group[mg].chance[i] = BTN_TEXT_DONE;
+				mob_group[mg].chance[i] = 35;
 				i ++;
 				mob_group[mg].list[i] = 23;
 				mob_group[mg].chance[i] = 0;
@@ -127,7 +127,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 80;
 				i ++;
 				mob_group[mg].list[i] = 25;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 26;
 				mob_group[mg].chance[i] = 0;
@@ -143,7 +143,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 128;
 				i = 0;
 				mob_group[mg].list[i] = 22;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 23;
 				mob_group[mg].chance[i] = 50;
@@ -166,7 +166,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 80;
 				i ++;
 				mob_group[mg].list[i] = 27;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 28;
 				mob_group[mg].chance[i] = 0;
@@ -197,7 +197,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 128;
 				i = 0;
 				mob_group[mg].list[i] = 28;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 29;
 				mob_group[mg].chance[i] = 50;
@@ -222,7 +222,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 80;
 				i ++;
 				mob_group[mg].list[i] = 25;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 26;
 				mob_group[mg].chance[i] = 0;
@@ -254,10 +254,10 @@ namespace TalraRio
 				mob_group[mg].y2 = 100;
 				i = 0;
 				mob_group[mg].list[i] = 21;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].chance[i] = 66;
 				i ++;
 				mob_group[mg].list[i] = 22;
-				mob_group[mg].chance[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].chance[i] = 33;
 				i ++;
 				mob_group[mg].list[i] = 23;
 				mob_group[mg].chance[i] = 0;
@@ -273,19 +273,16 @@ namespace TalraRio
 				mob_group[mg].x2 = 508;
 				mob_group[mg].y2 = 356;
 				i = 0;
-				// From here on, several monster types, chances, coordinates and group indexes are
-				// written as named constants. Their values decide where each entry lands, so
-				// changing one of those constants also moves the encounter data that uses it.
-				mob_group[mg].list[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 33;
 				mob_group[mg].chance[i] = 80;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_CHAR;
+				mob_group[mg].list[i] = 34;
 				mob_group[mg].chance[i] = 60;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_DONE;
+				mob_group[mg].list[i] = 35;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].list[i] = 36;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 12;
@@ -296,16 +293,16 @@ namespace TalraRio
 				mob_group[mg].x2 = 481;
 				mob_group[mg].y2 = 340;
 				i = 0;
-				mob_group[mg].list[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 33;
 				mob_group[mg].chance[i] = 60;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_CHAR;
+				mob_group[mg].list[i] = 34;
 				mob_group[mg].chance[i] = 30;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_DONE;
+				mob_group[mg].list[i] = 35;
 				mob_group[mg].chance[i] = 15;
 				i ++;
-				mob_group[mg].list[i] = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].list[i] = 36;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 13;
@@ -316,13 +313,13 @@ namespace TalraRio
 				mob_group[mg].x2 = 437;
 				mob_group[mg].y2 = 319;
 				i = 0;
-				mob_group[mg].list[i] = BTN_TEXT_CHAR;
+				mob_group[mg].list[i] = 34;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 33;
 				mob_group[mg].chance[i] = 20;
 				i ++;
-				mob_group[mg].list[i] = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].list[i] = 36;
 				mob_group[mg].chance[i] = 0;
 				
 				// This block leaves slot 0 unfilled, the same as group 3.
@@ -335,13 +332,13 @@ namespace TalraRio
 				mob_group[mg].y2 = 242;
 				// Filling starts at slot 1, so slot 0 keeps type -1 and chance 0.
 				i = 1;
-				mob_group[mg].list[i] = BTN_TEXT_CHAR;
-				mob_group[mg].chance[i] = BTN_OPEN_SAVE;
+				mob_group[mg].list[i] = 34;
+				mob_group[mg].chance[i] = 70;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_DONE;
-				mob_group[mg].chance[i] = BTN_TEXT_DONE;
+				mob_group[mg].list[i] = 35;
+				mob_group[mg].chance[i] = 35;
 				i ++;
-				mob_group[mg].list[i] = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].list[i] = 36;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 15;
@@ -367,7 +364,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 410;
 				i = 0;
 				mob_group[mg].list[i] = 43;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 44;
 				mob_group[mg].chance[i] = 50;
@@ -403,7 +400,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 200;
 				i = 0;
 				mob_group[mg].list[i] = 37;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 38;
 				mob_group[mg].chance[i] = 50;
@@ -411,7 +408,7 @@ namespace TalraRio
 				mob_group[mg].list[i] = 39;
 				mob_group[mg].chance[i] = 30;
 				i ++;
-				mob_group[mg].list[i] = MAX_STORE_INV;
+				mob_group[mg].list[i] = 40;
 				mob_group[mg].chance[i] = 10;
 				i ++;
 				mob_group[mg].list[i] = 41;
@@ -426,9 +423,9 @@ namespace TalraRio
 				mob_group[mg].y2 = 200;
 				i = 0;
 				mob_group[mg].list[i] = 39;
-				mob_group[mg].chance[i] = BTN_OPEN_SAVE;
+				mob_group[mg].chance[i] = 70;
 				i ++;
-				mob_group[mg].list[i] = MAX_STORE_INV;
+				mob_group[mg].list[i] = 40;
 				mob_group[mg].chance[i] = 25;
 				i ++;
 				mob_group[mg].list[i] = 41;
@@ -445,7 +442,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 64;
 				i = 0;
 				mob_group[mg].list[i] = 45;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 46;
 				mob_group[mg].chance[i] = 50;
@@ -453,7 +450,7 @@ namespace TalraRio
 				mob_group[mg].list[i] = 47;
 				mob_group[mg].chance[i] = 20;
 				i ++;
-				mob_group[mg].list[i] = TILE_SIZE;
+				mob_group[mg].list[i] = 48;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 21;
@@ -461,18 +458,18 @@ namespace TalraRio
 				mob_group[mg].level = 6;
 				mob_group[mg].x1 = 64;
 				mob_group[mg].y1 = 16;
-				mob_group[mg].x2 = BTN_FIGHT_PARTY_RENDER;
-				mob_group[mg].y2 = BTN_MANAGE_MOVE;
+				mob_group[mg].x2 = 127;
+				mob_group[mg].y2 = 111;
 				// Filling starts at slot 1 again, so slot 0 of group 21 stays at type -1 and
 				// chance 0.
 				i = 1;
 				mob_group[mg].list[i] = 46;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 47;
 				mob_group[mg].chance[i] = 45;
 				i ++;
-				mob_group[mg].list[i] = TILE_SIZE;
+				mob_group[mg].list[i] = 48;
 				mob_group[mg].chance[i] = 0;
 				
 				// Group 23's rectangle lies inside group 22's 0..300 square in zone 16, and it has
@@ -485,10 +482,10 @@ namespace TalraRio
 				mob_group[mg].x2 = 300;
 				mob_group[mg].y2 = 300;
 				i = 0;
-				mob_group[mg].list[i] = BTN_TEXT_DONE;
+				mob_group[mg].list[i] = 35;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].list[i] = 36;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 23;
@@ -496,11 +493,11 @@ namespace TalraRio
 				mob_group[mg].level = 5;
 				mob_group[mg].x1 = 64;
 				mob_group[mg].y1 = 0;
-				mob_group[mg].x2 = BTN_FIGHT_AUTO;
+				mob_group[mg].x2 = 96;
 				mob_group[mg].y2 = 63;
 				i = 0;
 				mob_group[mg].list[i] = 43;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 44;
 				mob_group[mg].chance[i] = 50;
@@ -516,16 +513,16 @@ namespace TalraRio
 				mob_group[mg].x2 = 276;
 				mob_group[mg].y2 = 220;
 				i = 0;
-				mob_group[mg].list[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 33;
 				mob_group[mg].chance[i] = 80;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_CHAR;
+				mob_group[mg].list[i] = 34;
 				mob_group[mg].chance[i] = 60;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_DONE;
+				mob_group[mg].list[i] = 35;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].list[i] = 36;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 25;
@@ -536,19 +533,19 @@ namespace TalraRio
 				mob_group[mg].x2 = 398;
 				mob_group[mg].y2 = 218;
 				i = 0;
-				mob_group[mg].list[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 33;
 				mob_group[mg].chance[i] = 80;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_CHAR;
+				mob_group[mg].list[i] = 34;
 				mob_group[mg].chance[i] = 60;
 				i ++;
-				mob_group[mg].list[i] = BTN_TEXT_DONE;
+				mob_group[mg].list[i] = 35;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_RESUME_SAVE_STATE;
+				mob_group[mg].list[i] = 36;
 				mob_group[mg].chance[i] = 0;
 				
-				// Groups 26, 27, 28, 30 and the group placed at BTN_GET_LIST are all level 7 in
+				// Groups 26, 27, 28, 30 and 31 are all level 7 in
 				// zone 1, and their rectangles partly overlap. For example, group 27 covers y
 				// 411..440 and group 28 covers y 390..440, with both starting at x 306.
 				mg = 26;
@@ -560,7 +557,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 511;
 				i = 0;
 				mob_group[mg].list[i] = 50;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 51;
 				mob_group[mg].chance[i] = 50;
@@ -586,7 +583,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 60;
 				i ++;
 				mob_group[mg].list[i] = 52;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 53;
 				mob_group[mg].chance[i] = 20;
@@ -609,7 +606,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 60;
 				i ++;
 				mob_group[mg].list[i] = 52;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 53;
 				mob_group[mg].chance[i] = 20;
@@ -634,7 +631,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 60;
 				i ++;
 				mob_group[mg].list[i] = 52;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 53;
 				mob_group[mg].chance[i] = 20;
@@ -642,10 +639,7 @@ namespace TalraRio
 				mob_group[mg].list[i] = 54;
 				mob_group[mg].chance[i] = 0;
 
-				// The group index comes from a named constant. If that value ever equals an index
-				// used elsewhere in this method, whichever block comes later overwrites the
-				// earlier one, because each block assigns its fields directly.
-				mg = BTN_GET_LIST;
+				mg = 31;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 7;
 				mob_group[mg].x1 = 445;
@@ -660,7 +654,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 60;
 				i ++;
 				mob_group[mg].list[i] = 52;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 53;
 				mob_group[mg].chance[i] = 20;
@@ -668,7 +662,7 @@ namespace TalraRio
 				mob_group[mg].list[i] = 54;
 				mob_group[mg].chance[i] = 0;
 				
-				// Groups 32 through the one at BTN_TEXT_DONE share one level 10 monster table but
+				// Groups 32 through 35 share one level 10 monster table but
 				// use different rectangles in zone 1.
 				mg = 32;
 				mob_group[mg].zone = 1;
@@ -679,15 +673,15 @@ namespace TalraRio
 				mob_group[mg].y2 = 448;
 				i = 0;
 				mob_group[mg].list[i] = 59;
-				mob_group[mg].chance[i] = BTN_OPEN_SAVE;
+				mob_group[mg].chance[i] = 70;
 				i ++;
 				mob_group[mg].list[i] = 60;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 61;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_ACTIVE_TEXT_INPUT;
+				mg = 33;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 10;
 				mob_group[mg].x1 = 305;
@@ -696,15 +690,15 @@ namespace TalraRio
 				mob_group[mg].y2 = 414;
 				i = 0;
 				mob_group[mg].list[i] = 59;
-				mob_group[mg].chance[i] = BTN_OPEN_SAVE;
+				mob_group[mg].chance[i] = 70;
 				i ++;
 				mob_group[mg].list[i] = 60;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 61;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_TEXT_CHAR;
+				mg = 34;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 10;
 				mob_group[mg].x1 = 305;
@@ -713,15 +707,15 @@ namespace TalraRio
 				mob_group[mg].y2 = 430;
 				i = 0;
 				mob_group[mg].list[i] = 59;
-				mob_group[mg].chance[i] = BTN_OPEN_SAVE;
+				mob_group[mg].chance[i] = 70;
 				i ++;
 				mob_group[mg].list[i] = 60;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 61;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_TEXT_DONE;
+				mg = 35;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 10;
 				mob_group[mg].x1 = 175;
@@ -730,15 +724,15 @@ namespace TalraRio
 				mob_group[mg].y2 = 334;
 				i = 0;
 				mob_group[mg].list[i] = 59;
-				mob_group[mg].chance[i] = BTN_OPEN_SAVE;
+				mob_group[mg].chance[i] = 70;
 				i ++;
 				mob_group[mg].list[i] = 60;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 61;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_RESUME_SAVE_STATE;
+				mg = 36;
 				mob_group[mg].zone = 21;
 				mob_group[mg].level = 10;
 				mob_group[mg].x1 = 0;
@@ -753,7 +747,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 60;
 				i ++;
 				mob_group[mg].list[i] = 61;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 62;
 				mob_group[mg].chance[i] = 0;
@@ -775,7 +769,7 @@ namespace TalraRio
 				mob_group[mg].chance[i] = 60;
 				i ++;
 				mob_group[mg].list[i] = 56;
-				mob_group[mg].chance[i] = MAX_STORE_INV;
+				mob_group[mg].chance[i] = 40;
 				i ++;
 				mob_group[mg].list[i] = 57;
 				mob_group[mg].chance[i] = 20;
@@ -792,7 +786,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 255;
 				i = 0;
 				mob_group[mg].list[i] = 55;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 56;
 				mob_group[mg].chance[i] = 50;
@@ -813,19 +807,19 @@ namespace TalraRio
 				mob_group[mg].x2 = 128;
 				mob_group[mg].y2 = 128;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_START;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 82;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_BACK;
+				mob_group[mg].list[i] = 83;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_ATTACK;
+				mob_group[mg].list[i] = 84;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_RUN;
+				mob_group[mg].list[i] = 85;
 				mob_group[mg].chance[i] = 0;
 
-				mg = MAX_STORE_INV;
+				mg = 40;
 				mob_group[mg].zone = 26;
 				mob_group[mg].level = 13;
 				mob_group[mg].x1 = 0;
@@ -833,36 +827,36 @@ namespace TalraRio
 				mob_group[mg].x2 = 128;
 				mob_group[mg].y2 = 128;
 				i = 0;
-				mob_group[mg].list[i] = BTN_BUFF;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 78;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_EQUIP;
+				mob_group[mg].list[i] = 79;
 				mob_group[mg].chance[i] = 50;
 				i ++;
 				mob_group[mg].list[i] = 80;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_NOTICE;
+				mob_group[mg].list[i] = 81;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 41;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 11;
 				mob_group[mg].x1 = 276;
-				mob_group[mg].y1 = BTN_INV_BUY;
+				mob_group[mg].y1 = 71;
 				mob_group[mg].x2 = 430;
 				mob_group[mg].y2 = 167;
 				i = 0;
-				mob_group[mg].list[i] = BTN_OPEN_SAVE;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 70;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_BUY;
+				mob_group[mg].list[i] = 71;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_SELL;
+				mob_group[mg].list[i] = 72;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_SAVE_NOW;
+				mob_group[mg].list[i] = 73;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 42;
@@ -871,38 +865,38 @@ namespace TalraRio
 				mob_group[mg].x1 = 338;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 511;
-				mob_group[mg].y2 = BTN_OPEN_SAVE;
+				mob_group[mg].y2 = 70;
 				i = 0;
-				mob_group[mg].list[i] = BTN_LOAD_NOW;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 74;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 75;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_STATUS;
+				mob_group[mg].list[i] = 76;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_OPEN;
+				mob_group[mg].list[i] = 77;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 43;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 12;
 				mob_group[mg].x1 = 431;
-				mob_group[mg].y1 = BTN_INV_BUY;
+				mob_group[mg].y1 = 71;
 				mob_group[mg].x2 = 511;
 				mob_group[mg].y2 = 169;
 				i = 0;
-				mob_group[mg].list[i] = BTN_LOAD_NOW;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 74;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 75;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_STATUS;
+				mob_group[mg].list[i] = 76;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_OPEN;
+				mob_group[mg].list[i] = 77;
 				mob_group[mg].chance[i] = 0;
 				
 				// Groups 44 and 45 hold identical eight-entry tables with chances 62, 50, 37, 25
@@ -916,28 +910,28 @@ namespace TalraRio
 				mob_group[mg].x2 = 256;
 				mob_group[mg].y2 = 256;
 				i = 0;
-				mob_group[mg].list[i] = BTN_LOAD_NOW;
-				mob_group[mg].chance[i] = BTN_FIGHT_MAGIC;
+				mob_group[mg].list[i] = 74;
+				mob_group[mg].chance[i] = 87;
 				i ++;
-				mob_group[mg].list[i] = BTN_REST_NOW;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 75;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_STATUS;
+				mob_group[mg].list[i] = 76;
 				mob_group[mg].chance[i] = 62;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_OPEN;
+				mob_group[mg].list[i] = 77;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_OPEN_SAVE;
+				mob_group[mg].list[i] = 70;
 				mob_group[mg].chance[i] = 37;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_BUY;
+				mob_group[mg].list[i] = 71;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_SELL;
+				mob_group[mg].list[i] = 72;
 				mob_group[mg].chance[i] = 12;
 				i ++;
-				mob_group[mg].list[i] = BTN_SAVE_NOW;
+				mob_group[mg].list[i] = 73;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 45;
@@ -948,31 +942,31 @@ namespace TalraRio
 				mob_group[mg].x2 = 256;
 				mob_group[mg].y2 = 256;
 				i = 0;
-				mob_group[mg].list[i] = BTN_LOAD_NOW;
-				mob_group[mg].chance[i] = BTN_FIGHT_MAGIC;
+				mob_group[mg].list[i] = 74;
+				mob_group[mg].chance[i] = 87;
 				i ++;
-				mob_group[mg].list[i] = BTN_REST_NOW;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 75;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_STATUS;
+				mob_group[mg].list[i] = 76;
 				mob_group[mg].chance[i] = 62;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_OPEN;
+				mob_group[mg].list[i] = 77;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_OPEN_SAVE;
+				mob_group[mg].list[i] = 70;
 				mob_group[mg].chance[i] = 37;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_BUY;
+				mob_group[mg].list[i] = 71;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_INV_SELL;
+				mob_group[mg].list[i] = 72;
 				mob_group[mg].chance[i] = 12;
 				i ++;
-				mob_group[mg].list[i] = BTN_SAVE_NOW;
+				mob_group[mg].list[i] = 73;
 				mob_group[mg].chance[i] = 0;
 				
-				// Groups 46, 47 and the one placed at TILE_SIZE are all level 15 in zone 1 and are
+				// Groups 46, 47 and 48 are all level 15 in zone 1 and are
 				// stacked along y: 432..511, 377..431 and 352..379. The last two overlap on y
 				// 377..379.
 				mg = 46;
@@ -983,21 +977,21 @@ namespace TalraRio
 				mob_group[mg].x2 = 265;
 				mob_group[mg].y2 = 511;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_PC_CREATE;
+				mob_group[mg].list[i] = 116;
 				mob_group[mg].chance[i] = 50;
 				i ++;
 				mob_group[mg].list[i] = 90;
 				mob_group[mg].chance[i] = 24;
 				i ++;
-				mob_group[mg].list[i] = BTN_LOG;
+				mob_group[mg].list[i] = 117;
 				// This chance of 2 is the smallest nonzero value in this table, and the entry
 				// after it closes the table with 0.
 				mob_group[mg].chance[i] = 2;
 				i ++;
-				mob_group[mg].list[i] = BTN_UPGRADE;
+				mob_group[mg].list[i] = 109;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 47;
@@ -1008,24 +1002,24 @@ namespace TalraRio
 				mob_group[mg].x2 = 248;
 				mob_group[mg].y2 = 431;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_PC_CREATE;
+				mob_group[mg].list[i] = 116;
 				mob_group[mg].chance[i] = 50;
 				i ++;
 				mob_group[mg].list[i] = 90;
 				mob_group[mg].chance[i] = 24;
 				i ++;
-				mob_group[mg].list[i] = BTN_LOG;
+				mob_group[mg].list[i] = 117;
 				mob_group[mg].chance[i] = 2;
 				i ++;
-				mob_group[mg].list[i] = BTN_UPGRADE;
+				mob_group[mg].list[i] = 109;
 				mob_group[mg].chance[i] = 0;
 				
 				// This table has four entries instead of five. Its closing zero-chance entry is
 				// the type that the two groups above give a chance of 2.
-				mg = TILE_SIZE;
+				mg = 48;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 15;
 				mob_group[mg].x1 = 0;
@@ -1033,19 +1027,19 @@ namespace TalraRio
 				mob_group[mg].x2 = 227;
 				mob_group[mg].y2 = 379;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_PC_CREATE;
+				mob_group[mg].list[i] = 116;
 				mob_group[mg].chance[i] = 50;
 				i ++;
 				mob_group[mg].list[i] = 90;
 				mob_group[mg].chance[i] = 24;
 				i ++;
-				mob_group[mg].list[i] = BTN_LOG;
+				mob_group[mg].list[i] = 117;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_EXIT;
+				mg = 49;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 16;
 				mob_group[mg].x1 = 0;
@@ -1053,36 +1047,36 @@ namespace TalraRio
 				mob_group[mg].x2 = 175;
 				mob_group[mg].y2 = 351;
 				i = 0;
-				mob_group[mg].list[i] = BTN_SPELL_CAST;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 92;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_REMOVE;
+				mob_group[mg].list[i] = 93;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_FORGET;
+				mob_group[mg].list[i] = 94;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
+				mob_group[mg].list[i] = 88;
 				mob_group[mg].chance[i] = 0;
 			
 				mg = 50;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 16;
 				mob_group[mg].x1 = 80;
-				mob_group[mg].y1 = BTN_MANAGE_DELETE;
+				mob_group[mg].y1 = 112;
 				mob_group[mg].x2 = 222;
 				mob_group[mg].y2 = 258;
 				i = 0;
-				mob_group[mg].list[i] = BTN_SPELL_CAST;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 92;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_REMOVE;
+				mob_group[mg].list[i] = 93;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_FORGET;
+				mob_group[mg].list[i] = 94;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
+				mob_group[mg].list[i] = 88;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 51;
@@ -1093,11 +1087,11 @@ namespace TalraRio
 				mob_group[mg].x2 = 59;
 				mob_group[mg].y2 = 258;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_AUTO;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].list[i] = 96;
+				mob_group[mg].chance[i] = 66;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 33;
 				i ++;
 				mob_group[mg].list[i] = 99;
 				mob_group[mg].chance[i] = 0;
@@ -1105,16 +1099,16 @@ namespace TalraRio
 				mg = 52;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 17;
-				mob_group[mg].x1 = BTN_FIGHT_DEFEND;
-				mob_group[mg].y1 = BTN_MANAGE_DELETE;
+				mob_group[mg].x1 = 88;
+				mob_group[mg].y1 = 112;
 				mob_group[mg].x2 = 172;
 				mob_group[mg].y2 = 166;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_AUTO;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].list[i] = 96;
+				mob_group[mg].chance[i] = 66;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 33;
 				i ++;
 				mob_group[mg].list[i] = 99;
 				mob_group[mg].chance[i] = 0;
@@ -1125,38 +1119,38 @@ namespace TalraRio
 				mob_group[mg].x1 = 387;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 511;
-				mob_group[mg].y2 = BTN_TEXT_CHAR;
+				mob_group[mg].y2 = 34;
 				i = 0;
 				mob_group[mg].list[i] = 100;
-				mob_group[mg].chance[i] = BTN_OPEN_BUY;
+				mob_group[mg].chance[i] = 67;
 				i ++;
-				mob_group[mg].list[i] = BTN_DISMOUNT;
-				mob_group[mg].chance[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 101;
+				mob_group[mg].chance[i] = 33;
 				i ++;
-				mob_group[mg].list[i] = BTN_LOOT;
+				mob_group[mg].list[i] = 102;
 				mob_group[mg].chance[i] = 2;
 				i ++;
-				mob_group[mg].list[i] = BTN_OPEN_MANAGE;
+				mob_group[mg].list[i] = 110;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 54;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 18;
 				mob_group[mg].x1 = 424;
-				mob_group[mg].y1 = BTN_TEXT_CHAR;
+				mob_group[mg].y1 = 34;
 				mob_group[mg].x2 = 511;
 				mob_group[mg].y2 = 46;
 				i = 0;
 				mob_group[mg].list[i] = 100;
-				mob_group[mg].chance[i] = BTN_OPEN_BUY;
+				mob_group[mg].chance[i] = 67;
 				i ++;
-				mob_group[mg].list[i] = BTN_DISMOUNT;
-				mob_group[mg].chance[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 101;
+				mob_group[mg].chance[i] = 33;
 				i ++;
-				mob_group[mg].list[i] = BTN_LOOT;
+				mob_group[mg].list[i] = 102;
 				mob_group[mg].chance[i] = 2;
 				i ++;
-				mob_group[mg].list[i] = BTN_OPEN_MANAGE;
+				mob_group[mg].list[i] = 110;
 				mob_group[mg].chance[i] = 0;
 				
 				// Groups 55, 56 and 57 are level 30 in zone 1. Each has two entries: the first
@@ -1167,26 +1161,26 @@ namespace TalraRio
 				mob_group[mg].x1 = 0;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 275;
-				mob_group[mg].y2 = BTN_OPEN_MANAGE;
+				mob_group[mg].y2 = 110;
 				i = 0;
-				mob_group[mg].list[i] = BTN_MANAGE_MOVE;
+				mob_group[mg].list[i] = 111;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_MANAGE_DELETE;
+				mob_group[mg].list[i] = 112;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 56;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 30;
 				mob_group[mg].x1 = 0;
-				mob_group[mg].y1 = BTN_MANAGE_DELETE;
-				mob_group[mg].x2 = BTN_TINKER_EQUIP;
+				mob_group[mg].y1 = 112;
+				mob_group[mg].x2 = 107;
 				mob_group[mg].y2 = 169;
 				i = 0;
-				mob_group[mg].list[i] = BTN_MANAGE_MOVE;
+				mob_group[mg].list[i] = 111;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_MANAGE_DELETE;
+				mob_group[mg].list[i] = 112;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 57;
@@ -1197,10 +1191,10 @@ namespace TalraRio
 				mob_group[mg].x2 = 322;
 				mob_group[mg].y2 = 52;
 				i = 0;
-				mob_group[mg].list[i] = BTN_MANAGE_MOVE;
+				mob_group[mg].list[i] = 111;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_MANAGE_DELETE;
+				mob_group[mg].list[i] = 112;
 				mob_group[mg].chance[i] = 0;
 				
 				// Zone 38 is split into three bands with no gaps or overlaps: y 0..63, 64..191 and
@@ -1213,16 +1207,16 @@ namespace TalraRio
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 63;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_NOTHING;
+				mob_group[mg].list[i] = 89;
 				mob_group[mg].chance[i] = 50;
 				i ++;
 				mob_group[mg].list[i] = 90;
 				mob_group[mg].chance[i] = 24;
 				i ++;
-				mob_group[mg].list[i] = BTN_CANCEL_FIGHT_TARGET;
+				mob_group[mg].list[i] = 91;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 59;
@@ -1233,16 +1227,16 @@ namespace TalraRio
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 191;
 				i = 0;
-				mob_group[mg].list[i] = BTN_SPELL_CAST;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 92;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_REMOVE;
+				mob_group[mg].list[i] = 93;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_FORGET;
+				mob_group[mg].list[i] = 94;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_PAUSE;
+				mob_group[mg].list[i] = 95;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 60;
@@ -1253,13 +1247,13 @@ namespace TalraRio
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 255;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_AUTO;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 96;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_OK;
+				mob_group[mg].list[i] = 97;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_RESTART;
+				mob_group[mg].list[i] = 98;
 				mob_group[mg].chance[i] = 25;
 				i ++;
 				mob_group[mg].list[i] = 99;
@@ -1274,35 +1268,35 @@ namespace TalraRio
 				mob_group[mg].x1 = 0;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 255;
-				mob_group[mg].y2 = BTN_FIGHT_PAUSE;
+				mob_group[mg].y2 = 95;
 				i = 0;
-				mob_group[mg].list[i] = BTN_SPELL_CAST;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 92;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_REMOVE;
+				mob_group[mg].list[i] = 93;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_FORGET;
+				mob_group[mg].list[i] = 94;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_PAUSE;
+				mob_group[mg].list[i] = 95;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 62;
 				mob_group[mg].zone = 37;
 				mob_group[mg].level = 17;
 				mob_group[mg].x1 = 0;
-				mob_group[mg].y1 = BTN_FIGHT_AUTO;
+				mob_group[mg].y1 = 96;
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 191;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_AUTO;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 96;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_OK;
+				mob_group[mg].list[i] = 97;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_RESTART;
+				mob_group[mg].list[i] = 98;
 				mob_group[mg].chance[i] = 25;
 				i ++;
 				mob_group[mg].list[i] = 99;
@@ -1317,12 +1311,12 @@ namespace TalraRio
 				mob_group[mg].y2 = 255;
 				i = 0;
 				mob_group[mg].list[i] = 100;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].chance[i] = 66;
 				i ++;
-				mob_group[mg].list[i] = BTN_DISMOUNT;
-				mob_group[mg].chance[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 101;
+				mob_group[mg].chance[i] = 33;
 				i ++;
-				mob_group[mg].list[i] = BTN_LOOT;
+				mob_group[mg].list[i] = 102;
 				mob_group[mg].chance[i] = 0;
 				
 				mg = 64;
@@ -1333,40 +1327,39 @@ namespace TalraRio
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 255;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_NOTHING;
+				mob_group[mg].list[i] = 89;
 				mob_group[mg].chance[i] = 50;
 				i ++;
 				mob_group[mg].list[i] = 90;
 				mob_group[mg].chance[i] = 24;
 				i ++;
-				mob_group[mg].list[i] = BTN_CANCEL_FIGHT_TARGET;
+				mob_group[mg].list[i] = 91;
 				mob_group[mg].chance[i] = 0;
 				
-				// Both the group index and the zone here come from named constants.
-				mg = BTN_ITEM_UNEQUIP;
-				mob_group[mg].zone = BTN_GET_LIST;
+				mg = 65;
+				mob_group[mg].zone = 31;
 				mob_group[mg].level = 15;
 				mob_group[mg].x1 = 0;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 255;
 				i = 0;
-				mob_group[mg].list[i] = BTN_SPELL_CAST;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 92;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_REMOVE;
+				mob_group[mg].list[i] = 93;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_FORGET;
+				mob_group[mg].list[i] = 94;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_PAUSE;
+				mob_group[mg].list[i] = 95;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_TARGET;
+				mg = 66;
 				mob_group[mg].zone = 32;
 				mob_group[mg].level = 15;
 				mob_group[mg].x1 = 0;
@@ -1374,95 +1367,95 @@ namespace TalraRio
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 255;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_AUTO;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 96;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_OK;
+				mob_group[mg].list[i] = 97;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_RESTART;
+				mob_group[mg].list[i] = 98;
 				mob_group[mg].chance[i] = 25;
 				i ++;
 				mob_group[mg].list[i] = 99;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_OPEN_BUY;
-				mob_group[mg].zone = BTN_TEXT_CHAR;
+				mg = 67;
+				mob_group[mg].zone = 34;
 				mob_group[mg].level = 19;
 				mob_group[mg].x1 = 28;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 255;
 				i = 0;
-				mob_group[mg].list[i] = BTN_EQUIP_PC;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 103;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_GOLD;
+				mob_group[mg].list[i] = 104;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_SORT;
+				mob_group[mg].list[i] = 105;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_MANAGE_PC;
+				mob_group[mg].list[i] = 113;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_OPEN_SELL;
-				mob_group[mg].zone = BTN_TEXT_DONE;
+				mg = 68;
+				mob_group[mg].zone = 35;
 				mob_group[mg].level = 20;
 				mob_group[mg].x1 = 0;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 255;
 				i = 0;
-				mob_group[mg].list[i] = BTN_OPEN_TINKER;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 106;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_TINKER_EQUIP;
+				mob_group[mg].list[i] = 107;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_TINKER_INV;
+				mob_group[mg].list[i] = 108;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_PC_DELETE;
+				mob_group[mg].list[i] = 114;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_REST;
-				mob_group[mg].zone = BTN_RESUME_SAVE_STATE;
+				mg = 69;
+				mob_group[mg].zone = 36;
 				mob_group[mg].level = 20;
 				mob_group[mg].x1 = 0;
 				mob_group[mg].y1 = 0;
 				mob_group[mg].x2 = 255;
 				mob_group[mg].y2 = 255;
 				i = 0;
-				mob_group[mg].list[i] = BTN_OPEN_TINKER;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 106;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_TINKER_EQUIP;
+				mob_group[mg].list[i] = 107;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_TINKER_INV;
+				mob_group[mg].list[i] = 108;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_PC_DELETE;
+				mob_group[mg].list[i] = 114;
 				mob_group[mg].chance[i] = 0;
 				
 				// This group has two entries. The first takes its chance from a constant, and the
 				// second closes the table with 0.
-				mg = BTN_OPEN_SAVE;
+				mg = 70;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 16;
-				mob_group[mg].x1 = BTN_DISMOUNT;
+				mob_group[mg].x1 = 101;
 				mob_group[mg].y1 = 423;
 				mob_group[mg].x2 = 229;
 				mob_group[mg].y2 = 465;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
-				mob_group[mg].chance[i] = BTN_ACTIVE_TEXT_INPUT;
+				mob_group[mg].list[i] = 88;
+				mob_group[mg].chance[i] = 33;
 				i ++;
 				mob_group[mg].list[i] = 90;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_INV_BUY;
+				mg = 71;
 				mob_group[mg].zone = 1;
 				mob_group[mg].level = 16;
 				mob_group[mg].x1 = 0;
@@ -1470,23 +1463,23 @@ namespace TalraRio
 				mob_group[mg].x2 = 174;
 				mob_group[mg].y2 = 319;
 				i = 0;
-				mob_group[mg].list[i] = BTN_SPELL_CAST;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 92;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_REMOVE;
+				mob_group[mg].list[i] = 93;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_SPELL_FORGET;
+				mob_group[mg].list[i] = 94;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_DEFEND;
+				mob_group[mg].list[i] = 88;
 				mob_group[mg].chance[i] = 0;
 				
-				// Zone 39 holds several level 21 to 25 rectangles. These are groups at
-				// BTN_INV_SELL, BTN_LOAD_NOW, BTN_BUFF, BTN_STATUS and 80. Each has a matching
+				// Zone 39 holds several level 21 to 25 rectangles. These are groups 72,
+				// 74, 78, 76 and 80. Each has a matching
 				// small 0..64 group in another zone that uses the same monster types in a
 				// different order.
-				mg = BTN_INV_SELL;
+				mg = 72;
 				mob_group[mg].zone = 39;
 				mob_group[mg].level = 21;
 				mob_group[mg].x1 = 206;
@@ -1494,21 +1487,21 @@ namespace TalraRio
 				mob_group[mg].x2 = 357;
 				mob_group[mg].y2 = 351;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FISH_OK;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 119;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FISH_END;
+				mob_group[mg].list[i] = 120;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_FISH_START;
+				mob_group[mg].list[i] = 121;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_TOGGLE_OPTIONAL_SHOW;
+				mob_group[mg].list[i] = 122;
 				mob_group[mg].chance[i] = 0;
 				
 				// This small-zone group adds one leading entry ahead of the zone 39 list, so its
 				// chances shift down by one slot, and it also adds a new closing type.
-				mg = BTN_SAVE_NOW;
+				mg = 73;
 				mob_group[mg].zone = 41;
 				mob_group[mg].level = 21;
 				mob_group[mg].x1 = 0;
@@ -1516,22 +1509,22 @@ namespace TalraRio
 				mob_group[mg].x2 = 64;
 				mob_group[mg].y2 = 64;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FISH_OK;
-				mob_group[mg].chance[i] = BTN_FIGHT_ATTACK;
+				mob_group[mg].list[i] = 119;
+				mob_group[mg].chance[i] = 84;
 				i ++;
-				mob_group[mg].list[i] = BTN_FISH_END;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].list[i] = 120;
+				mob_group[mg].chance[i] = 66;
 				i ++;
-				mob_group[mg].list[i] = BTN_FISH_START;
+				mob_group[mg].list[i] = 121;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_TOGGLE_OPTIONAL_SHOW;
+				mob_group[mg].list[i] = 122;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_CAST;
+				mob_group[mg].list[i] = 123;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_LOAD_NOW;
+				mg = 74;
 				mob_group[mg].zone = 39;
 				mob_group[mg].level = 22;
 				mob_group[mg].x1 = 235;
@@ -1539,19 +1532,19 @@ namespace TalraRio
 				mob_group[mg].x2 = 369;
 				mob_group[mg].y2 = 291;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_MEMBER_RESET;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].list[i] = 124;
+				mob_group[mg].chance[i] = 75;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_LOG;
+				mob_group[mg].list[i] = 125;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_LOG_RENDER;
+				mob_group[mg].list[i] = 126;
 				mob_group[mg].chance[i] = 25;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_PARTY_RENDER;
+				mob_group[mg].list[i] = 127;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_REST_NOW;
+				mg = 75;
 				mob_group[mg].zone = 43;
 				mob_group[mg].level = 22;
 				mob_group[mg].x1 = 0;
@@ -1559,16 +1552,16 @@ namespace TalraRio
 				mob_group[mg].x2 = 64;
 				mob_group[mg].y2 = 64;
 				i = 0;
-				mob_group[mg].list[i] = BTN_FIGHT_MEMBER_RESET;
-				mob_group[mg].chance[i] = BTN_FIGHT_ATTACK;
+				mob_group[mg].list[i] = 124;
+				mob_group[mg].chance[i] = 84;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_LOG;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].list[i] = 125;
+				mob_group[mg].chance[i] = 66;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_LOG_RENDER;
+				mob_group[mg].list[i] = 126;
 				mob_group[mg].chance[i] = 50;
 				i ++;
-				mob_group[mg].list[i] = BTN_FIGHT_PARTY_RENDER;
+				mob_group[mg].list[i] = 127;
 				mob_group[mg].chance[i] = 25;
 				i ++;
 				// The closing entry here uses the literal type 128. The types 129 to 143 in the
@@ -1576,7 +1569,7 @@ namespace TalraRio
 				mob_group[mg].list[i] = 128;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_BUFF;
+				mg = 78;
 				mob_group[mg].zone = 39;
 				mob_group[mg].level = 23;
 				mob_group[mg].x1 = 167;
@@ -1585,7 +1578,7 @@ namespace TalraRio
 				mob_group[mg].y2 = 326;
 				i = 0;
 				mob_group[mg].list[i] = 129;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 130;
 				mob_group[mg].chance[i] = 50;
@@ -1598,7 +1591,7 @@ namespace TalraRio
 				mob_group[mg].list[i] = 131;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_INV_OPEN;
+				mg = 77;
 				mob_group[mg].zone = 45;
 				mob_group[mg].level = 23;
 				mob_group[mg].x1 = 0;
@@ -1607,10 +1600,10 @@ namespace TalraRio
 				mob_group[mg].y2 = 64;
 				i = 0;
 				mob_group[mg].list[i] = 129;
-				mob_group[mg].chance[i] = BTN_FIGHT_ATTACK;
+				mob_group[mg].chance[i] = 84;
 				i ++;
 				mob_group[mg].list[i] = 130;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].chance[i] = 66;
 				i ++;
 				mob_group[mg].list[i] = 132;
 				mob_group[mg].chance[i] = 50;
@@ -1621,16 +1614,16 @@ namespace TalraRio
 				mob_group[mg].list[i] = 133;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_STATUS;
+				mg = 76;
 				mob_group[mg].zone = 39;
 				mob_group[mg].level = 24;
-				mob_group[mg].x1 = BTN_UPGRADE;
+				mob_group[mg].x1 = 109;
 				mob_group[mg].y1 = 204;
 				mob_group[mg].x2 = 174;
 				mob_group[mg].y2 = 310;
 				i = 0;
 				mob_group[mg].list[i] = 134;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 135;
 				mob_group[mg].chance[i] = 50;
@@ -1641,7 +1634,7 @@ namespace TalraRio
 				mob_group[mg].list[i] = 137;
 				mob_group[mg].chance[i] = 0;
 				
-				mg = BTN_EQUIP;
+				mg = 79;
 				mob_group[mg].zone = 47;
 				mob_group[mg].level = 24;
 				mob_group[mg].x1 = 0;
@@ -1652,10 +1645,10 @@ namespace TalraRio
 				// The types here appear in a different order from the matching zone 39 group, so
 				// each type receives a different chance in this zone.
 				mob_group[mg].list[i] = 134;
-				mob_group[mg].chance[i] = BTN_FIGHT_ATTACK;
+				mob_group[mg].chance[i] = 84;
 				i ++;
 				mob_group[mg].list[i] = 136;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].chance[i] = 66;
 				i ++;
 				mob_group[mg].list[i] = 137;
 				mob_group[mg].chance[i] = 50;
@@ -1670,12 +1663,12 @@ namespace TalraRio
 				mob_group[mg].zone = 39;
 				mob_group[mg].level = 25;
 				mob_group[mg].x1 = 185;
-				mob_group[mg].y1 = BTN_FIGHT_AUTO;
+				mob_group[mg].y1 = 96;
 				mob_group[mg].x2 = 350;
 				mob_group[mg].y2 = 191;
 				i = 0;
 				mob_group[mg].list[i] = 139;
-				mob_group[mg].chance[i] = BTN_REST_NOW;
+				mob_group[mg].chance[i] = 75;
 				i ++;
 				mob_group[mg].list[i] = 140;
 				mob_group[mg].chance[i] = 50;
@@ -1686,9 +1679,8 @@ namespace TalraRio
 				mob_group[mg].list[i] = 142;
 				mob_group[mg].chance[i] = 0;
 				
-				// The zone here is taken from a named constant rather than a literal.
-				mg = BTN_NOTICE;
-				mob_group[mg].zone = BTN_EXIT;
+				mg = 81;
+				mob_group[mg].zone = 49;
 				mob_group[mg].level = 25;
 				mob_group[mg].x1 = 0;
 				mob_group[mg].y1 = 0;
@@ -1696,10 +1688,10 @@ namespace TalraRio
 				mob_group[mg].y2 = 64;
 				i = 0;
 				mob_group[mg].list[i] = 139;
-				mob_group[mg].chance[i] = BTN_FIGHT_ATTACK;
+				mob_group[mg].chance[i] = 84;
 				i ++;
 				mob_group[mg].list[i] = 141;
-				mob_group[mg].chance[i] = BTN_TARGET;
+				mob_group[mg].chance[i] = 66;
 				i ++;
 				mob_group[mg].list[i] = 142;
 				mob_group[mg].chance[i] = 50;

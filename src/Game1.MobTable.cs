@@ -27,10 +27,9 @@ namespace TalraRio
 	                mob[i].elem=0;
 	                mob[i].extra_dmg=0;
 					mob[i].extra_elem=0;
-						// cast_chance is set from a button constant whose value is 77; create_mob
-						// overwrites it for every slot it defines, so this value only remains on
+						// create_mob overwrites cast_chance for every slot it defines, so this value only remains on
 						// slots that are never created.
-						mob[i].cast_chance = BTN_INV_OPEN;
+						mob[i].cast_chance = 77;
 	                mob[i].elem=0;
 					mob[i].innate_chance=25;
 					mob[i].innate_mod=1;
@@ -72,9 +71,7 @@ namespace TalraRio
                 i=31; create_mob(i, "Captain Bonecrush", 3, 5, 0, 3305, 10, 2, 8);
 				    mob[i].battle.boss=2;
                 i=32; create_mob(i, "Greenskin Sneak", 3, 4, 0, 3314, 0.8f, 0.8f, 0);
-                // WEIGHT_MED_HVY is reused here only as the number 0.75 for both multipliers, so
-                // changing that weight constant also changes this creature's hp and damage.
-                i=33; create_mob(i, "Griffon", 4, 0, 0, 3321, WEIGHT_MED_HVY, WEIGHT_MED_HVY, 0);
+                i=33; create_mob(i, "Griffon", 4, 0, 0, 3321, 0.75f, 0.75f, 0);
 					mob[i].battle.rise=15;
                 i=34; create_mob(i, "Leafsting", 4, 0, 0, 3324, 0, 0, 0);
 					mob[i].innate=spell(6, 3, 2, 0);
@@ -399,8 +396,8 @@ i=151; create_mob(i, "Dynamic Mob", 21, 6, 0, 3304, 40, 2.35f, 15);
 						for (int f=0;f<8;f++){
 	                		mob[i].spell[f]=0;
 						}
-						// Classes 7, 8 and 9 cast 80 percent of the time; every other class gets
-						// BTN_TEXT_DONE, which is the number 35, used here as a chance.
+						// Classes 7, 8 and 9 cast 80 percent of the time; every other class 35
+						// percent.
 						switch (cl){
 							case 7:
 							case 8:
@@ -408,7 +405,7 @@ i=151; create_mob(i, "Dynamic Mob", 21, 6, 0, 3304, 40, 2.35f, 15);
 								mob[i].cast_chance = 80;
 							break;
 							default:
-								mob[i].cast_chance = BTN_TEXT_DONE;
+								mob[i].cast_chance = 35;
 							break;
 
 						}

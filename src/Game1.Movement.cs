@@ -1028,10 +1028,10 @@ namespace TalraRio
 
 									Rectangle r = new Rectangle((int)disp[x].loc.cur.x, (int)disp[x].loc.cur.y, tile[tile_id].rect.Width, tile[tile_id].rect.Height);
 
-									// DW_2 is passed as the expiry of the trail piece. The
+									// The trail piece expires after 0.35 s. The
 									// returned slot is used as is; when every slot is busy it is
 									// 0.
-									y = add_disp(ref r, tile_id, "", DW_2, disp[x].loc.scale, disp[x].loc.scale);
+									y = add_disp(ref r, tile_id, "", 0.35f, disp[x].loc.scale, disp[x].loc.scale);
 
 									disp[y].world = disp[x].world;
 									disp[y].loc.showing_rot = true;

@@ -304,7 +304,7 @@ namespace TalraRio
                     disp[num].loc.alpha = 0.66f;
                     // Random.Next() is never negative, so the added part is 0 to 59. The negative
                     // sign makes each sparkle drift upward by a different amount.
-                    disp[num].loc.acc.y = -(BTN_TEXT_DONE + random.Next() % 60);
+                    disp[num].loc.acc.y = -(35 + random.Next() % 60);
                     disp[num].loc.showing_rot = true;
                     disp[num].loc.spin_ps = 400f;
                     disp[num].loc.fade_in = false;

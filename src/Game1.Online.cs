@@ -674,7 +674,7 @@ namespace TalraRio
                         {
                         
                             if (j == 0) { j = session + 1; }
-                            else { j = random.Next(MAX_DISP, 50000); }
+                            else { j = random.Next(1000, 50000); }
 
 
 
@@ -822,7 +822,7 @@ namespace TalraRio
             for (i = 0; i < 20; i++)
             {
 
-                if (http_req[i].active == 0 || http_req[i].time > MAX_FIGHT_TEXT)
+                if (http_req[i].active == 0 || http_req[i].time > 900)
                 {
 
                     http_req[i].code = 0;

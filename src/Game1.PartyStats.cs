@@ -23,12 +23,12 @@ namespace TalraRio {
 			float amt;
 			float m = 1; float mh = 1;
 			for (i = 0; i < 15; i++) {
-				// About half the particles use effect 1327 and the rest use MAX_EFFECT; the
-				// MAX_EFFECT ones are drawn at 0.45 alpha further down.
+				// About half the particles use effect 1327 and the rest use 3000; the
+				// 3000 ones are drawn at 0.45 alpha further down.
 				if (random.Next() % 2 == 0) {
 					n = 1327;
 				} else {
-					n = MAX_EFFECT;
+					n = 3000;
 				}
 				Rectangle r = new Rectangle((int)(x * m), (int)(y * mh), (int)(FISH_TS / 2 * m), (int)(FISH_TS / 2 * mh));
 				// Scale runs from 0.50 to 1.49 in steps of 0.01, e.g. 37 % 100 gives 0.37 + 0.5 =
@@ -51,7 +51,7 @@ namespace TalraRio {
 				disp[j].loc.acc.y = 150;
 				disp[j].loc.floor = y;
 				disp[j].loc.alpha = 1;
-				if (n == MAX_EFFECT) {
+				if (n == 3000) {
 					disp[j].loc.alpha = 0.45f;
 				}
 				disp[j].loc.fade_in = false;
@@ -397,7 +397,7 @@ namespace TalraRio {
 				}
 				pc[i].tile = mob[mob_template].tile;
 				pc[i].name = mob[mob_template].name;
-				if(mob_template == BTN_FISH_ACTION) {
+				if(mob_template == 118) {
 					pc[i].name += " Lv. " + lv;
 				}
 				if(mob_template == 150) {
@@ -496,7 +496,7 @@ namespace TalraRio {
 			}
 			if(lv == 1) {
 				// accelerate levels 1 to 2
-				answer *= Game1.DW_1;
+				answer *= 0.65f;
 			}
 			if(lv == 2) {
 				answer *= 0.85f;
@@ -666,9 +666,9 @@ namespace TalraRio {
 		private float get_dw_mod(ref item_struct iitem) {
 			// get adjust for off hand weapo
 			float pct = get_weight_pct(ref iitem);
-			// Off-hand factor: 1 up to SHAKE_DUR weight, two-thirds up to 0.66, and 0 for heavier
+			// Off-hand factor: 1 up to 0.33 weight, two-thirds up to 0.66, and 0 for heavier
 			// weapons.
-			if (pct <= SHAKE_DUR) {
+			if (pct <= 0.33f) {
 				return 1;			// lr/lr light 100
 			}
 			if (pct <= 0.66f) {
@@ -725,7 +725,7 @@ namespace TalraRio {
 			// pct to dodge out of 100, modifies def_tot
 			int answer;
 			if (pc[p].equip[2].num > 0) {
-				if (item_type[pc[p].equip[2].item_type].weight < SHAKE_DUR) {
+				if (item_type[pc[p].equip[2].item_type].weight < 0.33f) {
 					answer = 15;
 				} else if (item_type[pc[p].equip[2].item_type].weight < 0.66f) {
 					answer = 10;

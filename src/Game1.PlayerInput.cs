@@ -145,7 +145,7 @@ namespace TalraRio {
 						result_event = 1302;
 					next_sel = 0.05f;
 					new_rect = new Rectangle ((int)x_unit, (int)y_unit, (int)(FISH_TS / 2 * camera.zoom), (int)(16 * camera.zoom));
-					x = add_disp (ref new_rect, result_event, "", WEIGHT_MED_HVY, 1.25f, 0f);
+					x = add_disp (ref new_rect, result_event, "", 0.75f, 1.25f, 0f);
 					disp [x].loc.alpha = 0.9f;
 					disp [x].loc.fade = true;
 					disp [x].world = true;

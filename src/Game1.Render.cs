@@ -57,7 +57,7 @@ namespace TalraRio
 					if (blackout == 0 && show_chat == 1 && chat_expand < 1) {
 						if (chat != null) {
 							if (mode.id == 4 || mode.id == 5) {
-								draw_tile (12, chat_box.X, chat_box.Y, chat_box.Width, chat_box.Height, DW_1, 0, 0f, 1f);
+								draw_tile (12, chat_box.X, chat_box.Y, chat_box.Width, chat_box.Height, 0.65f, 0, 0f, 1f);
 								// The source takes the bottom chat_box.Height rows of renderChat,
 								// moved down by offset_chat_y rows.
 								spriteBatch.Draw (renderChat, chat_box, new Rectangle (0, renderChat.Height - chat_box.Height + offset_chat_y, chat_box.Width, chat_box.Height), Microsoft.Xna.Framework.Color.White, 0f, new Vector2 (0f, 0f), SpriteEffects.None, 1);
@@ -71,7 +71,7 @@ namespace TalraRio
 						draw_fish ();
 						if (show_chat == 1) {
 							if (chat != null) {
-								draw_tile (12, chat_box.X, chat_box.Y, chat_box.Width, chat_box.Height, DW_1, 0, 0f, 1f);
+								draw_tile (12, chat_box.X, chat_box.Y, chat_box.Width, chat_box.Height, 0.65f, 0, 0f, 1f);
 								spriteBatch.Draw (renderChat, chat_box, new Rectangle (0, renderChat.Height - chat_box.Height + offset_chat_y, chat_box.Width, chat_box.Height), Microsoft.Xna.Framework.Color.White, 0f, new Vector2 (0f, 0f), SpriteEffects.None, 1);
 							}
 						}
@@ -91,7 +91,7 @@ namespace TalraRio
 					// after.
 					spriteBatch.End ();
 					spriteBatch.Begin (SpriteSortMode.Deferred, null, null, null, null, null, null);
-					tile_id = Game1.BTN_GET_LIST;
+					tile_id = 31;
 					draw_tile (tile_id, GAME_W / 2, GAME_H / 2, GAME_W, GAME_H, 1f, 1, 0, 1);
 					spriteBatch.End ();
 					spriteBatch.Begin (SpriteSortMode.Deferred, null, SamplerState.PointClamp, null, null, null, null);
@@ -150,7 +150,7 @@ namespace TalraRio
 						if (window [i].mode == 1 && window [i].text_segments > 0) {
 							rr = new Rectangle (window [i].rect.X + 4, window [i].rect.Y + 4, window [i].rect.Width - 8, window [i].rect.Height - 8);
 							if (window [i].show_title) {
-								rr.Y += (int)(Game1.FISH_TS * window [i].progress);
+								rr.Y += (int)(32f * window [i].progress);
 							}
 
 							// Type-out effect
@@ -187,7 +187,7 @@ namespace TalraRio
 							rr = new Rectangle ((int)(window [i].rect.X + 4f * window [i].progress), (int)(window [i].rect.Y + 4f * window [i].progress), (int)(window [i].rect.Width - 8f * window [i].progress), (int)(window [i].rect.Height - 8f * window [i].progress));
 
 							if (window [i].show_title) {
-								rr.Y += (int)(FISH_TS * window [i].progress);
+								rr.Y += (int)(32f * window [i].progress);
 							}
 							if (window [i].progress != 1) {
 								rr.Width = (int)(rr.Width * window [i].progress);
@@ -303,12 +303,12 @@ namespace TalraRio
 										}
 
 										ol = 8f;
-										// The label is WEIGHT_MED_HVY of the button width; if that
-										// is under 100 px, the button width minus FISH_TS is used
+										// The label is 0.75 of the button width; if that
+										// is under 100 px, the button width minus 32 is used
 										// instead.
-										width = (int)((float)button[l].rect.Width * WEIGHT_MED_HVY);
+										width = (int)((float)button[l].rect.Width * 0.75f);
                                         if (width < 100) {
-											width = button [l].rect.Width - Game1.FISH_TS;
+											width = button [l].rect.Width - 32f;
                                         }
                                         width *= putrede_x;
 										height = (16f + button [l].border_label_height_boost) * putrede_y;
@@ -327,7 +327,7 @@ namespace TalraRio
 											draw_tile (lab_tile + 3, ax - width / 2 - ol, ay - height / 2 - additive, ol, height, opacity2, 0, 0f, button [l].border_color, 1f);
 											draw_tile (lab_tile + 5, ax - width / 2 + width, ay - height / 2 - additive, ol, height, opacity2, 0, 0f, button [l].border_color, 1f);
 											rr = new Rectangle ((int)(ax - width / 2) - 10, (int)(ay - height / 2 - additive) - 10 - 1, (int)width + (10 * 2), (int)height + (10 * 2));
-											draw_text (button [l].border_label, rr, 1, 1, opacity2 * WEIGHT_MED_HVY, 0, 0, window [i].progress, true);
+											draw_text (button [l].border_label, rr, 1, 1, opacity2 * 0.75f, 0, 0, window [i].progress, true);
 
 											if (button[l].border_label_icon > 0 && window[i].status == 0) {
                                                 // The icon uses its tile height, capped at the label
@@ -483,8 +483,8 @@ namespace TalraRio
                             }
 							// The pad brightens to 1.5 times while any of input_button 2..5 is
 							// held.
-							draw_tile(Game1.BTN_FIGHT_OK, c_dpad_x - c_size / 2f, c_dpad_y - c_size / 2f, c_size, c_size, ((input_button[5] == 1 || input_button[3] == 1 || input_button[4] == 1 || input_button[2] == 1) ? opacity * 1.5f : opacity), 0, 0, 1f);
-							draw_tile(Game1.BTN_FIGHT_AUTO, c_action_x - c_size_action / 2f, c_action_y - c_size_action / 2f, c_size_action, c_size_action, (input_button[1] >= 1 ? opacity * WEIGHT_MED_HVY : opacity), 0, 0, 1f);
+							draw_tile(97, c_dpad_x - c_size / 2f, c_dpad_y - c_size / 2f, c_size, c_size, ((input_button[5] == 1 || input_button[3] == 1 || input_button[4] == 1 || input_button[2] == 1) ? opacity * 1.5f : opacity), 0, 0, 1f);
+							draw_tile(96, c_action_x - c_size_action / 2f, c_action_y - c_size_action / 2f, c_size_action, c_size_action, (input_button[1] >= 1 ? opacity * 0.75f : opacity), 0, 0, 1f);
 						}
 					}
 				}
@@ -494,16 +494,16 @@ namespace TalraRio
 				if ((que_load > 0 && load_preview == 0) || que_save > 0) {
 					// Save and load banner: the whole screen is dimmed at 0.4 under a strip
 					// starting 20 px above the centre.
-					rr = new Rectangle(0, (int)(GAME_H / 2 - 20), (int)GAME_W, MAX_STORE_INV);
+					rr = new Rectangle(0, (int)(GAME_H / 2 - 20), (int)GAME_W, 40);
 					draw_tile(12, 0, 0, GAME_W, GAME_H, 0.4f, 0, 0, 1f);
-					draw_tile(12, rr.X, rr.Y, rr.Width, rr.Height, WEIGHT_MED_HVY, 0, 0, 1f);
+					draw_tile(12, rr.X, rr.Y, rr.Width, rr.Height, 0.75f, 0, 0, 1f);
 					draw_text(file_status, rr, 1, 1, 1, 1, 1, 1f, true);
 				}
 
 				if (backup_now > 1 || import_now > 0) {
-					rr = new Rectangle(0, (int)(GAME_H / 2 - 20), (int)GAME_W, MAX_STORE_INV);
+					rr = new Rectangle(0, (int)(GAME_H / 2 - 20), (int)GAME_W, 40);
 					draw_tile(12, 0, 0, GAME_W, GAME_H, 0.4f, 0, 0, 1f);
-					draw_tile(12, rr.X, rr.Y, rr.Width, rr.Height, WEIGHT_MED_HVY, 0, 0, 1f);
+					draw_tile(12, rr.X, rr.Y, rr.Width, rr.Height, 0.75f, 0, 0, 1f);
 					draw_text(file_status, rr, 1, 1, 1, 1, 1, 1f, true);
 
 				}
@@ -531,7 +531,7 @@ namespace TalraRio
 
 				if (ad_on && !createFightBG) {
 					rr = new Rectangle(ad_x, ad_y, ad_w, ad_h);
-					draw_tile(12, rr.X, rr.Y, rr.Width, rr.Height, WEIGHT_MED_HVY, 0, 0, 1);
+					draw_tile(12, rr.X, rr.Y, rr.Width, rr.Height, 0.75f, 0, 0, 1);
 					draw_text("Advertisement Loading...\n(click the Help button to remove this ad)", rr, 1, 1, 1, 0, 8, 1f, true);
 				}
 
@@ -609,7 +609,7 @@ namespace TalraRio
 
 				// Render: profile/class picture
 				tile_id = cls[pc[i].cls].tile;
-				alpha = WEIGHT_MED_HVY;
+				alpha = 0.75f;
 				// A pc whose stat[8] (the HP bar's value) is below 1 shows tile 201 instead of the
 				// class picture.
 				if (pc[i].stat[8] < 1) {
@@ -643,12 +643,12 @@ namespace TalraRio
 				buff_x = x;
 				for (j = 0; j < 10; j++) {
 					// Only buffs with at least 1 unit left show. Under each is one 4 px pip per
-					// whole unit, up to MAX_SPEED/4 pips, each 0.15 fainter than the one above.
+					// whole unit, up to 7 pips, each 0.15 fainter than the one above.
 					if (pc[i].buff[j].dur >= 1f) {
 						alpha = 1;
 						tile_id = pc[i].buff[j].tile;
 						draw_tile(tile_id, buff_x, offset_y, scale, scale, alpha, 0, 0f, 1f);
-						pres = MAX_SPEED;
+						pres = 28f;
 						for (float l = 0; l < pc[i].buff[j].dur && pres >= 4; l++) {
 							draw_tile(pc[i].buff[j].bad ? 843 : 842, buff_x, offset_y + scale + l * 4 + 1, 16, 4, alpha, 0, 0f, 1f);
 							pres -= 4;

@@ -771,13 +771,13 @@ namespace TalraRio
 
 					string[] x = data.Split(z12, StringSplitOptions.None);
 
-					z1 = BTN_RESUME_SAVE_STATE;
+					z1 = 36;
 
 					//[2]
 					prompt = x[2];
 					if (prompt.Length > 1)
 					{
-						dest = new Microsoft.Xna.Framework.Rectangle(10, z1 - BTN_TEXT_DONE, window[i].wbase.Width - 20, 64);
+						dest = new Microsoft.Xna.Framework.Rectangle(10, z1 - 35, window[i].wbase.Width - 20, 64);
 						k = add_button(0, 0, ref dest, false, 0, prompt, 1, i);
 						button[k].text_color = (int)F.GRN;
 						button[k].text_align = 0;
@@ -789,7 +789,7 @@ namespace TalraRio
 					prompt = x[3];
 					if (prompt.Length > 1)
 					{
-						dest = new Microsoft.Xna.Framework.Rectangle(10, z1 - BTN_TEXT_DONE, window[i].wbase.Width - 20, 64);
+						dest = new Microsoft.Xna.Framework.Rectangle(10, z1 - 35, window[i].wbase.Width - 20, 64);
 						k = add_button(0, 0, ref dest, false, 0, unpack_text(prompt), 1, i);
 						button[k].text_color = (int)F.RED;
 						button[k].text_align = 2;
@@ -821,7 +821,7 @@ namespace TalraRio
 					button[k].text_valign = 0;
 					button[k].clickable = false;
 
-					z1 = BTN_OPEN_SELL;
+					z1 = 68;
 
 					for (k = 0; k < 4; k++)
 					{
@@ -860,13 +860,13 @@ namespace TalraRio
 					}
 
 					prompt = "BATTLES: " + x[64];
-					if (x[BTN_TARGET].Length > 2)
+					if (x[66].Length > 2)
 					{
-						prompt += "\nXBOX Gamertag: " + x[BTN_TARGET];
+						prompt += "\nXBOX Gamertag: " + x[66];
 					}
-					if (x[BTN_ITEM_UNEQUIP].Length > 2)
+					if (x[65].Length > 2)
 					{
-						prompt += "\n'" + x[BTN_ITEM_UNEQUIP] + "'";
+						prompt += "\n'" + x[65] + "'";
 					}
 
 					if (prompt.Length > 1)
@@ -880,7 +880,7 @@ namespace TalraRio
 						button[j].clickable = false;
 					}
 
-					window[i].title = x[BTN_OPEN_BUY];
+					window[i].title = x[67];
 					if(find_button((int)BTN.MESSAGE, 100,0,0) == -1) //required to stop doubling a message button
 					{
 						z2 = 16; //send a DM button

@@ -382,8 +382,8 @@ namespace TalraRio
                     effect[i].tile = elem[element].effect_tile + 6 + halve;
             } else if (eff_type == 13) { // heal
                 effect[i].learned = true;
-                dv = p * WEIGHT_MED_HVY;
-                val = (mobile_dmg * 1.5f) * WEIGHT_MED_HVY;
+                dv = p * 0.75f;
+                val = (mobile_dmg * 1.5f) * 0.75f;
                 effect[i].target = 1;
                 effect[i].when = 0;
                 effect[i].powered[5] = 1;
@@ -401,7 +401,7 @@ namespace TalraRio
                 effect[i].cure[0] = halve2;
                 effect[i].hp[0] = val;
                 effect[i].cost = (int)dv;
-                effect[i].tile = EFF_TILES + BTN_RESUME_SAVE_STATE + halve;
+                effect[i].tile = EFF_TILES + 36 + halve;
             }
 
             else if (eff_type == 11 || eff_type == 9) { // dur heal
@@ -482,7 +482,7 @@ namespace TalraRio
                 // the full percentage. Here val holds the cost, not the power.
                 dv = gval_extra_pct(lv) / 2;
                 dv *= mobile_dmg;
-                val = p * WEIGHT_MED_HVY;
+                val = p * 0.75f;
                 effect[i].spread = 0;
                 effect[i].target = 1;
                 effect[i].when = 0;
@@ -507,7 +507,7 @@ namespace TalraRio
                 dv = gval_base(lv, gs_low) * 0.1f;
                 if (dv < lv)
                     dv = lv;
-                val = p * WEIGHT_MED_HVY;
+                val = p * 0.75f;
                 effect[i].spread = 0;
                 effect[i].target = 1;
                 effect[i].when = 0;
@@ -519,7 +519,7 @@ namespace TalraRio
                 }
                 effect[i].atk_dmg = gval_extra_pct(lv) / 2 * mobile_dmg;
                 float o = 0;
-                // The buff total of mobile_dmg * TRANSITION_TIME_WINDOW is split evenly across the
+                // The buff total of mobile_dmg * 0.2 is split evenly across the
                 // stats that the element boosts. If the element boosts no stats, o stays 0 but the
                 // division is never reached.
                 for (n = 0; n < 12; n++) {
@@ -529,7 +529,7 @@ namespace TalraRio
                 }
                 for (n = 0; n < 12; n++) {
                     if (elem[element].stat[n] > 0) {
-                        effect[i].stat[n] = (mobile_dmg * TRANSITION_TIME_WINDOW) / (float)o;
+                        effect[i].stat[n] = (mobile_dmg * 0.2f) / (float)o;
                     }
                 }
                 effect[i].cost = (int)val;
@@ -542,7 +542,7 @@ namespace TalraRio
                 dv = gval_base(lv, gs_low) * 0.1f;
                 if (dv < lv)
                     dv = lv;
-                val = p * WEIGHT_MED_HVY;
+                val = p * 0.75f;
                 effect[i].spread = 0;
                 // This explicitly clears leftover HP values so a reused slot does not do damage.
                 effect[i].hp[1] = effect[i].hp[0] = 0;
@@ -563,7 +563,7 @@ namespace TalraRio
                 }
                 for (n = 0; n < 12; n++) {
                     if (elem[element].stat[n] > 0) {
-                        effect[i].stat[n] = -(mobile_dmg * TRANSITION_TIME_WINDOW) / (float)o;
+                        effect[i].stat[n] = -(mobile_dmg * 0.2f) / (float)o;
                     }
                 }
                 effect[i].resist_dmg = -(gval_extra_pct(lv) * 2) * mobile_dmg;
@@ -613,7 +613,7 @@ namespace TalraRio
 
                 effect[i].cost = (int)val;
                 if (eff_type == 14)
-                    effect[i].tile = EFF_TILES + BTN_EXIT + halve;
+                    effect[i].tile = EFF_TILES + 49 + halve;
                 else if (eff_type == 16)
                     effect[i].tile = EFF_TILES + 55 + halve;
                 else
@@ -644,7 +644,7 @@ namespace TalraRio
                 i = (random.Next() % 9) + 1;
                 eff_type = random.Next() % 17;
                 type = random.Next() % 2;
-                if (rarity == 1 && random.Next() % 100 + 1 <= BTN_REST_NOW) {
+                if (rarity == 1 && random.Next() % 100 + 1 <= 75) {
                     type = 1;
                 }
                 t = spell(i, lv, eff_type, type);
@@ -713,14 +713,14 @@ namespace TalraRio
                     if (fight.list[n] == 0)
                         fight.list[n] = 20;
                     // A mob is only kept if its rating still fits in the budget. A rejected roll
-                    // is simply retried, so the loop is bounded by MAX_DISP attempts.
+                    // is simply retried, so the loop is bounded by 1000 attempts.
                     if ((n2 + mob[fight.list[n]].rating) <= fight.mobs) {
                         n2 += mob[fight.list[n]].rating;
                         n++;
                     }
 
                     l++;
-                } while (l < MAX_DISP && n2 < fight.mobs);
+                } while (l < 1000 && n2 < fight.mobs);
 
                 // The final count comes from the last accepted index. If nothing fit, i stays 0
                 // and one unaccounted mob remains in the list.
@@ -732,7 +732,7 @@ namespace TalraRio
                 for (n = 0; n < fight.mobs; n++) {
                     fight.list[n] = 20;
                     if (admin > 0 || game_type == 1) {
-                        fight.list[n] = BTN_FISH_ACTION;
+                        fight.list[n] = 118;
                     }
                     else
                     for (m = 0; m < 200; m++) {

@@ -214,7 +214,7 @@ namespace TalraRio
                             button[n].text_color = 1;
                     }
 
-                    ypos += FISH_TS;
+                    ypos += 32f;
                 }
                 else
                 {

@@ -86,7 +86,7 @@ namespace TalraRio
 				this.button[desc_btn].text_valign = 0;
 				this.button[desc_btn].text_size = 0;
 			}
-			Rectangle rect = new Rectangle(x, y + 14, 156, Game1.BTN_FIGHT_ATTACK);
+			Rectangle rect = new Rectangle(x, y + 14, 156, 84);
 			int btn = this.add_button(0, p, ref rect, true, 12, "", 1, win);
 			this.button[btn].clickable = false;
 			this.button[btn].tile_alpha[0] = 0.25f;
@@ -103,14 +103,14 @@ namespace TalraRio
 			this.button[btn].text_color = 0;
 			// From here on x is shifted left, so the rename button, the name and the two arrow
 			// buttons sit left of the portrait.
-			x -= Game1.MAX_STORE_INV;
+			x -= 40;
 			tile = 17;
-			rect = new Rectangle(x - (this.tile[tile].rect.Width + 28), y - 4, this.tile[tile].rect.Width / 2 + 10, Game1.BTN_RESUME_SAVE_STATE);
+			rect = new Rectangle(x - (this.tile[tile].rect.Width + 28), y - 4, this.tile[tile].rect.Width / 2 + 10, 36);
 			btn = this.add_button(53, p, ref rect, true, 13, "Rename", 1, win);
 			this.button[btn].border_style = 4;
 			this.button[btn].tile_alpha[0] = 0.15f;
 			this.button[btn].tile_stretch[0] = true;
-			rect = new Rectangle(x - (this.tile[tile].rect.Width + 64), y - 20, 600, Game1.BTN_FIGHT_AUTO);
+			rect = new Rectangle(x - (this.tile[tile].rect.Width + 64), y - 20, 600, 96);
 			btn = this.add_button(54, p, ref rect, false, 0, this.pc[p].name, 0, win);
 			this.button[btn].text_align = 0;
 			this.button[btn].text_color = 1;
@@ -133,7 +133,7 @@ namespace TalraRio
 			{
 				// Starts the description just past the right arrow and stretches it to the
 				// window's right edge plus 10.
-				x += this.tile[tile].rect.Width * 2 - Game1.MAX_STORE_INV;
+				x += this.tile[tile].rect.Width * 2 - 40;
 				rect = new Rectangle(x, y - 16, this.window[win].wbase.Width - x + 10, Game1.TILE_SIZE);
 				btn = this.add_button(52, p, ref rect, false, 0, this.cls[(int)this.pc[p].cls].description, 0, win);
 				this.button[btn].text_align = 0;
@@ -1078,7 +1078,7 @@ namespace TalraRio
 							}
 							// stat[10] picks how far between this material's value and the next
 							// one the damage or defense cap may sit: 0 means no gain, 1 means
-							// SHAKE_DUR of the gap, and anything else is clamped to 2 with 0.67 of
+							// 0.33 of the gap, and anything else is clamped to 2 with 0.67 of
 							// the gap.
 							if (this.pc[i].equip[slot].stat[10] > 2f)
 							{
@@ -1102,7 +1102,7 @@ namespace TalraRio
 							}
 							else if (this.pc[i].equip[slot].stat[10] == 1f)
 							{
-								top_val = base_val + (top_val - base_val) * Game1.SHAKE_DUR;
+								top_val = base_val + (top_val - base_val) * 0.33f;
 							}
 							else
 							{

@@ -125,8 +125,8 @@ namespace TalraRio
                 int cols = 3;
                 int shown = 0;
 
-                var storePos = new Rectangle{ X = 0, Y = 52, Width = window[w].wbase.Width/3, Height = window[w].wbase.Height - 42 - MAX_STORE_INV };
-                var bounds2 = new Rectangle{ X = window[w].wbase.Width - storePos.Width, Y = storePos.Y, Width = tile[17].rect.Width + MAX_STORE_INV, Height = storePos.Height };
+                var storePos = new Rectangle{ X = 0, Y = 52, Width = window[w].wbase.Width/3, Height = window[w].wbase.Height - 42 - 40 };
+                var bounds2 = new Rectangle{ X = window[w].wbase.Width - storePos.Width, Y = storePos.Y, Width = tile[17].rect.Width + 40, Height = storePos.Height };
                 var bounds3 = new Rectangle{ X = storePos.X + storePos.Width + 20, Y = storePos.Y, Width = window[w].wbase.Width - storePos.Width - bounds2.Width - 20, Height = storePos.Height };
                 const int marginY = 4;
                 // Six checkbox rows fit the column, with five 4-pixel gaps between them. For
@@ -153,7 +153,7 @@ namespace TalraRio
                                 btn = add_button(8, j, ref br, false, 12, (setting[j].val == 1 ? "X" : ""), 2, w);
                                 button[btn].border_style = 3;
                                 button[btn].tile_stretch[0] = true;
-                                button[btn].tile_alpha[0] = DW_2;
+                                button[btn].tile_alpha[0] = 0.35f;
                                 button[btn].text_color = 6;
                                 button[btn].text_size = 2;
 
@@ -305,7 +305,7 @@ namespace TalraRio
                     if (log_press == 3) RequestReview();
                     font_size = 0;
                     putx = 10;
-                    puty = FISH_TS;
+                    puty = 32f;
                     valtxt = "";
 
                     // Each page shows 19 lines. For example, log_page 2 starts at line 38 and
@@ -441,7 +441,7 @@ namespace TalraRio
                 puty += 48;
 
                 var key_max_x = window[w].wbase.Width - (int)putx * 2;
-                var key_max_y = window[w].wbase.Height - (int)puty - 20 - BTN_REST - 20;
+                var key_max_y = window[w].wbase.Height - (int)puty - 20 - 69 - 20;
                 
                 var key_space = 4;
                 var key_col = 10;
@@ -449,7 +449,7 @@ namespace TalraRio
                 // them. For example, 700 pixels gives (700 - 36) / 10 = 66.
                 key_max_x = (key_max_x - key_space * (key_col - 1)) / key_col;
                 // Keys are taller when a details line is shown above the input field.
-                key_max_y = keyboard_details.Length>0 ? MAX_STORE_INV : TILE_SIZE;
+                key_max_y = keyboard_details.Length>0 ? 40 : TILE_SIZE;
                 
                 var i2 = 0;
                 var x2 = 0;

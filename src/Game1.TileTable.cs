@@ -39,102 +39,98 @@ namespace TalraRio
                 tile[i].frames = 0;
             }
 
-            // Ids 0 to 39 are interface sprites. Several sizes and positions reuse named constants
-            // as plain numbers, so changing one of those constants moves or resizes these
-            // rectangles too.
+            // Ids 0 to 39 are interface sprites.
             new_tile(0, 0, 0, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             // A 3 by 3 block starting at id 1; id 5 inside its range is set again on the next
             // line.
             tile_set(1, TILE_SIZE, TILE_SIZE, 3, 3, TILE_SIZE, TEXTURE_UI);
-            new_tile(5, BTN_FIGHT_AUTO, BTN_FIGHT_AUTO, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
+            new_tile(5, 96, 96, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(10, 160, 64, 32, 32, TEXTURE_UI);
-            new_tile(11, 340, 2, 137, BTN_REST, TEXTURE_UI);
+            new_tile(11, 340, 2, 137, 69, TEXTURE_UI);
             new_tile(12, 3, 50, 10, 10, TEXTURE_UI);
-            new_tile(13, 3, BTN_ITEM_UNEQUIP, 10, 10, TEXTURE_UI);
+            new_tile(13, 3, 65, 10, 10, TEXTURE_UI);
             new_tile(14, 240, 192, TILE_SIZE, 52, TEXTURE_UI);
-            new_tile(15, 484, 2, 137, BTN_REST, TEXTURE_UI);
-            new_tile(16, 628, 2, 137, BTN_REST, TEXTURE_UI);
-            new_tile(17, 772, 2, 137, BTN_REST, TEXTURE_UI);
-            new_tile(18, 340, BTN_FIGHT_RESTART, 137, BTN_REST, TEXTURE_UI);
-            new_tile(19, 484, BTN_FIGHT_RESTART, 137, BTN_REST, TEXTURE_UI);
+            new_tile(15, 484, 2, 137, 69, TEXTURE_UI);
+            new_tile(16, 628, 2, 137, 69, TEXTURE_UI);
+            new_tile(17, 772, 2, 137, 69, TEXTURE_UI);
+            new_tile(18, 340, 98, 137, 69, TEXTURE_UI);
+            new_tile(19, 484, 98, 137, 69, TEXTURE_UI);
             new_tile(20, TILE_SIZE, 240, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
-            new_tile(21, BTN_FIGHT_AUTO, 240, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
+            new_tile(21, 96, 240, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(22, 32, 320, 64, 64, TEXTURE_UI);
             new_tile(23, 3, 80, 10, 10, TEXTURE_UI);
-            new_tile(24, 3, BTN_FIGHT_PAUSE, 10, 10, TEXTURE_UI);
-            new_tile(25, 3, BTN_OPEN_MANAGE, 10, 10, TEXTURE_UI);
+            new_tile(24, 3, 95, 10, 10, TEXTURE_UI);
+            new_tile(25, 3, 110, 10, 10, TEXTURE_UI);
             new_tile(26, 32, 416, 128, 128, TEXTURE_UI);
-            new_tile(27, 320, 192, BTN_FISH_END, 80, TEXTURE_UI);
+            new_tile(27, 320, 192, 120, 80, TEXTURE_UI);
             new_tile(28, 128, 320, 16, 16, TEXTURE_UI);
             new_tile(29, 144, 320, 16, 16, TEXTURE_UI);
-            new_tile(BTN_GET_LIST, 0, 0, 960, 540, TEXTURE_MAIN);
-            new_tile(32, MAX_GRID_SIZE, MAX_GRID_SIZE, 256, 256, TEXTURE_UI);
-            new_tile(BTN_ACTIVE_TEXT_INPUT, 528, 336, TILE_SIZE, 60, TEXTURE_UI);
-            new_tile(BTN_TEXT_CHAR, 480, 336, 32, MAX_STORE_INV, TEXTURE_UI);
-            new_tile(BTN_TEXT_DONE, 576, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
-            new_tile(BTN_RESUME_SAVE_STATE, 624, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
+            new_tile(31, 0, 0, 960, 540, TEXTURE_MAIN);
+            new_tile(32, 512, 512, 256, 256, TEXTURE_UI);
+            new_tile(33, 528, 336, TILE_SIZE, 60, TEXTURE_UI);
+            new_tile(34, 480, 336, 32, 40, TEXTURE_UI);
+            new_tile(35, 576, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
+            new_tile(36, 624, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(37, 672, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(38, 720, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(39, 768, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
 
             // Each digit colour reserves ten ids, one per digit, taken from a 1 by 10 strip on the
             // interface sheet. Code that draws numbers depends on the base ids stored here.
-            NUMBER_PURPLE = MAX_STORE_INV;
+            NUMBER_PURPLE = 40;
             tile_set(NUMBER_PURPLE, 128, 704, 1, 10, 32, TEXTURE_UI);
-            // The green base is 50, so the purple block at MAX_STORE_INV must end before 50 or the
+            // The green base is 50, so the purple block at 40 must end before 50 or the
             // two overlap.
             NUMBER_GREEN = 50;
             tile_set(NUMBER_GREEN, 0, 704, 1, 10, 32, TEXTURE_UI);
             NUMBER_RED = 60;
             tile_set(NUMBER_RED, 32, 704, 1, 10, 32, TEXTURE_UI);
-            NUMBER_BLUE = BTN_OPEN_SAVE;
+            NUMBER_BLUE = 70;
             tile_set(NUMBER_BLUE, 64, 704, 1, 10, 32, TEXTURE_UI);
             NUMBER_WHITE = 80;
-            tile_set(NUMBER_WHITE, BTN_FIGHT_AUTO, 704, 1, 10, 32, TEXTURE_UI);
+            tile_set(NUMBER_WHITE, 96, 704, 1, 10, 32, TEXTURE_UI);
 
-            // Reuses the id BTN_FIGHT_AUTO for a sprite while the same constant is also used as a
-            // coordinate and a size elsewhere; its rectangle is whatever this line sets.
-            new_tile(BTN_FIGHT_AUTO, 800, 288, BTN_FIGHT_AUTO, BTN_FIGHT_AUTO, TEXTURE_UI);
-            new_tile(BTN_FIGHT_OK, 768, BTN_FIGHT_AUTO, 160, 160, TEXTURE_UI);
+            new_tile(96, 800, 288, 96, 96, TEXTURE_UI);
+            new_tile(97, 768, 96, 160, 160, TEXTURE_UI);
 
-            new_tile(BTN_FIGHT_RESTART, 0, 0, 1, 1, TEXTURE_MOBS);
+            new_tile(98, 0, 0, 1, 1, TEXTURE_MOBS);
 
             new_tile(99, 0, 0, 1, 1, TEXTURE_UI);
 
             new_tile(100, 256, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_DISMOUNT, 288, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_LOOT, 320, 448, 32, 32, TEXTURE_TILES);
+            new_tile(101, 288, 448, 32, 32, TEXTURE_TILES);
+            new_tile(102, 320, 448, 32, 32, TEXTURE_TILES);
 
-            new_tile(BTN_EQUIP_PC, 224, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_GOLD, 192, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_SORT, 160, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_OPEN_TINKER, 128, 448, 32, 32, TEXTURE_TILES);
+            new_tile(103, 224, 448, 32, 32, TEXTURE_TILES);
+            new_tile(104, 192, 448, 32, 32, TEXTURE_TILES);
+            new_tile(105, 160, 448, 32, 32, TEXTURE_TILES);
+            new_tile(106, 128, 448, 32, 32, TEXTURE_TILES);
 
-            new_tile(BTN_TINKER_EQUIP, 480, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_TINKER_INV, MAX_GRID_SIZE, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_UPGRADE, MAX_GRID_SIZE, 384, 32, 32, TEXTURE_TILES);
+            new_tile(107, 480, 448, 32, 32, TEXTURE_TILES);
+            new_tile(108, 512, 448, 32, 32, TEXTURE_TILES);
+            new_tile(109, 512, 384, 32, 32, TEXTURE_TILES);
 
-            new_tile(BTN_OPEN_MANAGE, 448, 352, 32, 32, TEXTURE_TILES);
+            new_tile(110, 448, 352, 32, 32, TEXTURE_TILES);
 
-            new_tile(BTN_MANAGE_MOVE, 480, 352, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_MANAGE_DELETE, MAX_GRID_SIZE, 352, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_MANAGE_PC, 416, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_PC_DELETE, 448, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_PC_MOVE, 816, 426, TILE_SIZE, 60, TEXTURE_UI);
-            new_tile(BTN_PC_CREATE, 864, 426, TILE_SIZE, 60, TEXTURE_UI);
+            new_tile(111, 480, 352, 32, 32, TEXTURE_TILES);
+            new_tile(112, 512, 352, 32, 32, TEXTURE_TILES);
+            new_tile(113, 416, 448, 32, 32, TEXTURE_TILES);
+            new_tile(114, 448, 448, 32, 32, TEXTURE_TILES);
+            new_tile(115, 816, 426, TILE_SIZE, 60, TEXTURE_UI);
+            new_tile(116, 864, 426, TILE_SIZE, 60, TEXTURE_UI);
 
-            new_tile(BTN_LOG, 256, MAX_GRID_SIZE, 64, 64, TEXTURE_UI);
-            new_tile(BTN_FISH_ACTION, 320, MAX_GRID_SIZE, 64, 64, TEXTURE_UI);
-            new_tile(BTN_FISH_OK, 384, 448, 32, 32, TEXTURE_TILES);
-            new_tile(BTN_FISH_START, 160, MAX_GRID_SIZE, 32, 32, TEXTURE_TILES);
+            new_tile(117, 256, 512, 64, 64, TEXTURE_UI);
+            new_tile(118, 320, 512, 64, 64, TEXTURE_UI);
+            new_tile(119, 384, 448, 32, 32, TEXTURE_TILES);
+            new_tile(121, 160, 512, 32, 32, TEXTURE_TILES);
 
-            new_tile(BTN_TOGGLE_OPTIONAL_SHOW, 864, 704, 32, 32, TEXTURE_TILES);
-            tile_set(BTN_FIGHT_CAST, 896, 704, 1, 3, 32, TEXTURE_TILES);
+            new_tile(122, 864, 704, 32, 32, TEXTURE_TILES);
+            tile_set(123, 896, 704, 1, 3, 32, TEXTURE_TILES);
 
-            new_tile(BTN_FIGHT_LOG_RENDER, 160, 256, 32, 32, TEXTURE_UI);
-            new_tile(BTN_FIGHT_PARTY_RENDER, 192, 256, 32, 32, TEXTURE_UI);
+            new_tile(126, 160, 256, 32, 32, TEXTURE_UI);
+            new_tile(127, 192, 256, 32, 32, TEXTURE_UI);
 
-            new_tile(128, MAX_GRID_SIZE, 416, 32, 32, TEXTURE_TILES);
+            new_tile(128, 512, 416, 32, 32, TEXTURE_TILES);
             new_tile(129, 384, 416, 32, 32, TEXTURE_TILES);
             new_tile(130, 416, 416, 32, 32, TEXTURE_TILES);
             new_tile(131, 448, 416, 32, 32, TEXTURE_TILES);
@@ -147,7 +143,7 @@ namespace TalraRio
             new_tile(138, 128, 416, 32, 32, TEXTURE_TILES);
             new_tile(139, 160, 416, 32, 32, TEXTURE_TILES);
             new_tile(140, 192, 416, 32, 32, TEXTURE_TILES);
-            new_tile(141, 992, BTN_FIGHT_AUTO, 32, 32, TEXTURE_TILES);
+            new_tile(141, 992, 96, 32, 32, TEXTURE_TILES);
             new_tile(142, 416, 128, 32, 32, TEXTURE_TILES);
             new_tile(143, 416, 352, 32, 32, TEXTURE_TILES);
             new_tile(144, 384, 352, 32, 32, TEXTURE_TILES);
@@ -180,10 +176,10 @@ namespace TalraRio
             new_tile(179, 384, 224, 32, 32, TEXTURE_TILES);
             new_tile(180, 416, 224, 32, 32, TEXTURE_TILES);
 
-            new_tile(181, 480, 336, 32, MAX_STORE_INV, TEXTURE_UI);
-            new_tile(182, 432, 336, 32, MAX_STORE_INV, TEXTURE_UI);
-            new_tile(183, 480, 384, 32, MAX_STORE_INV, TEXTURE_UI);
-            new_tile(184, 432, 384, 32, MAX_STORE_INV, TEXTURE_UI);
+            new_tile(181, 480, 336, 32, 40, TEXTURE_UI);
+            new_tile(182, 432, 336, 32, 40, TEXTURE_UI);
+            new_tile(183, 480, 384, 32, 40, TEXTURE_UI);
+            new_tile(184, 432, 384, 32, 40, TEXTURE_UI);
             new_tile(185, 640, 128, 16, 16, TEXTURE_TILES);
 
             tile_set(186, 448, 704, 1, 10, 32, TEXTURE_UI);
@@ -194,7 +190,7 @@ namespace TalraRio
             new_tile(199, 0, 448, 544, 64, TEXTURE_UI);
             new_tile(200, 0, 128, 64, 64, TEXTURE_TILES);
             new_tile(201, 64, 128, 32, 32, TEXTURE_TILES);
-            new_tile(202, BTN_FIGHT_AUTO, 128, 32, 32, TEXTURE_TILES);
+            new_tile(202, 96, 128, 32, 32, TEXTURE_TILES);
             new_tile(203, 128, 128, 32, 32, TEXTURE_TILES);
             new_tile(204, 64, 160, 32, 32, TEXTURE_TILES);
             new_tile(205, 0, 224, 64, 64, TEXTURE_TILES);
@@ -213,14 +209,14 @@ namespace TalraRio
             PARTICLE_FIREBALL = 215;
             new_tile(PARTICLE_FIREBALL, 64, 288, 32, 32, TEXTURE_TILES);
             PARTICLE_SMOKE = 216;
-            new_tile(PARTICLE_SMOKE, BTN_FIGHT_AUTO, 288, 32, 32, TEXTURE_TILES);
+            new_tile(PARTICLE_SMOKE, 96, 288, 32, 32, TEXTURE_TILES);
 
             new_tile(217, 64, 336, 14, 4, TEXTURE_TILES);
             new_tile(218, 80, 336, 14, 4, TEXTURE_TILES);
             new_tile(219, 32, 224, 16, 16, TEXTURE_TILES);
             new_tile(220, 32, 240, 16, 16, TEXTURE_TILES);
-            new_tile(221, TILE_SIZE, 224, 16, 16, TEXTURE_TILES);
-            new_tile(222, TILE_SIZE, 240, 16, 16, TEXTURE_TILES);
+            new_tile(221, 48, 224, 16, 16, TEXTURE_TILES);
+            new_tile(222, 48, 240, 16, 16, TEXTURE_TILES);
             new_tile(223, 128, 288, 32, 32, TEXTURE_TILES);
 
             // A 6 by 2 block of 16-pixel tiles gives twelve ids, 224 to 235. The eleven colour
@@ -248,12 +244,12 @@ namespace TalraRio
             new_tile(244, 288, 256, 64, 64, TEXTURE_TILES);
             new_tile(245, 352, 256, 64, 64, TEXTURE_TILES);
             new_tile(246, 256, 256, 32, 32, TEXTURE_TILES);
-            new_tile(247, BTN_FIGHT_AUTO, 384, 32, 32, TEXTURE_TILES);
+            new_tile(247, 96, 384, 32, 32, TEXTURE_TILES);
             new_tile(248, 128, 384, 32, 32, TEXTURE_TILES);
             new_tile(249, 256, 288, 32, 32, TEXTURE_TILES);
             // Four-frame animations here use 125f, half the 250f of the two-frame ones.
             tile_set(250, 320, 160, 4, 1, 32, TEXTURE_TILES); animate_tile(250, 4, 125f);
-            tile_set(254, BTN_FIGHT_AUTO, 160, 4, 1, 32, TEXTURE_TILES); animate_tile(254, 4, 125f);
+            tile_set(254, 96, 160, 4, 1, 32, TEXTURE_TILES); animate_tile(254, 4, 125f);
             tile_set(258, 256, 160, 2, 1, 32, TEXTURE_TILES); animate_tile(258, 2, 250f);
 
             new_tile(260, 160, 128, 32, 32, TEXTURE_TILES);
@@ -274,7 +270,7 @@ namespace TalraRio
             new_tile(286, 544, 160, 32, 32, TEXTURE_TILES);
             new_tile(287, 576, 160, 32, 32, TEXTURE_TILES);
             new_tile(288, 576, 192, 32, 32, TEXTURE_TILES);
-            new_tile(289, BTN_FIGHT_AUTO, 320, 32, 32, TEXTURE_TILES);
+            new_tile(289, 96, 320, 32, 32, TEXTURE_TILES);
             new_tile(290, 128, 320, 32, 32, TEXTURE_TILES);
             new_tile(291, 160, 320, 32, 32, TEXTURE_TILES);
             new_tile(292, 192, 320, 32, 32, TEXTURE_TILES);
@@ -289,13 +285,13 @@ namespace TalraRio
             // The block starts below leave no gaps: each start equals the previous start plus
             // columns times rows (310 + 25 = 335, 335 + 25 = 360).
             tile_set(300, 928, 0, 3, 3, 32, TEXTURE_TILES);
-            tile_set(310, 864, BTN_FIGHT_AUTO, 5, 5, 32, TEXTURE_TILES);
+            tile_set(310, 864, 96, 5, 5, 32, TEXTURE_TILES);
             tile_set(335, 864, 256, 5, 5, 32, TEXTURE_TILES);
             tile_set(360, 800, 0, 4, 3, 32, TEXTURE_TILES);
             tile_set(372, 832, 128, 1, 2, 32, TEXTURE_TILES);
             tile_set(374, 768, 384, 4, 1, 32, TEXTURE_TILES); animate_tile(374, 4, 225f);
             tile_set(378, 608, 160, 6, 3, 32, TEXTURE_TILES);
-            new_tile(396, 864, BTN_FIGHT_AUTO, 32, 32, TEXTURE_TILES);
+            new_tile(396, 864, 96, 32, 32, TEXTURE_TILES);
             tile_set(397, 768, 0, 1, 5, 32, TEXTURE_TILES);
             tile_set(402, 832, 416, 3, 3, 32, TEXTURE_TILES);
             tile_set(411, 928, 416, 3, 3, 32, TEXTURE_TILES);
@@ -313,33 +309,31 @@ namespace TalraRio
                 tile[i].frames = 2;
             }
 
-            tile_set(420, 832, MAX_GRID_SIZE, 3, 3, 32, TEXTURE_TILES);
-            tile_set(429, 928, MAX_GRID_SIZE, 3, 3, 32, TEXTURE_TILES);
+            tile_set(420, 832, 512, 3, 3, 32, TEXTURE_TILES);
+            tile_set(429, 928, 512, 3, 3, 32, TEXTURE_TILES);
             tile_set(438, 832, 608, 6, 3, 32, TEXTURE_TILES);
             tile_set(456, 928, 704, 3, 3, 32, TEXTURE_TILES);
             tile_set(465, 448, 128, 2, 1, 32, TEXTURE_TILES);
-            new_tile(467, MAX_GRID_SIZE, 128, 32, 32, TEXTURE_TILES);
+            new_tile(467, 512, 128, 32, 32, TEXTURE_TILES);
             new_tile(468, 544, 128, 32, 32, TEXTURE_TILES);
             tile_set(469, 608, 256, 6, 3, 32, TEXTURE_TILES);
             tile_set(487, 800, 288, 2, 2, 32, TEXTURE_TILES);
             tile_set(491, 800, 224, 2, 1, 32, TEXTURE_TILES);
             new_tile(493, 992, 256, 32, 32, TEXTURE_TILES);
             tile_set(494, 800, 192, 2, 1, 32, TEXTURE_TILES);
-            tile_set(496, 768, MAX_GRID_SIZE, 2, 2, 32, TEXTURE_TILES);
+            tile_set(496, 768, 512, 2, 2, 32, TEXTURE_TILES);
             tile_set(500, 864, 800, 4, 3, 32, TEXTURE_TILES);
-            // Its start uses MAX_GRID_SIZE as an id, so that constant's value decides which ids
-            // this 4 by 3 block fills.
-            tile_set(MAX_GRID_SIZE, 864, 896, 4, 3, 32, TEXTURE_TILES);
+            tile_set(512, 864, 896, 4, 3, 32, TEXTURE_TILES);
             new_tile(524, 800, 160, 32, 32, TEXTURE_TILES);
             new_tile(525, 800, 128, 32, 32, TEXTURE_TILES);
-            new_tile(526, 800, BTN_FIGHT_AUTO, 32, 32, TEXTURE_TILES);
+            new_tile(526, 800, 96, 32, 32, TEXTURE_TILES);
             tile_set(527, 480, 288, 1, 2, 32, TEXTURE_TILES);
-            tile_set(529, MAX_GRID_SIZE, 288, 1, 2, 32, TEXTURE_TILES);
+            tile_set(529, 512, 288, 1, 2, 32, TEXTURE_TILES);
             tile_set(531, 544, 288, 1, 2, 32, TEXTURE_TILES);
             tile_set(533, 544, 352, 1, 2, 32, TEXTURE_TILES);
             tile_set(535, 416, 256, 1, 2, 32, TEXTURE_TILES);
             tile_set(537, 608, 352, 5, 5, 32, TEXTURE_TILES);
-            tile_set(562, 640, MAX_GRID_SIZE, 4, 3, 32, TEXTURE_TILES);
+            tile_set(562, 640, 512, 4, 3, 32, TEXTURE_TILES);
             tile_set(574, 640, 608, 4, 3, 32, TEXTURE_TILES);
             tile_set(586, 704, 704, 5, 5, 32, TEXTURE_TILES);
             tile_set(611, 864, 800, 5, 5, 32, TEXTURE_TILES);
@@ -350,7 +344,7 @@ namespace TalraRio
             tile_set(681, 448, 480, 6, 3, 32, TEXTURE_TILES);
             tile_set(699, 384, 480, 2, 2, 32, TEXTURE_TILES);
             tile_set(703, 576, 32, 6, 3, 32, TEXTURE_TILES);
-            tile_set(721, MAX_GRID_SIZE, 0, 2, 2, 32, TEXTURE_TILES);
+            tile_set(721, 512, 0, 2, 2, 32, TEXTURE_TILES);
             tile_set(722, 384, 0, 4, 1, 32, TEXTURE_TILES); animate_tile(722, 4, 225f);
             tile_set(726, 480, 864, 5, 5, 32, TEXTURE_TILES);
             tile_set(751, 448, 576, 5, 5, 32, TEXTURE_TILES);
@@ -360,7 +354,7 @@ namespace TalraRio
             // sit in the same id run.
             tile_set(794, 832, 672, 6, 3, 32, TEXTURE_CHARS);
             tile_set(812, 768, 672, 2, 2, 32, TEXTURE_CHARS);
-            tile_set(816, MAX_GRID_SIZE, 640, 6, 3, 32, TEXTURE_CHARS);
+            tile_set(816, 512, 640, 6, 3, 32, TEXTURE_CHARS);
             tile_set(834, 704, 672, 2, 2, 32, TEXTURE_CHARS);
             tile_set(838, 608, 576, 1, 2, 32, TEXTURE_TILES);
 
@@ -368,7 +362,7 @@ namespace TalraRio
             new_tile(840, 64, 192, 64, 32, TEXTURE_UI);
             new_tile(841, 128, 192, 64, 32, TEXTURE_UI);
             new_tile(842, 32, 64, 16, 4, TEXTURE_UI);
-            new_tile(843, 32, BTN_OPEN_SELL, 16, 4, TEXTURE_UI);
+            new_tile(843, 32, 68, 16, 4, TEXTURE_UI);
             new_tile(844, 16, 128, 16, 16, TEXTURE_UI);
             new_tile(845, 0, 128, 16, 16, TEXTURE_UI);
             new_tile(846, 0, 144, 16, 16, TEXTURE_UI);
@@ -378,29 +372,29 @@ namespace TalraRio
             new_tile(850, 664, 336, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(851, 296, 576, 64, 64, TEXTURE_UI);
             // Four 3 by 3 blocks of 8-pixel tiles, nine ids each: 852, 861, 870 and 879.
-            tile_set(852, 640, BTN_FIGHT_AUTO, 3, 3, 8, TEXTURE_UI);
-            tile_set(861, 672, BTN_FIGHT_AUTO, 3, 3, 8, TEXTURE_UI);
+            tile_set(852, 640, 96, 3, 3, 8, TEXTURE_UI);
+            tile_set(861, 672, 96, 3, 3, 8, TEXTURE_UI);
             tile_set(870, 672, 128, 3, 3, 8, TEXTURE_UI);
             tile_set(879, 640, 128, 3, 3, 8, TEXTURE_UI);
             new_tile(888, 928, 0, 64, 64, TEXTURE_UI);
             new_tile(889, 992, 0, 32, 32, TEXTURE_UI);
-            new_tile(890, 992, BTN_FIGHT_AUTO, 16, 16, TEXTURE_UI);
-            new_tile(891, 992, BTN_MANAGE_DELETE, 16, 16, TEXTURE_UI);
+            new_tile(890, 992, 96, 16, 16, TEXTURE_UI);
+            new_tile(891, 992, 112, 16, 16, TEXTURE_UI);
             new_tile(892, 992, 128, 16, 16, TEXTURE_UI);
             new_tile(893, 992, 144, 16, 16, TEXTURE_UI);
             new_tile(894, 992, 160, 16, 16, TEXTURE_UI);
-            new_tile(895, 0, 400, BTN_TEXT_CHAR, 22, TEXTURE_UI);
-            new_tile(896, BTN_TEXT_CHAR, 400, BTN_TEXT_CHAR, 22, TEXTURE_UI);
+            new_tile(895, 0, 400, 34, 22, TEXTURE_UI);
+            new_tile(896, 34, 400, 34, 22, TEXTURE_UI);
             new_tile(897, 916, 436, 64, 64, TEXTURE_UI);
-            new_tile(899, BTN_INV_SELL, 392, 16, 16, TEXTURE_UI);
-            new_tile(MAX_FIGHT_TEXT, BTN_FIGHT_DEFEND, 392, 16, 16, TEXTURE_UI);
-            new_tile(901, BTN_GOLD, 392, 16, 16, TEXTURE_UI);
-            new_tile(902, BTN_INV_SELL, 408, 16, 16, TEXTURE_UI);
-            new_tile(903, BTN_FIGHT_DEFEND, 408, 16, 16, TEXTURE_UI);
-            new_tile(904, BTN_GOLD, 408, 16, 16, TEXTURE_UI);
+            new_tile(899, 72, 392, 16, 16, TEXTURE_UI);
+            new_tile(900, 88, 392, 16, 16, TEXTURE_UI);
+            new_tile(901, 104, 392, 16, 16, TEXTURE_UI);
+            new_tile(902, 72, 408, 16, 16, TEXTURE_UI);
+            new_tile(903, 88, 408, 16, 16, TEXTURE_UI);
+            new_tile(904, 104, 408, 16, 16, TEXTURE_UI);
             new_tile(905, 728, 432, 32, 32, TEXTURE_UI);
             new_tile(906, 776, 432, 32, 32, TEXTURE_UI);
-            new_tile(907, BTN_LOAD_NOW, 425, 18, 18, TEXTURE_UI);
+            new_tile(907, 74, 425, 18, 18, TEXTURE_UI);
             new_tile(908, 912, 384, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(909, 912, 432, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
             new_tile(910, 960, 384, TILE_SIZE, TILE_SIZE, TEXTURE_UI);
@@ -413,15 +407,14 @@ namespace TalraRio
 
             new_tile(950, 0, 0, 700, 400, TEXTURE_SCENE_GRASS);
 
-            new_tile(958, 322, 642, 188, BTN_FIGHT_MEMBER_RESET, TEXTURE_CHARS);
+            new_tile(958, 322, 642, 188, 124, TEXTURE_CHARS);
 
-            // MAX_DISP is used as the starting id for a 3 by 4 block.
-            tile_set(MAX_DISP, 672, 0, 3, 4, 32, TEXTURE_TILES);
+            tile_set(1000, 672, 0, 3, 4, 32, TEXTURE_TILES);
             tile_set(1012, 0, 256, 3, 1, 32, TEXTURE_TILES);
             tile_set(1016, 64, 352, 4, 1, 32, TEXTURE_TILES);
-            tile_set(1020, BTN_FIGHT_AUTO, 256, 3, 1, 32, TEXTURE_TILES);
+            tile_set(1020, 96, 256, 3, 1, 32, TEXTURE_TILES);
             tile_set(1024, 0, 544, 3, 1, 32, TEXTURE_TILES);
-            tile_set(1028, BTN_FIGHT_AUTO, 544, 3, 1, 32, TEXTURE_TILES);
+            tile_set(1028, 96, 544, 3, 1, 32, TEXTURE_TILES);
 
             new_tile(1300, 64, 416, 64, 64, TEXTURE_TILES);
             new_tile(1301, 160, 384, 32, 32, TEXTURE_TILES);
@@ -433,17 +426,17 @@ namespace TalraRio
             new_tile(1307, 224, 160, 32, 32, TEXTURE_TILES);
 
             new_tile(1308, 448, 192, 64, 64, TEXTURE_UI);
-            tile_set(1309, BTN_FIGHT_AUTO, 64, 7, 1, 64, TEXTURE_TILES);
+            tile_set(1309, 96, 64, 7, 1, 64, TEXTURE_TILES);
 
             new_tile(1323, 768, 224, 224, 64, TEXTURE_UI);
 
-            new_tile(1324, BTN_FIGHT_AUTO, 64, 64, 64, TEXTURE_TILES);
+            new_tile(1324, 96, 64, 64, 64, TEXTURE_TILES);
             // Sets the draw origin to the bottom-left of the 64 by 64 tile (0, 63), so the sprite
             // is anchored at its base.
             tile[1324].cx = 0f;
             tile[1324].cy = 63f;
 
-            new_tile(1325, 1, 1, 698, BTN_FIGHT_LOG_RENDER, TEXTURE_SCENE_WATER);
+            new_tile(1325, 1, 1, 698, 126, TEXTURE_SCENE_WATER);
             new_tile(1326, 1, 130, 698, 268, TEXTURE_SCENE_WATER);
 
             new_tile(1327, 128, 32, 32, 32, TEXTURE_TILES);
@@ -453,7 +446,7 @@ namespace TalraRio
             tile[1328].cy = 24f;
             new_tile(1329, 32, 32, 32, 32, TEXTURE_TILES);
             new_tile(1330, 64, 32, 32, 32, TEXTURE_TILES);
-            new_tile(1331, BTN_FIGHT_AUTO, 32, 32, 32, TEXTURE_TILES);
+            new_tile(1331, 96, 32, 32, 32, TEXTURE_TILES);
             tile_set(1332, 0, 64, 3, 2, 32, TEXTURE_TILES);
             new_tile(1338, 384, 576, 64, 64, TEXTURE_UI);
             tile_set(1350, 0, 0, 4, 1, 32, TEXTURE_TILES);
@@ -473,24 +466,24 @@ namespace TalraRio
             tile_set(ELEM_ICONS, 160, 672, 10, 1, 32, TEXTURE_UI);
 
             new_tile(1500, 64, 224, 32, 32, TEXTURE_TILES);
-            new_tile(1501, BTN_FIGHT_AUTO, 224, 32, 32, TEXTURE_TILES);
+            new_tile(1501, 96, 224, 32, 32, TEXTURE_TILES);
             new_tile(1502, 128, 224, 32, 32, TEXTURE_TILES);
             new_tile(1503, 160, 224, 32, 32, TEXTURE_TILES);
             new_tile(1504, 192, 224, 32, 32, TEXTURE_TILES);
             new_tile(1505, 224, 224, 32, 32, TEXTURE_TILES);
             new_tile(1506, 256, 224, 32, 32, TEXTURE_TILES);
-            new_tile(1507, 192, MAX_GRID_SIZE, 64, 64, TEXTURE_UI);
+            new_tile(1507, 192, 512, 64, 64, TEXTURE_UI);
             new_tile(1509, 192, 480, 32, 32, TEXTURE_TILES);
             new_tile(1510, 64, 224, 32, 32, TEXTURE_TILES);
-            new_tile(1511, BTN_FIGHT_AUTO, 224, 32, 32, TEXTURE_TILES);
+            new_tile(1511, 96, 224, 32, 32, TEXTURE_TILES);
             new_tile(1512, 576, 224, 32, 32, TEXTURE_TILES);
             new_tile(1513, 576, 256, 32, 32, TEXTURE_TILES);
             new_tile(1514, 64, 480, 32, 32, TEXTURE_TILES);
-            new_tile(1515, BTN_FIGHT_AUTO, 480, 32, 32, TEXTURE_TILES);
+            new_tile(1515, 96, 480, 32, 32, TEXTURE_TILES);
             new_tile(1516, 128, 480, 32, 32, TEXTURE_TILES);
             new_tile(1517, 160, 480, 32, 32, TEXTURE_TILES);
-            new_tile(1518, 64, MAX_GRID_SIZE, 32, 32, TEXTURE_TILES);
-            new_tile(1519, BTN_FIGHT_AUTO, MAX_GRID_SIZE, 32, 32, TEXTURE_TILES);
+            new_tile(1518, 64, 512, 32, 32, TEXTURE_TILES);
+            new_tile(1519, 96, 512, 32, 32, TEXTURE_TILES);
 
             // Each item range is 14 tiles from the terrain sheet followed by 6 from the item
             // sheet, 20 ids in all.
@@ -578,7 +571,7 @@ namespace TalraRio
             tile_set(1680, 0, 960, 14, 1, 32, TEXTURE_TILES);
             tile_set(1694, 0, 384, 6, 1, 32, TEXTURE_ITEMS);
             tile_set(1860, 0, 672, 14, 1, 32, TEXTURE_TILES);
-            tile_set(1874, 0, BTN_FIGHT_AUTO, 6, 1, 32, TEXTURE_ITEMS);
+            tile_set(1874, 0, 96, 6, 1, 32, TEXTURE_ITEMS);
             tile_set(1880, 0, 704, 14, 1, 32, TEXTURE_TILES);
             tile_set(1894, 0, 128, 6, 1, 32, TEXTURE_ITEMS);
             tile_set(1900, 0, 736, 14, 1, 32, TEXTURE_TILES);
@@ -647,12 +640,12 @@ namespace TalraRio
 
             tile_set(2080, 192, 416, 20, 1, 32, TEXTURE_ITEMS);
             tile_set(2100, 192, 384, 20, 1, 32, TEXTURE_ITEMS);
-            tile_set(2120, 192, BTN_FIGHT_AUTO, 20, 1, 32, TEXTURE_ITEMS);
+            tile_set(2120, 192, 96, 20, 1, 32, TEXTURE_ITEMS);
             tile_set(2140, 192, 128, 20, 1, 32, TEXTURE_ITEMS);
             tile_set(2160, 192, 160, 20, 1, 32, TEXTURE_ITEMS);
             tile_set(2180, 192, 192, 20, 1, 32, TEXTURE_ITEMS);
 
-            new_tile(2499, 128, MAX_GRID_SIZE, 32, 32, TEXTURE_TILES);
+            new_tile(2499, 128, 512, 32, 32, TEXTURE_TILES);
             new_tile(2500, 256, 0, 32, 32, TEXTURE_TILES);
             new_tile(2501, 288, 0, 32, 32, TEXTURE_TILES);
             new_tile(2502, 320, 0, 32, 32, TEXTURE_TILES);
@@ -667,8 +660,8 @@ namespace TalraRio
 
             // Elements 1 to 9 each get sixteen 16-pixel effect frames, one sheet row per element,
             // starting at y 880 and moving down by 16. Element 0 gets no effect_tile from this
-            // loop. After the loop i = MAX_EFFECT + 144.
-            i = MAX_EFFECT;
+            // loop. After the loop i = 3144.
+            i = 3000;
             int row = 880;
             for (counter = 1; counter < 10; counter++)
             {
@@ -683,13 +676,12 @@ namespace TalraRio
             tile_set(i, 576, 736, 16, 6, 16, TEXTURE_CHARS);
 
             // Monster sprites have their own sizes and offsets taken straight from the monster
-            // sheet. Some positions and sizes are named constants used as numbers, so changing
-            // those constants moves these rectangles.
+            // sheet.
             new_tile(3300, 0, 0, 45, 29, TEXTURE_MOBS);
-            new_tile(3301, 0, BTN_FIGHT_MAGIC, 45, 29, TEXTURE_MOBS);
+            new_tile(3301, 0, 87, 45, 29, TEXTURE_MOBS);
             new_tile(3302, 0, 59, 58, 28, TEXTURE_MOBS);
             new_tile(3303, 0, 30, 45, 29, TEXTURE_MOBS);
-            new_tile(3304, 0, BTN_PC_CREATE, 45, 58, TEXTURE_MOBS);
+            new_tile(3304, 0, 116, 45, 58, TEXTURE_MOBS);
             new_tile(3305, 0, 174, 55, 58, TEXTURE_MOBS);
             new_tile(3306, 0, 349, 56, 50, TEXTURE_MOBS);
             new_tile(3307, 0, 317, 50, 32, TEXTURE_MOBS);
@@ -697,7 +689,7 @@ namespace TalraRio
             new_tile(3309, 0, 232, 61, TILE_SIZE, TEXTURE_MOBS);
             new_tile(3310, 0, 399, 54, 46, TEXTURE_MOBS);
             new_tile(3311, 0, 445, 26, 46, TEXTURE_MOBS);
-            new_tile(3312, 45, BTN_PC_CREATE, 45, 58, TEXTURE_MOBS);
+            new_tile(3312, 45, 116, 45, 58, TEXTURE_MOBS);
             new_tile(3313, 0, 491, 59, 50, TEXTURE_MOBS);
             new_tile(3314, 0, 541, 43, 46, TEXTURE_MOBS);
             new_tile(3315, 0, 587, 38, 54, TEXTURE_MOBS);
@@ -706,42 +698,42 @@ namespace TalraRio
             new_tile(3318, 0, 747, 51, 56, TEXTURE_MOBS);
             new_tile(3319, 0, 803, 53, 58, TEXTURE_MOBS);
             new_tile(3320, 0, 861, 43, 58, TEXTURE_MOBS);
-            new_tile(3321, 0, 919, BTN_INV_BUY, 44, TEXTURE_MOBS);
+            new_tile(3321, 0, 919, 71, 44, TEXTURE_MOBS);
             new_tile(3322, 0, 963, 61, 58, TEXTURE_MOBS);
 
             new_tile(3323, 320, 0, 54, 52, TEXTURE_MOBS);
             new_tile(3324, 320, 52, 55, 61, TEXTURE_MOBS);
-            new_tile(3325, 320, BTN_MANAGE_PC, 59, 59, TEXTURE_MOBS);
-            new_tile(3326, 320, 172, BTN_TEXT_CHAR, 56, TEXTURE_MOBS);
+            new_tile(3325, 320, 113, 59, 59, TEXTURE_MOBS);
+            new_tile(3326, 320, 172, 34, 56, TEXTURE_MOBS);
             new_tile(3327, 320, 228, 44, 56, TEXTURE_MOBS);
             new_tile(3328, 320, 284, 61, 62, TEXTURE_MOBS);
             new_tile(3329, 320, 346, 59, 62, TEXTURE_MOBS);
             new_tile(3330, 320, 408, 60, 60, TEXTURE_MOBS);
-            new_tile(3331, 320, 468, BTN_SAVE_NOW, BTN_FIGHT_RUN, TEXTURE_MOBS);
-            new_tile(3332, 320, 553, BTN_REST_NOW, BTN_FIGHT_RUN, TEXTURE_MOBS);
-            new_tile(3333, 90, BTN_PC_CREATE, 45, 58, TEXTURE_MOBS);
+            new_tile(3331, 320, 468, 73, 85, TEXTURE_MOBS);
+            new_tile(3332, 320, 553, 75, 85, TEXTURE_MOBS);
+            new_tile(3333, 90, 116, 45, 58, TEXTURE_MOBS);
             new_tile(3334, 320, 638, 47, 52, TEXTURE_MOBS);
-            new_tile(3335, 320, 690, 61, BTN_EXIT, TEXTURE_MOBS);
+            new_tile(3335, 320, 690, 61, 49, TEXTURE_MOBS);
             new_tile(3336, 320, 739, 62, 63, TEXTURE_MOBS);
-            new_tile(3337, 320, 802, BTN_TARGET, 60, TEXTURE_MOBS);
-            new_tile(3338, 320, 862, 64, BTN_LOAD_NOW, TEXTURE_MOBS);
+            new_tile(3337, 320, 802, 66, 60, TEXTURE_MOBS);
+            new_tile(3338, 320, 862, 64, 74, TEXTURE_MOBS);
             new_tile(3339, 320, 936, 43, 58, TEXTURE_MOBS);
 
             new_tile(3340, 608, 0, 44, 59, TEXTURE_MOBS);
             new_tile(3341, 608, 59, 60, 54, TEXTURE_MOBS);
-            new_tile(3342, 608, BTN_MANAGE_PC, 63, 63, TEXTURE_MOBS);
+            new_tile(3342, 608, 113, 63, 63, TEXTURE_MOBS);
             new_tile(3343, 608, 176, 37, 37, TEXTURE_MOBS);
             new_tile(3344, 382, 739, 62, 63, TEXTURE_MOBS);
             new_tile(3345, 608, 213, 60, 58, TEXTURE_MOBS);
             new_tile(3346, 668, 213, 60, 58, TEXTURE_MOBS);
             new_tile(3347, 728, 213, 60, 58, TEXTURE_MOBS);
             new_tile(3348, 788, 213, 60, 58, TEXTURE_MOBS);
-            new_tile(3349, 608, 271, BTN_FIGHT_NOTHING, BTN_FIGHT_OK, TEXTURE_MOBS);
-            new_tile(3350, 608, 610, 56, BTN_ITEM_UNEQUIP, TEXTURE_MOBS);
-            new_tile(3351, 608, 675, BTN_INV_BUY, BTN_STATUS, TEXTURE_MOBS);
+            new_tile(3349, 608, 271, 89, 97, TEXTURE_MOBS);
+            new_tile(3350, 608, 610, 56, 65, TEXTURE_MOBS);
+            new_tile(3351, 608, 675, 71, 76, TEXTURE_MOBS);
             new_tile(3352, 61, 232, 61, TILE_SIZE, TEXTURE_MOBS);
             new_tile(3353, 37, 280, 37, 37, TEXTURE_MOBS);
-            new_tile(3354, BTN_INV_BUY, 919, BTN_INV_BUY, 44, TEXTURE_MOBS);
+            new_tile(3354, 71, 919, 71, 44, TEXTURE_MOBS);
             new_tile(3355, 608, 496, 58, 59, TEXTURE_MOBS);
             new_tile(3356, 367, 638, 47, 52, TEXTURE_MOBS);
             new_tile(3357, 652, 0, 44, 59, TEXTURE_MOBS);
@@ -754,56 +746,56 @@ namespace TalraRio
             new_tile(3364, 608, 368, 64, 64, TEXTURE_MOBS);
             new_tile(3365, 608, 879, 64, TILE_SIZE, TEXTURE_MOBS);
             new_tile(3366, 608, 817, 58, 62, TEXTURE_MOBS);
-            new_tile(3367, 608, 927, BTN_INV_BUY, BTN_OPEN_SELL, TEXTURE_MOBS);
-            new_tile(3368, 904, 59, BTN_FISH_END, BTN_FIGHT_LOG_RENDER, TEXTURE_MOBS);
+            new_tile(3367, 608, 927, 71, 68, TEXTURE_MOBS);
+            new_tile(3368, 904, 59, 120, 126, TEXTURE_MOBS);
             new_tile(3369, 885, 185, 139, 141, TEXTURE_MOBS);
-            new_tile(3370, 375, 0, BTN_NOTICE, BTN_SPELL_REMOVE, TEXTURE_MOBS);
+            new_tile(3370, 375, 0, 81, 93, TEXTURE_MOBS);
             new_tile(3371, 58, 0, 50, 64, TEXTURE_MOBS);
-            new_tile(3372, 379, BTN_SPELL_REMOVE, BTN_REST_NOW, BTN_STATUS, TEXTURE_MOBS);
-            new_tile(3373, 228, 412, BTN_FIGHT_USE, BTN_FIGHT_PAUSE, TEXTURE_MOBS);
-            new_tile(3374, 56, 317, BTN_FIGHT_USE, BTN_FIGHT_PAUSE, TEXTURE_MOBS);
-            new_tile(3375, 228, 317, BTN_FIGHT_USE, BTN_FIGHT_PAUSE, TEXTURE_MOBS);
-            new_tile(3376, 142, 317, BTN_FIGHT_USE, BTN_FIGHT_PAUSE, TEXTURE_MOBS);
-            new_tile(3377, 141, 412, BTN_FIGHT_USE, BTN_FIGHT_ATTACK, TEXTURE_MOBS);
-            new_tile(3378, 250, 507, BTN_REST, BTN_FIGHT_USE, TEXTURE_MOBS);
-            new_tile(3379, 181, 507, BTN_REST, BTN_FIGHT_USE, TEXTURE_MOBS);
+            new_tile(3372, 379, 93, 75, 76, TEXTURE_MOBS);
+            new_tile(3373, 228, 412, 86, 95, TEXTURE_MOBS);
+            new_tile(3374, 56, 317, 86, 95, TEXTURE_MOBS);
+            new_tile(3375, 228, 317, 86, 95, TEXTURE_MOBS);
+            new_tile(3376, 142, 317, 86, 95, TEXTURE_MOBS);
+            new_tile(3377, 141, 412, 86, 84, TEXTURE_MOBS);
+            new_tile(3378, 250, 507, 69, 86, TEXTURE_MOBS);
+            new_tile(3379, 181, 507, 69, 86, TEXTURE_MOBS);
             new_tile(3380, 56, 175, TILE_SIZE, 57, TEXTURE_MOBS);
-            new_tile(3381, BTN_TINKER_INV, 0, 59, 63, TEXTURE_MOBS);
+            new_tile(3381, 108, 0, 59, 63, TEXTURE_MOBS);
             new_tile(3382, 167, 0, 59, 60, TEXTURE_MOBS);
             new_tile(3383, 226, 0, 57, 56, TEXTURE_MOBS);
-            new_tile(3384, 236, 593, BTN_FIGHT_ATTACK, BTN_FIGHT_AUTO, TEXTURE_MOBS);
-            new_tile(3385, 152, 593, BTN_FIGHT_ATTACK, BTN_FIGHT_AUTO, TEXTURE_MOBS);
+            new_tile(3384, 236, 593, 84, 96, TEXTURE_MOBS);
+            new_tile(3385, 152, 593, 84, 96, TEXTURE_MOBS);
             new_tile(3386, 58, 64, 57, 52, TEXTURE_MOBS);
-            new_tile(3387, BTN_PC_MOVE, 64, 44, 52, TEXTURE_MOBS);
-            new_tile(3388, BTN_GOLD, 176, TILE_SIZE, 57, TEXTURE_MOBS);
-            new_tile(3389, BTN_LOAD_NOW, 282, TILE_SIZE, BTN_TEXT_DONE, TEXTURE_MOBS);
+            new_tile(3387, 115, 64, 44, 52, TEXTURE_MOBS);
+            new_tile(3388, 104, 176, TILE_SIZE, 57, TEXTURE_MOBS);
+            new_tile(3389, 74, 282, TILE_SIZE, 35, TEXTURE_MOBS);
             new_tile(3390, 131, 496, 50, 62, TEXTURE_MOBS);
             new_tile(3391, 167, 60, 53, 56, TEXTURE_MOBS);
             new_tile(3392, 225, 55, 56, 55, TEXTURE_MOBS);
-            new_tile(3393, 241, 689, BTN_EQUIP, BTN_SPELL_REMOVE, TEXTURE_MOBS);
-            new_tile(3394, 231, 223, BTN_FIGHT_NOTHING, BTN_SPELL_FORGET, TEXTURE_MOBS);
+            new_tile(3393, 241, 689, 79, 93, TEXTURE_MOBS);
+            new_tile(3394, 231, 223, 89, 94, TEXTURE_MOBS);
             new_tile(3395, 268, 161, 52, 62, TEXTURE_MOBS);
             new_tile(3396, 171, 268, 60, 52, TEXTURE_MOBS);
             new_tile(3397, 206, 166, 62, 57, TEXTURE_MOBS);
             new_tile(3398, 354, 172, 44, 52, TEXTURE_MOBS);
             new_tile(3399, 892, 326, 132, 144, TEXTURE_MOBS);
-            new_tile(3400, 284, 0, BTN_RESUME_SAVE_STATE, 54, TEXTURE_MOBS);
-            new_tile(3401, 135, BTN_PC_CREATE, 43, 59, TEXTURE_MOBS);
-            new_tile(3402, BTN_TOGGLE_OPTIONAL_SHOW, 260, BTN_EXIT, 56, TEXTURE_MOBS);
+            new_tile(3400, 284, 0, 36, 54, TEXTURE_MOBS);
+            new_tile(3401, 135, 116, 43, 59, TEXTURE_MOBS);
+            new_tile(3402, 122, 260, 49, 56, TEXTURE_MOBS);
             new_tile(3403, 43, 541, 43, 52, TEXTURE_MOBS);
-            new_tile(3404, BTN_FIGHT_USE, 541, 51, BTN_EXIT, TEXTURE_MOBS);
+            new_tile(3404, 86, 541, 51, 49, TEXTURE_MOBS);
             new_tile(3405, 379, 346, 52, 61, TEXTURE_MOBS);
-            new_tile(3406, 274, BTN_MANAGE_MOVE, 46, BTN_EXIT, TEXTURE_MOBS);
-            new_tile(3407, 225, BTN_OPEN_MANAGE, BTN_EXIT, 53, TEXTURE_MOBS);
+            new_tile(3406, 274, 111, 46, 49, TEXTURE_MOBS);
+            new_tile(3407, 225, 110, 49, 53, TEXTURE_MOBS);
             new_tile(3408, 364, 227, 55, 57, TEXTURE_MOBS);
             new_tile(3409, 398, 174, 50, 50, TEXTURE_MOBS);
             new_tile(3410, 26, 445, 52, 47, TEXTURE_MOBS);
             new_tile(3411, 47, 686, 47, 61, TEXTURE_MOBS);
             new_tile(3412, 38, 592, 60, 50, TEXTURE_MOBS);
-            new_tile(3413, BTN_SPELL_FORGET, 691, 64, 56, TEXTURE_MOBS);
+            new_tile(3413, 94, 691, 64, 56, TEXTURE_MOBS);
             new_tile(3414, 448, 169, 53, 47, TEXTURE_MOBS);
             new_tile(3415, 281, 55, 39, 52, TEXTURE_MOBS);
-            new_tile(3416, 501, 169, MAX_STORE_INV, 56, TEXTURE_MOBS);
+            new_tile(3416, 501, 169, 40, 56, TEXTURE_MOBS);
             new_tile(3417, 419, 224, 53, 56, TEXTURE_MOBS);
             new_tile(3418, 472, 225, 39, 53, TEXTURE_MOBS);
             new_tile(3419, 152, 175, 54, 56, TEXTURE_MOBS);
@@ -811,18 +803,18 @@ namespace TalraRio
             new_tile(3421, 511, 225, 45, 53, TEXTURE_MOBS);
             new_tile(3422, 557, 225, 50, 53, TEXTURE_MOBS);
             new_tile(3423, 558, 278, 50, 53, TEXTURE_MOBS);
-            new_tile(3424, 697, 271, BTN_FIGHT_START, BTN_FIGHT_ATTACK, TEXTURE_MOBS);
+            new_tile(3424, 697, 271, 82, 84, TEXTURE_MOBS);
             new_tile(3425, 779, 271, 90, 90, TEXTURE_MOBS);
-            new_tile(3426, 808, 361, BTN_FIGHT_ATTACK, BTN_REST, TEXTURE_MOBS);
-            new_tile(3427, 744, 361, 64, BTN_LOAD_NOW, TEXTURE_MOBS);
-            new_tile(3428, 806, 430, BTN_FIGHT_USE, 80, TEXTURE_MOBS);
-            new_tile(3429, 671, 368, BTN_INV_BUY, BTN_FIGHT_DEFEND, TEXTURE_MOBS);
+            new_tile(3426, 808, 361, 84, 69, TEXTURE_MOBS);
+            new_tile(3427, 744, 361, 64, 74, TEXTURE_MOBS);
+            new_tile(3428, 806, 430, 86, 80, TEXTURE_MOBS);
+            new_tile(3429, 671, 368, 71, 88, TEXTURE_MOBS);
             new_tile(3430, 443, 284, 53, 62, TEXTURE_MOBS);
 
             new_tile(3781, 320, 768, 256, 256, TEXTURE_CHARS);
             new_tile(3782, 256, 480, 32, 32, TEXTURE_TILES);
             new_tile(3783, 0, 640, 32, 32, TEXTURE_CHARS);
-            new_tile(3784, 192, MAX_GRID_SIZE, 64, 64, TEXTURE_TILES);
+            new_tile(3784, 192, 512, 64, 64, TEXTURE_TILES);
             new_tile(3785, 0, 724, 300, 300, TEXTURE_CHARS);
             new_tile(3786, 0, 584, 200, TILE_SIZE, TEXTURE_UI);
             new_tile(3787, 704, 0, 32, 32, TEXTURE_TILES);
@@ -831,7 +823,7 @@ namespace TalraRio
             tile_set(3788, 864, 0, 3, 4, 32, TEXTURE_CHARS);
 
             // Nine characters, each a 4-row by 3-column grid of 32-pixel frames, 108 ids from 3800
-            // to 3907. Each character's x offset steps by BTN_FIGHT_AUTO.
+            // to 3907. Each character's x offset steps by 96.
             counter = 3800;
             for (int l = 1; l < 10; l++)
             {
@@ -839,7 +831,7 @@ namespace TalraRio
                 {
                     for (int k = 0; k < 3; k++)
                     {
-                        new_tile(counter, k * 32 + (l - 1) * BTN_FIGHT_AUTO, m * 32, 32, 32, TEXTURE_CHARS);
+                        new_tile(counter, k * 32 + (l - 1) * 96, m * 32, 32, 32, TEXTURE_CHARS);
                         counter++;
                     }
                 }
@@ -857,7 +849,7 @@ namespace TalraRio
                     {
                         for (int k = 0; k < 3; k++)
                         {
-                            new_tile(counter, m * BTN_FIGHT_AUTO + k * 32, 128 + l * 128 + n * 32, 32, 32, TEXTURE_CHARS);
+                            new_tile(counter, m * 96 + k * 32, 128 + l * 128 + n * 32, 32, 32, TEXTURE_CHARS);
                             counter++;
                         }
                     }
@@ -865,7 +857,7 @@ namespace TalraRio
             }
 
             // counter is not reset here, so this extra band of ten characters continues at 4280
-            // and ends at 4399. Its rows start at MAX_GRID_SIZE rather than 128 + l*128.
+            // and ends at 4399. Its rows start at 512 rather than 128 + l*128.
             for (int l = 0; l < 1; l++)
             {
                 for (int m = 0; m < 10; m++)
@@ -874,7 +866,7 @@ namespace TalraRio
                     {
                         for (int k = 0; k < 3; k++)
                         {
-                            new_tile(counter, m * BTN_FIGHT_AUTO + k * 32, MAX_GRID_SIZE + l * 128 + n * 32, 32, 32, TEXTURE_CHARS);
+                            new_tile(counter, m * 96 + k * 32, 512 + l * 128 + n * 32, 32, 32, TEXTURE_CHARS);
                             counter++;
                         }
                     }

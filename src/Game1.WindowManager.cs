@@ -166,7 +166,7 @@ namespace TalraRio
                 if (eff_type == 1)
                 {
                     this.disp[i].loc.showing_rot = true;
-                    this.disp[i].loc.spin_ps = BASE_W;
+                    this.disp[i].loc.spin_ps = 800f;
                 }
 
                 this.disp[i].loc.fade_in = false;
@@ -191,7 +191,7 @@ namespace TalraRio
                 else if (eff_type == 4)
                 {
                     this.disp[i].trail = PARTICLE_SMOKE;
-                    this.disp[i].trail_alpha = DW_1;
+                    this.disp[i].trail_alpha = 0.65f;
                 }
 
                 // The handshake fields let a projectile hold until a thread starts and signal
@@ -218,7 +218,7 @@ namespace TalraRio
                     this.disp[i].loc.move_angle = 300 + 120.0f / val3 / 2 + tot * (120.0f / val3);
                     this.disp[i].loc.acc.y = 180;
                     this.disp[i].trail = 216;
-                    this.disp[i].trail_alpha = DW_1;
+                    this.disp[i].trail_alpha = 0.65f;
                     this.disp[i].world = true;
                     this.disp[i].loc.fade_in = false;
                     this.disp[i].will_trigger_thread_when_done =
@@ -242,7 +242,7 @@ namespace TalraRio
                     this.disp[i].trail = 216;
                     this.disp[i].loc.showing_rot = true;
                     this.disp[i].loc.spin_ps = this.random.Next() % 400;
-                    this.disp[i].trail_alpha = DW_1;
+                    this.disp[i].trail_alpha = 0.65f;
                     this.disp[i].world = true;
                     this.disp[i].loc.fade_in = false;
                     this.disp[i].will_trigger_thread_when_done =

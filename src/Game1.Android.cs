@@ -63,7 +63,7 @@ public partial class Game1 : Game
                 chat_y = renderChat.Height - 6;
             }
             vector.Y -= 6f;
-            if (vector.Y < (float)num4)
+            if (vector.Y < num4)
             {
                 chat_y -= num4;
             }
@@ -90,17 +90,17 @@ public partial class Game1 : Game
                     float num9;
                     if (width < num7)
                     {
-                        num9 = (float)num4 / (float)num7;
-                        num7 = (int)((float)num7 * num9);
+                        num9 = num4 / (float)num7;
+                        num7 = (int)(num7 * num9);
                         num8 = 0;
                     }
                     else
                     {
-                        num9 = (float)num4 / (float)width;
-                        num7 = (int)((float)num7 * num9);
-                        num8 = (int)((float)num4 / 2f) - num7 / 2;
+                        num9 = num4 / (float)width;
+                        num7 = (int)(num7 * num9);
+                        num8 = (int)(num4 / 2f) - num7 / 2;
                     }
-                    width = (int)((float)width * num9);
+                    width = (int)(width * num9);
                     spriteBatch.Draw(texture[tile[num6].texture], new Rectangle(num2 + num5, chat_y + num8 + 3, width, num7), tile[num6].rect, Color.White);
                     num5 += width;
                 }
@@ -325,7 +325,7 @@ public partial class Game1 : Game
                 cloud[i].y = vector2.y;
                 cloud[i].rot = random.Next() % 360;
                 cloud[i].speed = random.Next() % 50 + 10;
-                cloud[i].alpha = (float)(random.Next() % 25 + 15) / 100f;
+                cloud[i].alpha = (random.Next() % 25 + 15) / 100f;
                 cloud[i].dur = 0f;
             }
         }
@@ -527,7 +527,7 @@ public partial class Game1 : Game
                             {
                                 continue;
                             }
-                            if (npc[num7].push || (float)Math.Abs(num19 - npc[num7].x) <= (float)npc[num7].r && (float)Math.Abs(num20 - npc[num7].y) <= (float)npc[num7].r)
+                            if (npc[num7].push || Math.Abs(num19 - npc[num7].x) <= (float)npc[num7].r && Math.Abs(num20 - npc[num7].y) <= (float)npc[num7].r)
                             {
                                 if (!(grid[num19, num20].speed_mod >= 1f) || grid[num19, num20].solid != 0 || grid[num19, num20].npc != 0 || (num19 >= num9 && num19 <= num11 && num20 >= num10 && num20 <= num12))
                                 {
@@ -555,7 +555,7 @@ public partial class Game1 : Game
                     }
                 }
             }
-            if ((npc[num7].solid == 0 || npc[num7].reach > 0) && party.vehicle != 2 && npc[num7].status != 0 && ((float)Math.Abs(num9 - npc[num7].grid_x) <= (float)npc[num7].reach || (float)Math.Abs(num11 - npc[num7].grid_x) <= (float)npc[num7].reach) && ((float)Math.Abs(num10 - npc[num7].grid_y) <= (float)npc[num7].reach || (float)Math.Abs(num12 - npc[num7].grid_y) <= (float)npc[num7].reach))
+            if ((npc[num7].solid == 0 || npc[num7].reach > 0) && party.vehicle != 2 && npc[num7].status != 0 && (Math.Abs(num9 - npc[num7].grid_x) <= (float)npc[num7].reach || Math.Abs(num11 - npc[num7].grid_x) <= (float)npc[num7].reach) && (Math.Abs(num10 - npc[num7].grid_y) <= (float)npc[num7].reach || Math.Abs(num12 - npc[num7].grid_y) <= (float)npc[num7].reach))
             {
                 num8++;
                 if (party.last_npc != num7 && num8 == 1)
@@ -601,7 +601,7 @@ public partial class Game1 : Game
         {
             if (party.next_fight < 1f)
             {
-                party.next_fight = party.moved + (float)((random.Next() % (tiles_per_fight * 2) + 1) * 32);
+                party.next_fight = party.moved + (random.Next() % (tiles_per_fight * 2) + 1) * 32;
                 if (party.next_fight < party.moved + 160f)
                 {
                     party.next_fight = party.moved + 160f;
@@ -812,7 +812,7 @@ public partial class Game1 : Game
                     int num37 = spell(num36, strike_package[num34].eff_level, strike_package[num34].eff_type, 1);
                     if (num37 > 0 && num37 < 3000)
                     {
-                        cast(num37, -1, 4, (float)Math.Pow(gval_base(effect[num37].level, gs_high), (double)gval_spell_pow));
+                        cast(num37, -1, 4, (float)Math.Pow(gval_base(effect[num37].level, gs_high), gval_spell_pow));
                         add_chat(Color.LightBlue, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "Spell cast on your party: " + strpack[effect[num37].name_str].text);
                     }
                 }
@@ -872,7 +872,7 @@ public partial class Game1 : Game
                     num8 = 151;
                     fight.list[num6] = num8;
                     num6 = Convert.ToInt32(array5[6]);
-                    float num39 = (float)num6 / 100f;
+                    float num39 = num6 / 100f;
                     num34 = 151;
                     create_mob(num8, array5[0], Convert.ToInt32(array5[1]), Convert.ToInt32(array5[2]), Convert.ToInt32(array5[3]), Convert.ToInt32(array5[4]), Convert.ToInt32(array5[5]), num39, Convert.ToInt32(array5[7]));
                     mob[num8].battle.boss = Convert.ToInt32(array5[8]);

@@ -905,7 +905,7 @@ namespace TalraRio
                 s = 15;
                 // The OK button sits 20 pixels from the bottom-right corner of the window, with
                 // room for the size of tile 15.
-                rect = new Microsoft.Xna.Framework.Rectangle((int)window[w].wbase.Width - tile[s].rect.Width - 20, (int)window[w].wbase.Height - tile[s].rect.Height - 20, 0, 0);
+                rect = new Microsoft.Xna.Framework.Rectangle(window[w].wbase.Width - tile[s].rect.Width - 20, window[w].wbase.Height - tile[s].rect.Height - 20, 0, 0);
                 v = add_button(1, 0, ref rect, false, s, "OK", 1, w);
             }
 

@@ -1776,7 +1776,7 @@ else if (btn_type == BTN_FIGHT_AUTO)
         pc[i].battle.action_target = random.Next()%27;
         count++;
       }
-      while (count < 1000 && (pc[(int)pc[i].battle.action_target].active == 0 || pc[(int)pc[i].battle.action_target].stat[8] < 1));
+      while (count < 1000 && (pc[pc[i].battle.action_target].active == 0 || pc[pc[i].battle.action_target].stat[8] < 1));
 
       pc[i].battle.action = 1;
       pc[i].battle.action_name = "CONFUSED\n"; 

@@ -283,7 +283,7 @@ namespace TalraRio
                                 // n is how many harmful buffs get removed, taken in slot order.
                                 // For example, a result of 2 clears the first two bad buffs and
                                 // leaves any others.
-                                n = (int)get_spread_result(effect[q].cure[j], effect[q].spread);
+                                n = get_spread_result(effect[q].cure[j], effect[q].spread);
                                 for (k = 0; k < 10; k++)
                                 {
                                     if (n < 1) break;
@@ -317,7 +317,7 @@ namespace TalraRio
                                 // For example, -15 becomes 30 damage to the effect's element. HP
                                 // changes are only accumulated on the current thread then. Outside
                                 // a fight they are applied straight to stat 8.
-                                n = (int)get_spread_result(effect[q].hp[j] * d, effect[q].spread);
+                                n = get_spread_result(effect[q].hp[j] * d, effect[q].spread);
                                 if (mode.id == gs_fight)
                                 {
                                     if (random.Next() % 100 < 10)
@@ -380,7 +380,7 @@ namespace TalraRio
                             {
                                 // Mana works like HP, but with no critical roll. Gains and losses
                                 // are kept apart on the thread.
-                                n = (int)get_spread_result(effect[q].mp[j] * d, effect[q].spread);
+                                n = get_spread_result(effect[q].mp[j] * d, effect[q].spread);
                                 if (mode.id == gs_fight)
                                 {
                                     if (n > 0) fight_thread[cur_thread].mana += n;

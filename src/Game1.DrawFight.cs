@@ -423,7 +423,7 @@ namespace TalraRio
                                     q = nzz;
                                 if (q > 0)
                                 {
-                                    p = (int)((total_ms/10)%360);
+                                    p = (total_ms / 10) % 360;
 
                                     if (q == 1)
                                     {
@@ -531,12 +531,12 @@ namespace TalraRio
             {
                 if (mode.id == 4 || mode.id == 5)
                 {
-                    draw_tile(12, (float)chat_box.X, (float)chat_box.Y, (float)chat_box.Width, (float)chat_box.Height, 0.75f, 0, 0, 1.0f);
+                    draw_tile(12, chat_box.X, chat_box.Y, chat_box.Width, chat_box.Height, 0.75f, 0, 0, 1.0f);
 
                     spriteBatch.Draw(
                         renderChat,
                         chat_box,
-                        new Rectangle(0, (int)(renderChat.Height - chat_box.Height) + offset_chat_y, (int)chat_box.Width, (int)chat_box.Height),
+                        new Rectangle(0, renderChat.Height - chat_box.Height + offset_chat_y, chat_box.Width, chat_box.Height),
                         Color.White,
                         0,
                         new Vector2(0, 0),
@@ -627,10 +627,10 @@ namespace TalraRio
         void draw_fight_log(ref Rectangle rect)
         {
             ftext_count = 0;
-            float fx = (float)(rect.X + 2);
-            float fw = (float)(rect.Width - 4);
-            float fh = (float)(rect.Height - 4);
-            float fy = (float)(rect.Y + 2);
+            float fx = rect.X + 2;
+            float fw = rect.Width - 4;
+            float fh = rect.Height - 4;
+            float fy = rect.Y + 2;
             float fy2 = 0;
             int i;
             string stext;
@@ -898,7 +898,7 @@ namespace TalraRio
 
             tz = 0;
 
-            draw_tile(1328, tx, ty, (float)64 * mod_x, 64 * mod_y, 1.0f, 1, tz, 1.0f);
+            draw_tile(1328, tx, ty, 64 * mod_x, 64 * mod_y, 1.0f, 1, tz, 1.0f);
 
             tx = (FISH_X - 64) * mod_x;
             ty = (FISH_Y) * mod_y;
@@ -906,7 +906,7 @@ namespace TalraRio
             a = cls[pc[party.leader].cls].tile + 6;
             a += 1;
 
-            draw_tile(a, tx, ty, (float)64 * mod_x, 64 * mod_y, 1.0f, 0, 0.0f, 1.0f);
+            draw_tile(a, tx, ty, 64 * mod_x, 64 * mod_y, 1.0f, 0, 0.0f, 1.0f);
 
             //draw reel
             tx = 736;
@@ -930,7 +930,7 @@ namespace TalraRio
                     tx = BASE_W - tw - 136;
                     ty = BASE_H - th - FISH_TS;
 
-                    draw_tile(12, (int)358 * mod_x, ty * mod_y, 306 * mod_x, th * mod_y, 0.5f, 0, 0, 1.0f);
+                    draw_tile(12, 358 * mod_x, ty * mod_y, 306 * mod_x, th * mod_y, 0.5f, 0, 0, 1.0f);
                     draw_tile(220, tx * mod_x, ty * mod_y, tw * mod_x, th * mod_y, 1.0f, 0, 0, 1.0f);
                 }
                 else if (fishing.action == 3)
@@ -944,7 +944,7 @@ namespace TalraRio
 
                         ty -= ad_h;
 
-                        draw_tile(12, (int)358 * mod_x, ty * mod_y, 306 * mod_x, th * mod_y, 0.5f, 0, 0, 1.0f);
+                        draw_tile(12, 358 * mod_x, ty * mod_y, 306 * mod_x, th * mod_y, 0.5f, 0, 0, 1.0f);
                         draw_tile(210, tx * mod_x, ty * mod_y, tw * mod_x, th * mod_y, 1.0f, 0, 0, 1.0f);
 
                         rs = new Rectangle((int)(358 * mod_x), (int)(ty * mod_y), (int)(306 * mod_x), (int)(th * mod_y));

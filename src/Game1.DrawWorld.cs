@@ -483,7 +483,7 @@ namespace TalraRio
                                         // Online players animate from the global clock: the frame
                                         // steps through -1, 0, +1 every 300 ms, with no per-player
                                         // timer.
-                                        j += (-1 + ((int)(total_ms / 300) % 3)); // 3 cell of 16 wide spritesheet
+                                        j += (-1 + (total_ms / 300 % 3)); // 3 cell of 16 wide spritesheet
                                     }
                                 }
                                 ll = opx - (camera.loc.X - online_pc[i].x) * camera.zoom;

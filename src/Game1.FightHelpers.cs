@@ -345,7 +345,7 @@ namespace TalraRio
                         if (d < 1) { d = 1; }
                         fex += d;
                         // The experience pool per enemy is level^2 * rating (minimum 1) times 4.
-                        d = (int)(Math.Pow((double)pc[a].level, 2) * pc[a].rating);
+                        d = (int)(Math.Pow(pc[a].level, 2) * pc[a].rating);
                         if (d < 1) { d = 1; }
                         fdrop += d * 4;
                         // e keeps the highest enemy level for the over-level penalty below.

@@ -30,10 +30,10 @@ namespace TalraRio
 			// Particle timer: when it has run out it restarts at 0.25 s; it then counts down and
 			// is pinned to exactly zero, and the frame where it reads zero is the only one that
 			// spawns particles. So particles appear about four times a second.
-			if ((double) this.next_fight_particle <= 0.0)
+			if (next_fight_particle <= 0.0)
 				this.next_fight_particle = 0.25f;
 			this.next_fight_particle -= timeDelta;
-			if ((double) this.next_fight_particle <= 0.0)
+			if (next_fight_particle <= 0.0)
 				this.next_fight_particle = 0.0f;
 			// Input slot 6 pressed while waiting on a target pick triggers the back button;
 			// setting it to -1 marks the press as consumed so it does not fire again next frame.
@@ -98,27 +98,27 @@ namespace TalraRio
 				if (this.pc[index7].active == 1 && (index7 < 4 || index7 >= 7))
 				{
 					this.pc[index7].battle.dur += timeDelta;
-					if ((double) this.pc[index7].battle.flashing > 0.0)
+					if (pc[index7].battle.flashing > 0.0)
 						this.pc[index7].battle.flashing -= timeDelta;
-					if ((double) this.pc[index7].battle.shaking > 0.0)
+					if (pc[index7].battle.shaking > 0.0)
 						this.pc[index7].battle.shaking -= timeDelta;
-					if ((double) this.pc[index7].battle.swinging > 0.0)
+					if (pc[index7].battle.swinging > 0.0)
 						this.pc[index7].battle.swinging -= timeDelta;
-					if ((double) this.pc[index7].battle.last_bounce > 0.0)
+					if (pc[index7].battle.last_bounce > 0.0)
 						this.pc[index7].battle.last_bounce -= timeDelta;
 					else
 						this.pc[index7].battle.next_bounce = this.pc[index7].battle.last_bounce = 0.0f;
 					// The loop below ticks per-fighter timers, spawns particles, and steps
 					// movement toward target for every active fighter.
-					if ((double) this.next_fight_particle == 0.0)
+					if (next_fight_particle == 0.0)
 					{
 						// Enemies emit particles from their element and extra element; the extra
 						// element spawns lower, at the sprite's bottom edge, smaller (9 instead of
 						// 12) and slower (4-7 instead of 15-29).
-						if (index7 >= 4 && (double) this.pc[index7].stat[8] > 0.0)
+						if (index7 >= 4 && this.pc[index7].stat[8] > 0.0)
 						{
-							float width = (float) this.tile[this.pc[index7].tile].rect.Width;
-							float height = (float) this.tile[this.pc[index7].tile].rect.Height;
+							float width = tile[pc[index7].tile].rect.Width;
+							float height = tile[pc[index7].tile].rect.Height;
 							for (int index8 = 0; index8 < 2; ++index8)
 							{
 								int index9 = 0;
@@ -127,7 +127,7 @@ namespace TalraRio
 								float num29 = num28 = 12f;
 								// Modulo by a quarter of the sprite height; a tile shorter than 4
 								// pixels would make this a division by zero.
-								float num30 = (float) ((double) this.pc[index7].battle.current.Y + (double) (this.random.Next() % (int) ((double) height / 4.0)) + 4.0);
+								float num30 = (float) (pc[index7].battle.current.Y + (double) (this.random.Next() % (int) ((double) height / 4.0)) + 4.0);
 								if (index8 == 0 && this.pc[index7].elem > 0)
 									index9 = this.elem[this.pc[index7].elem].particle;
 								else if (index8 == 1 && this.pc[index7].extra_elem > 0)
@@ -141,15 +141,15 @@ namespace TalraRio
 								{
 									// Horizontal spawn falls in the middle 80% of the sprite: for
 									// width 40 that is X+4 up to X+35.
-									float num32 = (float) ((double) this.pc[index7].battle.current.X + (double) width * 0.100000001490116 + (double) (this.random.Next() % (int) ((double) width * 0.800000011920929)));
+									float num32 = (float) (pc[index7].battle.current.X + (double) width * 0.100000001490116 + this.random.Next() % (int)((double)width * 0.800000011920929));
 									rectangle = new Rectangle((int) num32, (int) num30, (int) num28, (int) num29);
 									int index10 = this.add_disp(ref rectangle, index9, "", 2f, 2f, 2f);
 									if (index10 >= 0)
 									{
 										this.disp[index10].world = true;
-										this.disp[index10].loc.speed_pps = (float) num27;
+										this.disp[index10].loc.speed_pps = num27;
 										this.disp[index10].loc.move_angle = 0.0f;
-										this.disp[index10].loc.spin_ps = (float) (-800 + this.random.Next() % 1600);
+										this.disp[index10].loc.spin_ps = -800 + this.random.Next() % 1600;
 										this.disp[index10].loc.showing_rot = true;
 										this.disp[index10].loc.alpha = 0.35f;
 										this.disp[index10].loc.fade_in = true;
@@ -158,7 +158,7 @@ namespace TalraRio
 								}
 							}
 						}
-						else if (index7 < 4 && (double) this.pc[index7].stat[8] > 0.0)
+						else if (index7 < 4 && this.pc[index7].stat[8] > 0.0)
 						{
 							for (int index11 = 0; index11 < 2; ++index11)
 							{
@@ -177,8 +177,8 @@ namespace TalraRio
 										index12 = 1;
 									else if (this.pc[index7].equip[0].num > 0)
 										index12 = 0;
-									num33 = (float) ((double) this.pc[index7].battle.current.X + 12.0 + 20.0);
-									num34 = (float) ((double) this.pc[index7].battle.current.Y + 17.0);
+									num33 = (float) (pc[index7].battle.current.X + 12.0 + 20.0);
+									num34 = (float) (pc[index7].battle.current.Y + 17.0);
 								}
 								else
 								{
@@ -186,8 +186,8 @@ namespace TalraRio
 										index12 = 0;
 									else if (this.pc[index7].equip[0].num > 0)
 										index12 = 1;
-									num33 = (float) ((double) this.pc[index7].battle.current.X + 14.0 + 12.0);
-									num34 = (float) ((double) this.pc[index7].battle.current.Y + 30.0);
+									num33 = (float) (pc[index7].battle.current.X + 14.0 + 12.0);
+									num34 = (float) (pc[index7].battle.current.Y + 30.0);
 								}
 								num36 = num35 = 8f;
 								// Only items whose item_type has type 1 and that carry an element
@@ -200,9 +200,9 @@ namespace TalraRio
 									if (index13 >= 0)
 									{
 										this.disp[index13].world = true;
-										this.disp[index13].loc.speed_pps = (float) (15 + this.random.Next() % 15);
+										this.disp[index13].loc.speed_pps = 15 + this.random.Next() % 15;
 										this.disp[index13].loc.move_angle = 0.0f;
-										this.disp[index13].loc.spin_ps = (float) (-800 + this.random.Next() % 1600);
+										this.disp[index13].loc.spin_ps = -800 + this.random.Next() % 1600;
 										this.disp[index13].loc.showing_rot = true;
 										this.disp[index13].loc.alpha = 0.35f;
 										this.disp[index13].loc.fade_in = true;
@@ -214,12 +214,12 @@ namespace TalraRio
 					}
 					// A fighter with stat 8 below 1 is snapped back to its anchor so it never
 					// keeps moving.
-					if ((double) this.pc[index7].stat[8] < 1.0)
+					if (this.pc[index7].stat[8] < 1.0)
 					{
 						this.pc[index7].battle.current.X = this.pc[index7].battle.target.X = this.pc[index7].battle.anchor.X;
 						this.pc[index7].battle.current.Y = this.pc[index7].battle.target.Y = this.pc[index7].battle.anchor.Y;
 					}
-					if ((double) this.pc[index7].battle.current.X != (double) this.pc[index7].battle.target.X || (double) this.pc[index7].battle.target.Y != (double) this.pc[index7].battle.current.Y)
+					if (pc[index7].battle.current.X != (double) this.pc[index7].battle.target.X || pc[index7].battle.target.Y != (double) this.pc[index7].battle.current.Y)
 					{
 						this.pc[index7].battle.busy = true;
 						float num40 = this.get_distance(this.pc[index7].battle.current.X, this.pc[index7].battle.current.Y, this.pc[index7].battle.target.X, this.pc[index7].battle.target.Y);
@@ -258,7 +258,7 @@ namespace TalraRio
 				float num44 = 3.5f;
 				if (this.setting[2].val == 1)
 					num44 /= 2f;
-				if ((double) this.mode.dur < (double) num44)
+				if (mode.dur < (double) num44)
 					return;
 				int num45 = 0;
 				for (int index = 0; index < num2; ++index)
@@ -281,7 +281,7 @@ namespace TalraRio
 							str4 = "You catch your enemies off guard and gain first strike!";
 						this.add_fight_text(1, 0, str4);
 						float num46 = GAME_W * 0.7f;
-						rectangle = new Rectangle((int) ((double) GAME_W / 2.0 - (double) num46 / 2.0), 150, (int) num46, this.tile[index14].rect.Height + 40);
+						rectangle = new Rectangle((int) (GAME_W / 2.0 - (double) num46 / 2.0), 150, (int) num46, this.tile[index14].rect.Height + 40);
 						int index15 = this.add_window(ref rectangle, false, true, -1, "");
 						this.window[index15].can_cancel = false;
 						rectangle = new Rectangle(this.window[index15].wbase.Width / 2, this.window[index15].wbase.Height / 2, this.window[index15].wbase.Width - (this.tile[index14].rect.Width + 20) * 2, this.tile[index14].rect.Height);
@@ -316,7 +316,7 @@ namespace TalraRio
 				// (living enemies seen so far) to pick left or right.
 				for (int index = 0; index < num2; ++index)
 				{
-					if (this.pc[index].active == 1 && (index < 4 || index >= 7) && index >= 7 && (double) this.pc[index].stat[8] > 0.0)
+					if (this.pc[index].active == 1 && (index < 4 || index >= 7) && index >= 7 && this.pc[index].stat[8] > 0.0)
 						++num51;
 				}
 				for (int index16 = 0; index16 < num2; ++index16)
@@ -327,27 +327,27 @@ namespace TalraRio
 						this.pc[index16].battle.action_ready = 0;
 						if (index16 >= 7 && num51 == 1)
 						{
-							this.pc[index16].battle.anchor.X = (float) (this.fight_colum_3.X + this.fight_colum_3.Width / 2 - this.tile[this.pc[index16].tile].rect.Width * 2 / 2);
-							this.pc[index16].battle.anchor.Y = (float) (this.fight_colum_3.Y + this.fight_colum_3.Height / 2 - this.tile[this.pc[index16].tile].rect.Height * 2 / 2);
+							this.pc[index16].battle.anchor.X = this.fight_colum_3.X + this.fight_colum_3.Width / 2 - this.tile[this.pc[index16].tile].rect.Width * 2 / 2;
+							this.pc[index16].battle.anchor.Y = this.fight_colum_3.Y + this.fight_colum_3.Height / 2 - this.tile[this.pc[index16].tile].rect.Height * 2 / 2;
 						}
 						else if (index16 >= 7 && num51 == 2)
 						{
-							this.pc[index16].battle.anchor.Y = (float) (this.fight_colum_3.Y + this.fight_colum_3.Height / 2 - this.tile[this.pc[index16].tile].rect.Height * 2 / 2);
+							this.pc[index16].battle.anchor.Y = this.fight_colum_3.Y + this.fight_colum_3.Height / 2 - this.tile[this.pc[index16].tile].rect.Height * 2 / 2;
 							if (num50 == 0)
-								this.pc[index16].battle.anchor.X = (float) (this.fight_colum_3.X + this.fight_colum_3.Width / 2 - 20 - this.tile[this.pc[index16].tile].rect.Width * 2);
+								this.pc[index16].battle.anchor.X = this.fight_colum_3.X + this.fight_colum_3.Width / 2 - 20 - this.tile[this.pc[index16].tile].rect.Width * 2;
 							else if (num50 == 1)
-								this.pc[index16].battle.anchor.X = (float) (this.fight_colum_3.X + this.fight_colum_3.Width / 2 + 20);
+								this.pc[index16].battle.anchor.X = this.fight_colum_3.X + this.fight_colum_3.Width / 2 + 20;
 						}
 						this.pc[index16].battle.target.X = this.pc[index16].battle.anchor.X;
 						this.pc[index16].battle.target.Y = this.pc[index16].battle.anchor.Y;
 						if (index16 < 4)
 						{
 							this.pc[index16].face = 2;
-							if ((double) this.pc[index16].stat[8] > 0.0)
+							if (this.pc[index16].stat[8] > 0.0)
 								++num49;
 							this.pc[index16].battle.action = 0;
 						}
-						else if (index16 >= 7 && (double) this.pc[index16].stat[8] > 0.0)
+						else if (index16 >= 7 && this.pc[index16].stat[8] > 0.0)
 							++num50;
 					}
 					this.pc[index16].battle.shaking = this.pc[index16].battle.flashing = this.pc[index16].battle.swinging = this.pc[index16].battle.last_bounce = this.pc[index16].battle.next_bounce = 0.0f;
@@ -376,7 +376,7 @@ namespace TalraRio
 					int num53 = 0;
 					for (int index17 = 0; index17 < 4; ++index17)
 					{
-						if (this.pc[index17].active == 1 && (double) this.pc[index17].stat[8] > 0.0 && this.sleeping(index17) == 0 && this.pc[index17].cls == 4)
+						if (this.pc[index17].active == 1 && this.pc[index17].stat[8] > 0.0 && this.sleeping(index17) == 0 && this.pc[index17].cls == 4)
 						{
 							num49 = this.random.Next() % 100 + 1;
 							if (num49 <= 50 && this.admin == 0)
@@ -407,7 +407,7 @@ namespace TalraRio
 				int fightPc = this.fight_pc;
 				for (int index18 = fightPc + 1; index18 < 4; ++index18)
 				{
-					if ((double) this.pc[index18].stat[8] > 0.0)
+					if (this.pc[index18].stat[8] > 0.0)
 					{
 						int num54 = this.sleeping(index18);
 						if (num54 == 0)
@@ -426,7 +426,7 @@ namespace TalraRio
 								this.pc[index18].battle.action_target = this.random.Next() % 27;
 								++index19;
 							}
-							while (index19 < 1000 && (this.pc[this.pc[index18].battle.action_target].active == 0 || (double) this.pc[this.pc[index18].battle.action_target].stat[8] < 1.0));
+							while (index19 < 1000 && (this.pc[this.pc[index18].battle.action_target].active == 0 || this.pc[this.pc[index18].battle.action_target].stat[8] < 1.0));
 							this.pc[index18].battle.action = 1;
 							this.pc[index18].battle.action_name = "CONFUSED\n";
 							this.pc[index18].battle.action_ready = 1;
@@ -461,7 +461,7 @@ namespace TalraRio
 				int num57 = 0;
 				for (int index22 = 0; index22 < num2; ++index22)
 				{
-					if (this.pc[index22].active == 1 && (index22 < 4 || index22 >= 7) && index22 >= 7 && (double) this.pc[index22].stat[8] > 0.0)
+					if (this.pc[index22].active == 1 && (index22 < 4 || index22 >= 7) && index22 >= 7 && this.pc[index22].stat[8] > 0.0)
 					{
 						rectangle = new Rectangle((int) this.pc[index22].battle.anchor.X, (int) this.pc[index22].battle.anchor.Y, this.tile[this.pc[index22].tile].rect.Width * 2, this.tile[this.pc[index22].tile].rect.Height * 2 + (int) this.pc[index22].battle.rise * 2);
 						num57 = this.add_button(90, index22, ref rectangle, false, win: this.fight_win);
@@ -473,7 +473,7 @@ namespace TalraRio
 					this.do_button(this.button[num57].type, this.button[num57].val.val1, this.button[num57].val.val2, this.button[num57].val.val3, "", this.fight_win, num57);
 				else
 				{
-					this.pc[this.fight_pc].battle.target.X = (float) ((double) this.pc[0].battle.anchor.X + 48.0);
+					this.pc[this.fight_pc].battle.target.X = (float) (pc[0].battle.anchor.X + 48.0);
 					this.pc[this.fight_pc].battle.target.Y = this.pc[this.fight_pc].battle.anchor.Y;
 					int index14 = this.fight_win;
 					str1 = "Choose an Enemy Target";
@@ -483,7 +483,7 @@ namespace TalraRio
 						// The effect shown in the prompt comes from the item for action 2,
 						// straight from action_val for action 5, and from the spell slot for
 						// action 3.
-						num58 = (int) this.party.inv[this.pc[this.fight_pc].battle.action_val].effect;
+						num58 = party.inv[pc[fight_pc].battle.action_val].effect;
 						str1 = str1 + " for < " + this.strpack[this.effect[num58].name_str].text + " >";
 					}
 					else if (this.pc[this.fight_pc].battle.action == 5)
@@ -493,7 +493,7 @@ namespace TalraRio
 					}
 					else if (this.pc[this.fight_pc].battle.action == 3)
 					{
-						num58 = (int) this.pc[this.fight_pc].spell[this.pc[this.fight_pc].battle.action_val];
+						num58 = this.pc[this.fight_pc].spell[this.pc[this.fight_pc].battle.action_val];
 						str1 = str1 + " for < " + this.strpack[this.effect[num58].name_str].text + " >";
 					}
 					rectangle = new Rectangle(0, (int) GAME_H - 64, (int) GAME_W, 40);
@@ -534,10 +534,10 @@ namespace TalraRio
 						this.pc[index24].battle.target.Y = this.pc[index24].battle.anchor.Y;
 						if (index24 < 4)
 						{
-							if ((double) this.pc[index24].stat[8] > 0.0 && num62 == -1)
+							if (this.pc[index24].stat[8] > 0.0 && num62 == -1)
 								num62 = index24;
 						}
-						else if (index24 >= 7 && (double) this.pc[index24].stat[8] > 0.0)
+						else if (index24 >= 7 && this.pc[index24].stat[8] > 0.0)
 						{
 							rectangle = new Rectangle((int) this.pc[index24].battle.anchor.X, (int) this.pc[index24].battle.anchor.Y, this.tile[this.pc[index24].tile].rect.Width * 2, this.tile[this.pc[index24].tile].rect.Height * 2 + (int) this.pc[index24].battle.rise * 2);
 							int num63 = this.add_button(90, index24, ref rectangle, false, win: this.fight_win);
@@ -546,7 +546,7 @@ namespace TalraRio
 					}
 				}
 				// Step the acting member forward in column 2 so it is clear whose turn it is.
-				this.pc[fightPc].battle.target.X = (float) (this.fight_colum_2.X + this.fight_colum_2.Width - 64 - 32);
+				this.pc[fightPc].battle.target.X = this.fight_colum_2.X + this.fight_colum_2.Width - 64 - 32;
 				this.pc[fightPc].battle.target.Y = this.pc[fightPc].battle.anchor.Y;
 				this.create_fight_turn_ui(num62);
 				this.fight_opt = 1;
@@ -588,7 +588,7 @@ namespace TalraRio
 								num69 = this.random.Next() % 27;
 								++index26;
 							}
-							while (index26 < 1000 && (this.pc[num69].active == 0 || (double) this.pc[num69].stat[8] < 1.0));
+							while (index26 < 1000 && (this.pc[num69].active == 0 || this.pc[num69].stat[8] < 1.0));
 							this.pc[index25].battle.action = 1;
 							this.pc[index25].battle.action_target = num69;
 							this.pc[index25].battle.action_ready = 1;
@@ -615,14 +615,14 @@ namespace TalraRio
 									num72 = 3;
 								++index27;
 							}
-							while (index27 < 1000 && ((double) this.pc[num72].stat[8] < 1.0 || this.pc[num72].active == 0));
+							while (index27 < 1000 && (this.pc[num72].stat[8] < 1.0 || this.pc[num72].active == 0));
 							this.pc[index25].battle.action = 1;
 							this.pc[index25].battle.action_target = num72;
 							// An enemy with a spell in slot 0 casts with cast_chance percent.
 							// Harmful spells aim at a living party member, or at 4 when the effect
 							// targets 4; helpful ones aim at 27 when the effect targets 2, at
 							// itself when it targets 0, or else at a living enemy.
-							if ((int) this.pc[index25].spell[0] > 0)
+							if (this.pc[index25].spell[0] > 0)
 							{
 								int castChance = this.pc[index25].cast_chance;
 								if (this.random.Next() % 100 + 1 <= castChance)
@@ -634,10 +634,10 @@ namespace TalraRio
 										index29 = this.random.Next() % 8;
 										++index28;
 									}
-									while (index28 < 1000 && (int) this.pc[index25].spell[index29] < 1);
+									while (index28 < 1000 && this.pc[index25].spell[index29] < 1);
 									this.pc[index25].battle.action = 3;
 									this.pc[index25].battle.action_val = index29;
-									if (this.effect[(int) this.pc[index25].spell[index29]].bad)
+									if (this.effect[this.pc[index25].spell[index29]].bad)
 									{
 										int num74 = 0;
 										int index31;
@@ -646,8 +646,8 @@ namespace TalraRio
 											index31 = this.random.Next() % 4;
 											++num74;
 										}
-										while (num74 < 1000 && (double) this.pc[index31].stat[8] < 1.0);
-										if (this.effect[(int) this.pc[index25].spell[index29]].target == 4)
+										while (num74 < 1000 && this.pc[index31].stat[8] < 1.0);
+										if (this.effect[this.pc[index25].spell[index29]].target == 4)
 											this.pc[index25].battle.action_target = 4;
 										else
 											this.pc[index25].battle.action_target = index31;
@@ -667,12 +667,12 @@ namespace TalraRio
 												if (index32 >= 27)
 													continue;
 											}
-											if (num75 >= 1000 || !((double) this.pc[index32].stat[8] < 1.0) && this.pc[index32].active != (byte) 0)
+											if (num75 >= 1000 || !(this.pc[index32].stat[8] < 1.0) && this.pc[index32].active != 0)
 												break;
 										}
-										if (this.effect[(int) this.pc[index25].spell[index29]].target == 2)
+										if (this.effect[this.pc[index25].spell[index29]].target == 2)
 											this.pc[index25].battle.action_target = 27;
-										else if (this.effect[(int) this.pc[index25].spell[index29]].target == 0)
+										else if (this.effect[this.pc[index25].spell[index29]].target == 0)
 											this.pc[index25].battle.action_target = index25;
 										else
 											this.pc[index25].battle.action_target = index32;
@@ -691,7 +691,7 @@ namespace TalraRio
 						// Each fighter's speed is stat 3 spread by 15%, with a floor of 1 so every
 						// active fighter gets a place in the order.
 						this.fight_speed[index] = this.get_spread_result(this.pc[index].stat[3], 0.15f);
-						if ((double) this.fight_speed[index] < 1.0)
+						if (this.fight_speed[index] < 1.0)
 							this.fight_speed[index] = 1f;
 					}
 				}
@@ -706,9 +706,9 @@ namespace TalraRio
 					float num77 = 0.0f;
 					for (int index35 = 0; index35 < 27; ++index35)
 					{
-						if ((double) this.fight_speed[index35] > 0.0 && index34 == -1)
+						if (this.fight_speed[index35] > 0.0 && index34 == -1)
 							index34 = -2;
-						if ((double) this.fight_speed[index35] > (double) num77 && this.random.Next() % 100 + 1 >= 20)
+						if (this.fight_speed[index35] > (double) num77 && this.random.Next() % 100 + 1 >= 20)
 						{
 							num77 = this.fight_speed[index35];
 							index34 = index35;
@@ -738,19 +738,19 @@ namespace TalraRio
 				// to 10-100: mod 0.6 keeps the effect 50% of the time.
 				for (int index37 = 0; index37 < 27; ++index37)
 				{
-					if ((double) this.pc[index37].stat[8] > 0.0 && this.pc[index37].active == 1 && (index37 < 4 || index37 >= 7))
+					if (this.pc[index37].stat[8] > 0.0 && this.pc[index37].active == 1 && (index37 < 4 || index37 >= 7))
 					{
 						for (int index38 = 0; index38 < 10; ++index38)
 						{
-							if ((double) this.pc[index37].buff[index38].dur > 0.0)
+							if (pc[index37].buff[index38].dur > 0.0)
 							{
 								this.clear_fight_thread();
 								this.ft_use.wait_time = 0.0f;
 								this.ft_use.target = this.ft_use.source = index37;
 								this.next_thread = this.insert_fight_thread(this.next_thread);
 								this.cur_thread = this.next_thread - 1;
-								this.cast((int) this.pc[index37].buff[index38].effect, -1, index37, this.pc[index37].buff[index38].mod, true);
-								if ((double) this.effect[(int) this.pc[index37].buff[index38].effect].sleep > 0.0 || (double) this.effect[(int) this.pc[index37].buff[index38].effect].confuse > 0.0)
+								this.cast(pc[index37].buff[index38].effect, -1, index37, this.pc[index37].buff[index38].mod, true);
+								if (effect[pc[index37].buff[index38].effect].sleep > 0.0 || effect[pc[index37].buff[index38].effect].confuse > 0.0)
 								{
 									int num79 = (int) (this.pc[index37].buff[index38].mod * 100f - 10f);
 									if (num79 < 10)
@@ -760,7 +760,7 @@ namespace TalraRio
 									if (this.random.Next() % 100 + 1 > num79)
 									{
 										this.pc[index37].buff[index38].dur = 0.0f;
-										if ((double) this.effect[(int) this.pc[index37].buff[index38].effect].sleep > 0.0)
+										if (effect[pc[index37].buff[index38].effect].sleep > 0.0)
 											this.add_fight_text(2, 0, this.pc[index37].name + " wakes up!");
 										else
 											this.add_fight_text(2, 0, this.pc[index37].name + " is no longer confused!");
@@ -775,12 +775,12 @@ namespace TalraRio
 				// effect.
 				for (int index39 = 0; index39 < 27; ++index39)
 				{
-					if (this.fight_order[index39] >= 0 && !((double) this.pc[this.fight_order[index39]].stat[8] < 1.0) && this.pc[this.fight_order[index39]].battle.action != 6 && this.pc[this.fight_order[index39]].battle.action != 7 && this.pc[this.fight_order[index39]].battle.action_ready == 1)
+					if (this.fight_order[index39] >= 0 && !(this.pc[this.fight_order[index39]].stat[8] < 1.0) && this.pc[this.fight_order[index39]].battle.action != 6 && this.pc[this.fight_order[index39]].battle.action != 7 && this.pc[this.fight_order[index39]].battle.action_ready == 1)
 					{
 						this.clear_fight_thread();
 						this.ft_use.target = this.ft_use.source = this.fight_order[index39];
 						if (this.fight_order[index39] < 4)
-							this.ft_use.target_x = (float) ((double) this.pc[0].battle.anchor.X + 48.0);
+							this.ft_use.target_x = (float) (pc[0].battle.anchor.X + 48.0);
 						this.ft_use.wait_time = 0.25f;
 						this.next_thread = this.insert_fight_thread(this.next_thread);
 						this.clear_fight_thread();
@@ -811,7 +811,7 @@ namespace TalraRio
 						else if (this.pc[this.fight_order[index39]].battle.action == 3)
 						{
 							string text4 = this.ft_use.text;
-							string str9 = text4 + " casts " + this.strpack[this.effect[(int) this.pc[this.fight_order[index39]].spell[this.pc[this.fight_order[index39]].battle.action_val]].name_str].text + "! ";
+							string str9 = text4 + " casts " + this.strpack[this.effect[this.pc[this.fight_order[index39]].spell[this.pc[this.fight_order[index39]].battle.action_val]].name_str].text + "! ";
 							this.ft_use.text = str9;
 							this.ft_use.cast_effect = this.pc[this.fight_order[index39]].spell[this.pc[this.fight_order[index39]].battle.action_val];
 						}
@@ -836,7 +836,7 @@ namespace TalraRio
 				this.window[index40].type = 58;
 				this.create_fight_log_button(6, index40);
 				int num81 = 17;
-				rectangle = new Rectangle((int) ((double) GAME_W - (double) this.tile[num81].rect.Width - 10.0), (int) ((double) GAME_H - 10.0 - (double) this.tile[num81].rect.Height), 0, 0);
+				rectangle = new Rectangle((int) (GAME_W - (double) this.tile[num81].rect.Width - 10.0), (int) (GAME_H - 10.0 - tile[num81].rect.Height), 0, 0);
 				this.add_button(Game1.BTN_FIGHT_PAUSE, 0, ref rectangle, false, num81, "Pause", 1, index40);
 				this.fight_mode = 7;
 			}
@@ -863,8 +863,8 @@ namespace TalraRio
 				int num87 = 1;
 				for (int index41 = 7; index41 < 27; ++index41)
 				{
-					if (this.pc[index41].active == 1 && (int) this.pc[index41].level > num87)
-						num87 = (int) this.pc[index41].level;
+					if (this.pc[index41].active == 1 && pc[index41].level > num87)
+						num87 = pc[index41].level;
 				}
 				string str11 = (str1.GetHashCode()).ToString() + ";" + num86.ToString() + ";" + num87.ToString() + ";" + this.party.zone.ToString() + ";" + this.pc[0].loc.X.ToString() + ";" + this.pc[0].loc.Y.ToString() + ";" + this.fight_round.ToString() + ";" + this.fight_out.ToString() + ";" + this.fight_inc.ToString() + ";" + this.fight.test.ToString() + ";" + this.fight.boss.ToString() + ";" + this.pack_text(this.fight.name);
 				string str12 = string.Concat(new string[9]
@@ -904,7 +904,7 @@ namespace TalraRio
 					else
 					{
 						++this.party.history.battles_win;
-						if (this.fight.boss < (byte) 2)
+						if (this.fight.boss < 2)
 							++this.next_save;
 					}
 					for (int index43 = 0; index43 < 4; ++index43)
@@ -915,7 +915,7 @@ namespace TalraRio
 					if (this.fight.npc_use >= 0)
 					{
 						this.npc[this.fight.npc_use].status = 2;
-						this.hold_npc = (int) this.fight.npc_use;
+						this.hold_npc = fight.npc_use;
 					}
 					// Only wins are reported to the server (fw) and defeats (fd); flees are never
 					// sent.

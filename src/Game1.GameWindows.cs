@@ -113,8 +113,8 @@ namespace TalraRio
                 for (k = 0; k < 4; k++)
                 {
                     pc[k].focused_view_rect = new Rectangle((int)(x2 + window[i].wbase.X), (int)(y2 + window[i].wbase.Y), (int)mw, (int)mw2);
-                    win_rect = new Rectangle((int)(pc[k].focused_view_rect.X - window[i].wbase.X),
-                    (int)(pc[k].focused_view_rect.Y-window[i].wbase.Y),
+                    win_rect = new Rectangle(pc[k].focused_view_rect.X - window[i].wbase.X,
+                    pc[k].focused_view_rect.Y - window[i].wbase.Y,
                     pc[k].focused_view_rect.Width,
                     pc[k].focused_view_rect.Height);
                     n = add_button(BTN_STATUS, k, ref win_rect, false, 12, "", 1, i);
@@ -133,7 +133,7 @@ namespace TalraRio
 
                 //name
                 my2 = 36;
-                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, (int)300, 64);
+                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, 300, 64);
                 n = add_button(0, 0, ref win_rect, true, 0, pc[j].name, 0, i);
                 button[n].text_align = 1;
                 button[n].text_valign = 0;
@@ -142,13 +142,13 @@ namespace TalraRio
                 my2 = my2 + 14;
 
                 //appearance
-                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, (int)32, 32);
+                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, 32, 32);
                 n = add_button(0, 0, ref win_rect, true, cls[pc[j].cls].tile, "", 1, i);
                 button[n].clickable = false;
                 my2 = my2 + 52;
 
                 //level
-                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, (int)300, 64);
+                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, 300, 64);
                 n = add_button(0, 0, ref win_rect, true, 0, "Level " + pc[j].level, 0, i);
                 button[n].text_align = 1;
                 button[n].text_valign = 0;
@@ -157,7 +157,7 @@ namespace TalraRio
                 button[n].clickable = false;
                 my2 = my2 + 18;
                 //class
-                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, (int)300, 64);
+                win_rect = new Rectangle(window[i].wbase.Width / 2, (int)my2, 300, 64);
                 n = add_button(0, 0, ref win_rect, true, 0, cls[pc[j].cls].name, 0, i);
                 button[n].text_align = 1;
                 button[n].text_valign = 0;
@@ -221,7 +221,7 @@ namespace TalraRio
                 button[n].tile_alpha[0] = 0.0f;
 
                 //status conditions
-                y = (int)win_rect_avg.Y - 12;
+                y = win_rect_avg.Y - 12;
 
                 for (k = 0; k < 2; k++)
                 {
@@ -328,25 +328,25 @@ namespace TalraRio
                         else
                         {
                             frame = 80;
-                            new_rect = new Rectangle((int)(window[i].wbase.Width / 2 - 7 - frame), (int)y, frame, TILE_SIZE);
+                            new_rect = new Rectangle(window[i].wbase.Width / 2 - 7 - frame, (int)y, frame, TILE_SIZE);
                             if (k == 2) {
-                              new_rect.X = (int)(window[i].wbase.Width / 2 - 7 - frame);
+                              new_rect.X = window[i].wbase.Width / 2 - 7 - frame;
                             } 
                             else if (k == 3) {
-                              new_rect.X = (int)(window[i].wbase.Width / 2 + 7);
+                              new_rect.X = window[i].wbase.Width / 2 + 7;
                             }
                             
                             if (k == 5) {
-                              new_rect.X = (int)(window[i].wbase.Width / 2 - 7 - frame);
+                              new_rect.X = window[i].wbase.Width / 2 - 7 - frame;
                             } 
                             else if (k == 6) {
-                              new_rect.X = (int)(window[i].wbase.Width / 2 + 7);
+                              new_rect.X = window[i].wbase.Width / 2 + 7;
                             } 
                             else if (k == 4) {
-                              new_rect.X = (int)(window[i].wbase.Width / 2 - frame / 2);
+                              new_rect.X = window[i].wbase.Width / 2 - frame / 2;
                             } 
                             else if (k == 7) {
-                              new_rect.X = (int)(window[i].wbase.Width / 2 - frame / 2);
+                              new_rect.X = window[i].wbase.Width / 2 - frame / 2;
                             }
                             	
                             new_rect.Y = new_rect.Y - 6;
@@ -636,7 +636,7 @@ namespace TalraRio
 
                 new_button = 1;
                 frame = 200;
-                new_rect = new Rectangle(window[i].wbase.Width - tile[frame].rect.Width - 10, window[i].wbase.Height - tile[frame].rect.Height - 10, (int)tile[frame].rect.Width, (int)tile[frame].rect.Height);
+                new_rect = new Rectangle(window[i].wbase.Width - tile[frame].rect.Width - 10, window[i].wbase.Height - tile[frame].rect.Height - 10, tile[frame].rect.Width, tile[frame].rect.Height);
                 close_button = add_button(new_button, val, ref new_rect, false, frame, "Exit", 1, i);
                 // If no member button set selected, the window's current selection is captured
                 // after the close button has been added.
@@ -1155,7 +1155,7 @@ namespace TalraRio
                         // The pack is a 6×15 grid that covers party.inv slots 0 to 89 in order.
                         if (k < 90)
                         {
-                            new_rect = new Rectangle((int)(x2 * (square + my) + my + 3 + mx), (int)(y2 * (square + my) + my2 + 15), (int)square, (int)square);
+                            new_rect = new Rectangle((int)(x2 * (square + my) + my + 3 + mx), (int)(y2 * (square + my) + my2 + 15), square, square);
                             // flash_inv is cleared once used, so a rebuild won't repeat the
                             // sparkle.
                             if (flash_inv == k)
@@ -1223,7 +1223,7 @@ namespace TalraRio
 
                 //sort button
                 if (wt == WT_INVENTORY && mode.id == 4 && party.vehicle != 2 && inv_count > 2) {
-                  new_rect = new Rectangle(window[i].wbase.Width -10- 32-24, (int)(window[i].wbase.Height -10-64-10-32),TILE_SIZE  ,32);
+                  new_rect = new Rectangle(window[i].wbase.Width -10- 32-24, window[i].wbase.Height - 10 - 64 - 10 - 32, TILE_SIZE  ,32);
                   new_button = add_button(BTN_SORT, 0, ref new_rect, false, 12, "Sort", 1, i);
                   button[new_button].tile_alpha[0]=.25f;
                   button[new_button].tile_stretch[0]=true;
@@ -1233,7 +1233,7 @@ namespace TalraRio
 
                 new_button = 1;
                 j = 200;
-                new_rect = new Rectangle(window[i].wbase.Width - tile[j].rect.Width - 10, window[i].wbase.Height - tile[j].rect.Height - 10, (int)tile[j].rect.Width, (int)tile[j].rect.Height);
+                new_rect = new Rectangle(window[i].wbase.Width - tile[j].rect.Width - 10, window[i].wbase.Height - tile[j].rect.Height - 10, tile[j].rect.Width, tile[j].rect.Height);
                 close_button = add_button(new_button, 0, ref new_rect, false, j, "Exit", 1, i);
                 button[close_button].tile_stretch[0] = true;
                 if (wt == WT_INVENTORY)

@@ -273,7 +273,7 @@ namespace TalraRio {
 				// the real aspect, so the buffer always matches the screen shape. For example,
 				// 2400x1080 with GAME_H 560 gives 560 * 2.222 = 1244 wide.
 				if (dm.Height > 0) {
-					float ratio = (float)dm.Width / (float)dm.Height;
+					float ratio = dm.Width / (float)dm.Height;
 					float new_w = GAME_H * ratio;
 					float new_h = GAME_H;
 					string model = DeviceInfo.Model;

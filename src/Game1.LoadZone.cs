@@ -450,7 +450,7 @@ namespace TalraRio
                     var col = mapColorMap[co];
                     grid[x, y].raw[2] = col.B;
                     grid[x, y].raw[1] = col.G;
-                    grid[x, y].raw[0] = (int)col.R;
+                    grid[x, y].raw[0] = col.R;
                     co++;
                 }
             }

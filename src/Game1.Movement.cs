@@ -496,7 +496,7 @@ namespace TalraRio
 			if (high < 0)
 				high = 0;
 
-			int result = (int)(low + (random.Next() % (System.Math.Abs(high - low) + 1)));
+			int result = low + (random.Next() % (System.Math.Abs(high - low) + 1));
 
 			if (amount < 0)
 				result *= -1;

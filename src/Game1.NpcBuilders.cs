@@ -298,7 +298,7 @@ namespace TalraRio
             {
                 for (int k = 0; k < 3; k++)
                 {
-                    Rectangle rect = new Rectangle((int)(npc[n].loc.X + 8f + (float)(k * 10)), (int)(npc[n].loc.Y + 8f + (float)(j * 10)), 16, 16);
+                    Rectangle rect = new Rectangle((int)(npc[n].loc.X + 8f + k * 10), (int)(npc[n].loc.Y + 8f + j * 10), 16, 16);
                     int num = add_disp(ref rect, PARTICLE_YELLOW, "", 1.25f, 2f, 1f);
                     disp[num].world = true;
                     disp[num].loc.alpha = 0.66f;
@@ -311,7 +311,7 @@ namespace TalraRio
                     disp[num].loc.fade = true;
                     // The hold time is 0 to 0.45 in steps of 0.05, so the sparkles don't all fade
                     // together.
-                    disp[num].loc.hold = (float)(random.Next() % 10) / 20f;
+                    disp[num].loc.hold = random.Next() % 10 / 20f;
                 }
             }
         }

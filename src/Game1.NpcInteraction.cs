@@ -342,7 +342,7 @@ namespace TalraRio
 							itile = 2;
 						else
 							itile = i % 2;
-						the_disp = (int)(npc[n].breakable + itile);
+						the_disp = npc[n].breakable + itile;
 						if (itile == 2)
 						{
 							the_disp = PARTICLE_FIREBALL;
@@ -361,7 +361,7 @@ namespace TalraRio
 							disp[w].loc.speed_pps = 100 + random.Next() % 100;
 							if (npc[n].explode > 0)
 								disp[w].loc.speed_pps += 60f;
-							disp[w].loc.move_angle = 340 + (int)(random.Next() % 41);
+							disp[w].loc.move_angle = 340 + random.Next() % 41;
 							disp[w].loc.acc.y = 300f;
 							disp[w].loc.spin_ps = -800 + (random.Next() % 1600);
 							disp[w].loc.showing_rot = true;

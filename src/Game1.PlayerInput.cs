@@ -687,7 +687,7 @@ namespace TalraRio {
 			// Column 1 height is fixed to 352 + 3*8 + 16 = 392 and centred vertically in its
 			// original box, but not above y = 16.
 			int h2 = 352 + (int)logo_scaled * 3 + 16;
-			fight_colum_1.Y = fight_colum_1.Y + (int)(fight_colum_1.Height / 2) - (int)(h2 / 2);
+			fight_colum_1.Y = fight_colum_1.Y + fight_colum_1.Height / 2 - h2 / 2;
 			if (fight_colum_1.Y < 16)
 				fight_colum_1.Y = 16;
 			fight_colum_1.Height = h2;
@@ -707,22 +707,22 @@ namespace TalraRio {
 			if (existing_button_id < 0 || button[existing_button_id].active == false)
 				return false; // no button selected, so the selection can't move
 			float angle = 0f;
-			float x = button[existing_button_id].rect.X + (int)(button[existing_button_id].rect.Width / 2);
+			float x = button[existing_button_id].rect.X + button[existing_button_id].rect.Width / 2;
 			float y = button[existing_button_id].rect.Y;
 
 			if (input_button[4] == 1) { // left key-click (dpad)
 				angle = 270f;
-				x = button[existing_button_id].rect.X + (int)(button[existing_button_id].rect.Width / 2);
-				y = button[existing_button_id].rect.Y + (int)(button[existing_button_id].rect.Height / 2);
+				x = button[existing_button_id].rect.X + button[existing_button_id].rect.Width / 2;
+				y = button[existing_button_id].rect.Y + button[existing_button_id].rect.Height / 2;
 				input_button[4] = -1; // disable the key-click!
 			} else if (input_button[5] == 1) { //right key-click (dpad)
 				angle = 90f;
 				x = button[existing_button_id].rect.X + button[existing_button_id].rect.Width;
-				y = button[existing_button_id].rect.Y + (int)(button[existing_button_id].rect.Height / 2);
+				y = button[existing_button_id].rect.Y + button[existing_button_id].rect.Height / 2;
 				input_button[5] = -1; // disable the key-click!
 			} else if (input_button[3] == 1) { //down button (dpad)
 				angle = 180f;
-				x = button[existing_button_id].rect.X + (int)(button[existing_button_id].rect.Width / 2);
+				x = button[existing_button_id].rect.X + button[existing_button_id].rect.Width / 2;
 				y = button[existing_button_id].rect.Y + button[existing_button_id].rect.Height;
 				input_button[3] = -1; // disable the key-click!
 			} else if (input_button[2] == 1) { // up button (dpad)

@@ -306,7 +306,7 @@ namespace TalraRio
 										// The label is 0.75 of the button width; if that
 										// is under 100 px, the button width minus 32 is used
 										// instead.
-										width = (int)((float)button[l].rect.Width * 0.75f);
+										width = (int)(button[l].rect.Width * 0.75f);
                                         if (width < 100) {
 											width = button [l].rect.Width - 32f;
                                         }
@@ -348,16 +348,16 @@ namespace TalraRio
 											if (button [l].tile_stretch [k]) {
 												// The tile sizes cancel, so a stretched layer fills
 												// the button rect exactly, times the click scale.
-												width = tile [tile_id].rect.Width * putrede_x * ((float)button [l].rect.Width / (float)tile [tile_id].rect.Width);
-                                                height = tile[tile_id].rect.Height * putrede_y * ((float)button[l].rect.Height / (float)tile[tile_id].rect.Height);
+												width = tile [tile_id].rect.Width * putrede_x * (button[l].rect.Width / (float)tile [tile_id].rect.Width);
+                                                height = tile[tile_id].rect.Height * putrede_y * (button[l].rect.Height / (float)tile[tile_id].rect.Height);
                                             } else {
 												// Without stretch, the aspect ratio is kept and the
 												// tile is fitted by its longer side. A 64x32 tile on
 												// a 100x80 button scales by 1.5625 to 100x50.
 												if (tile [tile_id].rect.Width > tile [tile_id].rect.Height) {
-													scale = (float)button [l].rect.Width / (float)tile [tile_id].rect.Width;
+													scale = button[l].rect.Width / (float)tile [tile_id].rect.Width;
                                                 } else {
-													scale = (float)button [l].rect.Height / (float)tile [tile_id].rect.Height;
+													scale = button[l].rect.Height / (float)tile [tile_id].rect.Height;
                                                 }
 												width = tile [tile_id].rect.Width * putrede_x * scale;
 												height = tile [tile_id].rect.Height * putrede_y * scale;
@@ -572,7 +572,7 @@ namespace TalraRio
 		    box_h = 80;
 		    gap = 8f;
 		    x = GAME_W / 2 - (box_x * 2 + (gap + gap / 2));
-		    y = (float)y_start;
+		    y = y_start;
 		    if (y_start == 0 && mode.id == 4) {
 				y = GAME_H - box_h - gap;
 			}

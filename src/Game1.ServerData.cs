@@ -300,7 +300,7 @@ namespace TalraRio
 											t++;
 										}
 
-										add_chat(new Color((int)color, (int)color2, (int)color3), type, from_id, guild_id, p_key, str, from_name, from_guild_name, from_rvr_area, from_guild_rank, from_key, target_key, time_str, txt);
+										add_chat(new Color(color, color2, color3), type, from_id, guild_id, p_key, str, from_name, from_guild_name, from_rvr_area, from_guild_rank, from_key, target_key, time_str, txt);
 									}
 								}
 							}

@@ -130,7 +130,7 @@ namespace TalraRio
 
             // This subtracts only half of xpos. With xpos 100 the text width is the window width
             // minus 50.
-            w = (float)window[win_index].wbase.Width - xpos / 2.0f;
+            w = window[win_index].wbase.Width - xpos / 2.0f;
 
             // show the buff/debuffs duration
             if (i > 0)

@@ -41,7 +41,7 @@ namespace TalraRio
                 puty = 280;
 
                 i = 17;
-                br.X = (int)(window[w].wbase.Width / 2);
+                br.X = window[w].wbase.Width / 2;
                 br.Y = (int)puty;
                 br.Width = 0; br.Height = 0;
                 // In this window the Enter Code button is the only way forward besides Cancel.

@@ -15,13 +15,13 @@ public partial class Game1 : Game
     public void render_chat()
     {
         int ctl = 1;
-        int num = 0;
-        int num2 = 0;
+        int wrap_w = 0;
+        int left = 0;
         int chat_num = 0;
         int chat_y = 0;
         string chat_text = "";
-        string text = "";
-        string text2 = "";
+        string prefix = "";
+        string spacer = "";
         _ = chat_box;
         if (chat == null)
         {
@@ -32,20 +32,20 @@ public partial class Game1 : Game
         {
             return;
         }
-        float num3 = chat_scale;
+        float scale = chat_scale;
         ctl = 1;
         if (setting[9].val == 0)
         {
-            num3 *= 0.8f;
+            scale *= 0.8f;
         }
         GraphicsDevice.SetRenderTarget(this.renderChat);
         GraphicsDevice.Clear(Color.Blue);
         GraphicsDevice.Clear(Color.Transparent);
         spriteBatch.Begin();
-        text2 = "      ";
-        Vector2 vector = font[ctl].MeasureString(text2) * num3;
-        num2 = 0;
-        num = chat_box.Width;
+        spacer = "      ";
+        Vector2 size = font[ctl].MeasureString(spacer) * scale;
+        left = 0;
+        wrap_w = chat_box.Width;
         chat_roof = 0;
         for (int i = 0; i < chats; i++)
         {
@@ -54,64 +54,64 @@ public partial class Game1 : Game
             {
                 continue;
             }
-            text = "";
-            chat_text = wrap_text(text + chat[i].text, num, ctl, num3);
-            vector = font[ctl].MeasureString(chat_text) * num3;
-            int num4 = 16;
+            prefix = "";
+            chat_text = wrap_text(prefix + chat[i].text, wrap_w, ctl, scale);
+            size = font[ctl].MeasureString(chat_text) * scale;
+            int icon_size = 16;
             if (i == chat_yscroll)
             {
                 chat_y = renderChat.Height - 6;
             }
-            vector.Y -= 6f;
-            if (vector.Y < num4)
+            size.Y -= 6f;
+            if (size.Y < icon_size)
             {
-                chat_y -= num4;
+                chat_y -= icon_size;
             }
             else
             {
-                chat_y -= (int)vector.Y;
+                chat_y -= (int)size.Y;
             }
             if (chat_y <= 1)
             {
                 chat_num = 1;
             }
             Color col = chat[i].col;
-            Color col2 = col * 1.2f;
-            int num5 = 0;
+            Color handle_col = col * 1.2f;
+            int icon_x = 0;
             for (int j = 0; j < 2; j++)
             {
-                int num6 = 0;
-                num6 = ((j == 0) ? chat[i].tile : chat[i].tile2);
-                if (num6 > 0 && num6 < 5100 && tile[num6].rect.Width > 1)
+                int tile_id = 0;
+                tile_id = ((j == 0) ? chat[i].tile : chat[i].tile2);
+                if (tile_id > 0 && tile_id < 5100 && tile[tile_id].rect.Width > 1)
                 {
-                    int width = tile[num6].rect.Width - 1;
-                    int num7 = tile[num6].rect.Height - 1;
-                    int num8;
-                    float num9;
-                    if (width < num7)
+                    int width = tile[tile_id].rect.Width - 1;
+                    int height = tile[tile_id].rect.Height - 1;
+                    int y_off;
+                    float ratio;
+                    if (width < height)
                     {
-                        num9 = num4 / (float)num7;
-                        num7 = (int)(num7 * num9);
-                        num8 = 0;
+                        ratio = icon_size / (float)height;
+                        height = (int)(height * ratio);
+                        y_off = 0;
                     }
                     else
                     {
-                        num9 = num4 / (float)width;
-                        num7 = (int)(num7 * num9);
-                        num8 = (int)(num4 / 2f) - num7 / 2;
+                        ratio = icon_size / (float)width;
+                        height = (int)(height * ratio);
+                        y_off = (int)(icon_size / 2f) - height / 2;
                     }
-                    width = (int)(width * num9);
-                    spriteBatch.Draw(texture[tile[num6].texture], new Rectangle(num2 + num5, chat_y + num8 + 3, width, num7), tile[num6].rect, Color.White);
-                    num5 += width;
+                    width = (int)(width * ratio);
+                    spriteBatch.Draw(texture[tile[tile_id].texture], new Rectangle(left + icon_x, chat_y + y_off + 3, width, height), tile[tile_id].rect, Color.White);
+                    icon_x += width;
                 }
             }
-            spriteBatch.DrawString(font[ctl], chat_text, new Vector2(num2 + 1 + num5, chat_y + 1), Color.Black, 0f, new Vector2(0f, 0f), num3, SpriteEffects.None, 1f);
-            spriteBatch.DrawString(font[ctl], chat_text, new Vector2(num2 + num5, chat_y), col, 0f, new Vector2(0f, 0f), num3, SpriteEffects.None, 1f);
+            spriteBatch.DrawString(font[ctl], chat_text, new Vector2(left + 1 + icon_x, chat_y + 1), Color.Black, 0f, new Vector2(0f, 0f), scale, SpriteEffects.None, 1f);
+            spriteBatch.DrawString(font[ctl], chat_text, new Vector2(left + icon_x, chat_y), col, 0f, new Vector2(0f, 0f), scale, SpriteEffects.None, 1f);
             if (chat[i].handle != null && chat[i].handle.Length > 0)
             {
-                spriteBatch.DrawString(font[ctl], text + chat[i].handle, new Vector2(num2 + num5, chat_y), col2, 0f, new Vector2(0f, 0f), num3, SpriteEffects.None, 1f);
+                spriteBatch.DrawString(font[ctl], prefix + chat[i].handle, new Vector2(left + icon_x, chat_y), handle_col, 0f, new Vector2(0f, 0f), scale, SpriteEffects.None, 1f);
             }
-            chat[i].rect = new Rectangle(num2, chat_y, (int)vector.X, (int)vector.Y);
+            chat[i].rect = new Rectangle(left, chat_y, (int)size.X, (int)size.Y);
             chat[i].visible = 1;
             chat_roof = i;
         }

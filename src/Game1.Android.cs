@@ -125,8 +125,8 @@ public partial class Game1 : Game
 
     public void open_player(string ckey, int chat_id)
     {
-        int num = 0;
-        int num2 = 0;
+        int btn_id = 0;
+        int win_id = 0;
         int gm_level = 0;
         string handle = "";
         string title = "";
@@ -137,13 +137,13 @@ public partial class Game1 : Game
             return;
         }
         add_http_req("GS|pcv|" + ckey);
-        string text3 = (online_games = (gamertag = "")) + " \n";
+        string info = (online_games = (gamertag = "")) + " \n";
         handle = "";
         if (chat_id >= 0)
         {
             title = chat[chat_id].title;
             handle = chat[chat_id].handle;
-            int[] array = new int[4]
+            int[] classes = new int[4]
             {
                 chat[chat_id].cls[0],
                 chat[chat_id].cls[1],
@@ -156,15 +156,15 @@ public partial class Game1 : Game
             online_games = ((!(chat[chat_id].gameid == "db1")) ? ((!(chat[chat_id].gameid == "def")) ? ((!(chat[chat_id].gameid == "zen")) ? ((!(chat[chat_id].gameid == "db2")) ? ((!(chat[chat_id].gameid == "holwp")) ? ((!(chat[chat_id].gameid == "holw8")) ? chat[chat_id].gameid.ToUpper() : "Heroes of Larkwood (Win8)") : "Heroes of Larkwood (WP)") : "Dragon's Blade 2") : "Zenobia") : "Defender 3D") : "Dragon's Blade 1");
             if (title.Length > 0)
             {
-                text3 = text3 + "<" + title + ">\n";
+                info = info + "<" + title + ">\n";
             }
             if (chat[chat_id].guild.Length > 1)
             {
-                text3 = text3 + "Guild: { " + chat[chat_id].guild + " }\n";
+                info = info + "Guild: { " + chat[chat_id].guild + " }\n";
             }
             if (chat[chat_id].notes.Length > 1)
             {
-                text3 = text3 + "\"" + chat[chat_id].notes + "\"\n";
+                info = info + "\"" + chat[chat_id].notes + "\"\n";
             }
         }
         if (ckey == game_key)
@@ -172,30 +172,30 @@ public partial class Game1 : Game
             title = online_name + " (YOU)";
             handle = online_name;
         }
-        Rectangle rectangle = new Rectangle((int)GAME_W / 2, (int)GAME_H / 2, 720, 408);
-        num2 = add_window(ref rectangle, centered: true, focused: true, -1, "");
-        window[num2].type = 13;
-        window[num2].title = ((chat_id < 0) ? "Loading..." : chat[chat_id].handle);
-        window[num2].show_title = true;
-        window[num2].prompt = "Playing: " + online_games + "\n\n" + text3 + "\n\nLoading more information, please wait...";
-        window[num2].val.sval = ckey;
-        int num3 = 10;
+        Rectangle rect = new Rectangle((int)GAME_W / 2, (int)GAME_H / 2, 720, 408);
+        win_id = add_window(ref rect, centered: true, focused: true, -1, "");
+        window[win_id].type = 13;
+        window[win_id].title = ((chat_id < 0) ? "Loading..." : chat[chat_id].handle);
+        window[win_id].show_title = true;
+        window[win_id].prompt = "Playing: " + online_games + "\n\n" + info + "\n\nLoading more information, please wait...";
+        window[win_id].val.sval = ckey;
+        int col_x = 10;
         if (online_games.Length > 1)
         {
-            num3 += 350;
+            col_x += 350;
         }
         _ = gamertag.Length;
-        num3 = 10;
+        col_x = 10;
         if (handle.Length > 1 && handle != online_name)
         {
             gm_level = 16;
-            rectangle = new Rectangle(10, window[num2].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
-            num = add_button(19, 100, ref rectangle, centered: false, gm_level, "Message", 1, num2);
-            button[num].val.sval = ".t " + handle + " ";
+            rect = new Rectangle(10, window[win_id].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
+            btn_id = add_button(19, 100, ref rect, centered: false, gm_level, "Message", 1, win_id);
+            button[btn_id].val.sval = ".t " + handle + " ";
         }
         gm_level = 11;
-        rectangle = new Rectangle(window[num2].wbase.Width - tile[gm_level].rect.Width - 10, window[num2].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
-        num = add_button(1, 0, ref rectangle, centered: false, gm_level, "Done", 1, num2);
+        rect = new Rectangle(window[win_id].wbase.Width - tile[gm_level].rect.Width - 10, window[win_id].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
+        btn_id = add_button(1, 0, ref rect, centered: false, gm_level, "Done", 1, win_id);
     }
 
     private void play_loop(float timeTotal, float timeDelta)

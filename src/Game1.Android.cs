@@ -202,8 +202,8 @@ public partial class Game1 : Game
     {
         int num = 0;
         int num2 = 0;
-        int num3 = 0;
-        int num4 = 0;
+        int dx = 0;
+        int dy = 0;
         if (timeDelta > 0.5f)
         {
             timeDelta = 0.5f;
@@ -220,16 +220,16 @@ public partial class Game1 : Game
         {
             zoned_in_dur += timeDelta;
         }
-        int num5 = 0;
-        int num6 = 0;
-        int num7 = 0;
-        int num8 = 0;
-        int num9 = (int)(pc[0].loc.X / 32f);
-        int num10 = (int)(pc[0].loc.Y / 32f);
-        int num11 = (int)((pc[0].loc.X + 32f - 1f) / 32f);
-        int num12 = (int)((pc[0].loc.Y + 32f - 1f) / 32f);
-        bool flag = false;
-        int num13 = 0;
+        int spell_slot = 0;
+        int val = 0;
+        int npc_id = 0;
+        int m = 0;
+        int tx = (int)(pc[0].loc.X / 32f);
+        int ty = (int)(pc[0].loc.Y / 32f);
+        int tx2 = (int)((pc[0].loc.X + 32f - 1f) / 32f);
+        int ty2 = (int)((pc[0].loc.Y + 32f - 1f) / 32f);
+        bool busy = false;
+        int touched_npc = 0;
         if (party.is_moving)
         {
             party.moving_dur += timeDelta;
@@ -312,17 +312,17 @@ public partial class Game1 : Game
             }
             if (cloud[i].active == 1)
             {
-                vector2 vector = get_location(cloud[i].x, cloud[i].y, 135f, cloud[i].speed * timeDelta);
-                cloud[i].x = vector.x;
-                cloud[i].y = vector.y;
+                vector2 pos = get_location(cloud[i].x, cloud[i].y, 135f, cloud[i].speed * timeDelta);
+                cloud[i].x = pos.x;
+                cloud[i].y = pos.y;
                 cloud[i].dur += timeDelta;
             }
             else
             {
                 cloud[i].active = 1;
-                vector2 vector2 = get_location(pc[0].loc.X, pc[0].loc.Y, random.Next() % 140 + 245, GAME_H / camera.zoom);
-                cloud[i].x = vector2.x;
-                cloud[i].y = vector2.y;
+                vector2 spawn = get_location(pc[0].loc.X, pc[0].loc.Y, random.Next() % 140 + 245, GAME_H / camera.zoom);
+                cloud[i].x = spawn.x;
+                cloud[i].y = spawn.y;
                 cloud[i].rot = random.Next() % 360;
                 cloud[i].speed = random.Next() % 50 + 10;
                 cloud[i].alpha = (random.Next() % 25 + 15) / 100f;
@@ -337,64 +337,64 @@ public partial class Game1 : Game
                 {
                     continue;
                 }
-                float num14;
+                float step;
                 if (online_pc[j].vehicle == 2)
                 {
-                    num14 = 320f;
+                    step = 320f;
                 }
                 else if (online_pc[j].vehicle == 1)
                 {
-                    num14 = 192f;
+                    step = 192f;
                 }
                 else
                 {
-                    num14 = party.speed_pps;
+                    step = party.speed_pps;
                 }
-                num14 *= timeDelta;
+                step *= timeDelta;
                 float x = online_pc[j].x;
                 float y = online_pc[j].y;
                 if (online_pc[j].face == 1)
                 {
-                    online_pc[j].x -= num14;
+                    online_pc[j].x -= step;
                 }
                 if (online_pc[j].face == 2)
                 {
-                    online_pc[j].x += num14;
+                    online_pc[j].x += step;
                 }
                 if (online_pc[j].face == 3)
                 {
-                    online_pc[j].y -= num14;
+                    online_pc[j].y -= step;
                 }
                 if (online_pc[j].face == 0)
                 {
-                    online_pc[j].y += num14;
+                    online_pc[j].y += step;
                 }
-                int num15 = (int)(online_pc[j].x / 32f);
-                int num16 = (int)(online_pc[j].y / 32f);
-                if (online_pc[j].vehicle != 2 && num15 > 0 && num15 < 511 && num16 > 0 && num16 < 511)
+                int gx = (int)(online_pc[j].x / 32f);
+                int gy = (int)(online_pc[j].y / 32f);
+                if (online_pc[j].vehicle != 2 && gx > 0 && gx < 511 && gy > 0 && gy < 511)
                 {
-                    if (grid[num15, num16].solid == 1)
+                    if (grid[gx, gy].solid == 1)
                     {
                         online_pc[j].x = x;
                         online_pc[j].y = y;
                     }
-                    num15 = (int)((online_pc[j].x + 32f - 1f) / 32f);
-                    num16 = (int)((online_pc[j].y + 32f - 1f) / 32f);
-                    if (grid[num15, num16].solid == 1)
+                    gx = (int)((online_pc[j].x + 32f - 1f) / 32f);
+                    gy = (int)((online_pc[j].y + 32f - 1f) / 32f);
+                    if (grid[gx, gy].solid == 1)
                     {
                         online_pc[j].x = x;
                         online_pc[j].y = y;
                     }
-                    num15 = (int)(online_pc[j].x / 32f);
-                    num16 = (int)(online_pc[j].y / 32f);
-                    if (grid[num15, num16].solid == 1)
+                    gx = (int)(online_pc[j].x / 32f);
+                    gy = (int)(online_pc[j].y / 32f);
+                    if (grid[gx, gy].solid == 1)
                     {
                         online_pc[j].x = x;
                         online_pc[j].y = y;
                     }
-                    num15 = (int)((online_pc[j].x + 32f - 1f) / 32f);
-                    num16 = (int)((online_pc[j].y + 32f - 1f) / 32f);
-                    if (grid[num15, num16].solid == 1)
+                    gx = (int)((online_pc[j].x + 32f - 1f) / 32f);
+                    gy = (int)((online_pc[j].y + 32f - 1f) / 32f);
+                    if (grid[gx, gy].solid == 1)
                     {
                         online_pc[j].x = x;
                         online_pc[j].y = y;
@@ -402,167 +402,167 @@ public partial class Game1 : Game
                 }
             }
         }
-        int num18 = 0;
+        int dir = 0;
         for (int k = 0; k < 250; k++)
         {
-            num7 = npc_list[k];
-            if (num7 <= 0 || npc[num7].status == 0)
+            npc_id = npc_list[k];
+            if (npc_id <= 0 || npc[npc_id].status == 0)
             {
                 continue;
             }
-            float num17 = timeDelta * npc[num7].speed_pps;
-            if (num17 > 28f)
+            float step = timeDelta * npc[npc_id].speed_pps;
+            if (step > 28f)
             {
-                num17 = 28f;
+                step = 28f;
             }
-            if (npc[num7].target.X != npc[num7].loc.X)
+            if (npc[npc_id].target.X != npc[npc_id].loc.X)
             {
-                if (npc[num7].loc.X > npc[num7].target.X)
+                if (npc[npc_id].loc.X > npc[npc_id].target.X)
                 {
-                    npc[num7].face = 1;
-                    npc[num7].loc.X -= num17;
-                    if (npc[num7].loc.X <= npc[num7].target.X)
+                    npc[npc_id].face = 1;
+                    npc[npc_id].loc.X -= step;
+                    if (npc[npc_id].loc.X <= npc[npc_id].target.X)
                     {
-                        npc[num7].pushing = -1;
-                        npc[num7].loc.X = npc[num7].target.X;
+                        npc[npc_id].pushing = -1;
+                        npc[npc_id].loc.X = npc[npc_id].target.X;
                         check_pushes();
                     }
                 }
-                if (npc[num7].loc.X < npc[num7].target.X)
+                if (npc[npc_id].loc.X < npc[npc_id].target.X)
                 {
-                    npc[num7].face = 2;
-                    npc[num7].loc.X += num17;
-                    if (npc[num7].loc.X >= npc[num7].target.X)
+                    npc[npc_id].face = 2;
+                    npc[npc_id].loc.X += step;
+                    if (npc[npc_id].loc.X >= npc[npc_id].target.X)
                     {
-                        npc[num7].pushing = -1;
-                        npc[num7].loc.X = npc[num7].target.X;
+                        npc[npc_id].pushing = -1;
+                        npc[npc_id].loc.X = npc[npc_id].target.X;
                         check_pushes();
                     }
                 }
-                npc[num7].dur_moving += timeDelta;
+                npc[npc_id].dur_moving += timeDelta;
             }
-            else if (npc[num7].target.Y != npc[num7].loc.Y)
+            else if (npc[npc_id].target.Y != npc[npc_id].loc.Y)
             {
-                if (npc[num7].loc.Y > npc[num7].target.Y)
+                if (npc[npc_id].loc.Y > npc[npc_id].target.Y)
                 {
-                    npc[num7].face = 3;
-                    npc[num7].loc.Y -= num17;
-                    if (npc[num7].loc.Y <= npc[num7].target.Y)
+                    npc[npc_id].face = 3;
+                    npc[npc_id].loc.Y -= step;
+                    if (npc[npc_id].loc.Y <= npc[npc_id].target.Y)
                     {
-                        npc[num7].pushing = -1;
-                        npc[num7].loc.Y = npc[num7].target.Y;
+                        npc[npc_id].pushing = -1;
+                        npc[npc_id].loc.Y = npc[npc_id].target.Y;
                         check_pushes();
                     }
                 }
-                if (npc[num7].loc.Y < npc[num7].target.Y)
+                if (npc[npc_id].loc.Y < npc[npc_id].target.Y)
                 {
-                    npc[num7].face = 0;
-                    npc[num7].loc.Y += num17;
-                    if (npc[num7].loc.Y >= npc[num7].target.Y)
+                    npc[npc_id].face = 0;
+                    npc[npc_id].loc.Y += step;
+                    if (npc[npc_id].loc.Y >= npc[npc_id].target.Y)
                     {
-                        npc[num7].pushing = -1;
-                        npc[num7].loc.Y = npc[num7].target.Y;
+                        npc[npc_id].pushing = -1;
+                        npc[npc_id].loc.Y = npc[npc_id].target.Y;
                         check_pushes();
                     }
                 }
-                npc[num7].dur_moving += timeDelta;
+                npc[npc_id].dur_moving += timeDelta;
             }
-            else if ((npc[num7].push && npc[num7].pushing == -1) || (npc[num7].dur_left > 0f && (route_end_npc != num7 || !path_done)))
+            else if ((npc[npc_id].push && npc[npc_id].pushing == -1) || (npc[npc_id].dur_left > 0f && (route_end_npc != npc_id || !path_done)))
             {
-                npc[num7].dur_left -= timeDelta;
-                npc[num7].dur_moving = 0f;
-                if (npc[num7].dur_left <= 0f || npc[num7].push)
+                npc[npc_id].dur_left -= timeDelta;
+                npc[npc_id].dur_moving = 0f;
+                if (npc[npc_id].dur_left <= 0f || npc[npc_id].push)
                 {
-                    npc[num7].dur_left = 3 + random.Next() % 7;
-                    if ((npc[num7].r > 0 || npc[num7].pushing != -1) && party.engaged_npc != num7)
+                    npc[npc_id].dur_left = 3 + random.Next() % 7;
+                    if ((npc[npc_id].r > 0 || npc[npc_id].pushing != -1) && party.engaged_npc != npc_id)
                     {
                         for (int l = 0; l < 10; l++)
                         {
-                            if (npc[num7].pushing != -1)
+                            if (npc[npc_id].pushing != -1)
                             {
                                 if (l > 0)
                                 {
                                     break;
                                 }
-                                switch (npc[num7].pushing)
+                                switch (npc[npc_id].pushing)
                                 {
                                     case 1:
-                                        num18 = 0;
+                                        dir = 0;
                                         break;
                                     case 2:
-                                        num18 = 1;
+                                        dir = 1;
                                         break;
                                     case 3:
-                                        num18 = 2;
+                                        dir = 2;
                                         break;
                                     case 0:
-                                        num18 = 3;
+                                        dir = 3;
                                         break;
                                 }
                             }
                             else
                             {
-                                num18 = random.Next() % 4;
+                                dir = random.Next() % 4;
                             }
-                            num3 = (num4 = 0);
-                            if (num18 == 0)
+                            dx = (dy = 0);
+                            if (dir == 0)
                             {
-                                num3 = -1;
+                                dx = -1;
                             }
-                            else if (num18 == 1)
+                            else if (dir == 1)
                             {
-                                num3 = 1;
+                                dx = 1;
                             }
-                            else if (num18 == 2)
+                            else if (dir == 2)
                             {
-                                num4 = -1;
+                                dy = -1;
                             }
-                            else if (num18 == 3)
+                            else if (dir == 3)
                             {
-                                num4 = 1;
+                                dy = 1;
                             }
-                            int num19 = npc[num7].grid_x + num3;
-                            int num20 = npc[num7].grid_y + num4;
-                            if (num19 < 2 || num19 >= zone[party.zone].w - 2 || num20 < 2 || num20 >= zone[party.zone].h - 2)
+                            int nx = npc[npc_id].grid_x + dx;
+                            int ny = npc[npc_id].grid_y + dy;
+                            if (nx < 2 || nx >= zone[party.zone].w - 2 || ny < 2 || ny >= zone[party.zone].h - 2)
                             {
                                 continue;
                             }
-                            if (npc[num7].push || Math.Abs(num19 - npc[num7].x) <= (float)npc[num7].r && Math.Abs(num20 - npc[num7].y) <= (float)npc[num7].r)
+                            if (npc[npc_id].push || Math.Abs(nx - npc[npc_id].x) <= (float)npc[npc_id].r && Math.Abs(ny - npc[npc_id].y) <= (float)npc[npc_id].r)
                             {
-                                if (!(grid[num19, num20].speed_mod >= 1f) || grid[num19, num20].solid != 0 || grid[num19, num20].npc != 0 || (num19 >= num9 && num19 <= num11 && num20 >= num10 && num20 <= num12))
+                                if (!(grid[nx, ny].speed_mod >= 1f) || grid[nx, ny].solid != 0 || grid[nx, ny].npc != 0 || (nx >= tx && nx <= tx2 && ny >= ty && ny <= ty2))
                                 {
                                     continue;
                                 }
-                                npc[num7].target.X = num19 * 32;
-                                npc[num7].target.Y = num20 * 32;
-                                num19 = (int)(npc[num7].target.X / 32f);
-                                num20 = (int)(npc[num7].target.Y / 32f);
-                                if (npc[num7].push)
+                                npc[npc_id].target.X = nx * 32;
+                                npc[npc_id].target.Y = ny * 32;
+                                nx = (int)(npc[npc_id].target.X / 32f);
+                                ny = (int)(npc[npc_id].target.Y / 32f);
+                                if (npc[npc_id].push)
                                 {
                                     que_sound(28);
                                 }
-                                if (num19 == npc[num7].grid_x && num20 == npc[num7].grid_y)
+                                if (nx == npc[npc_id].grid_x && ny == npc[npc_id].grid_y)
                                 {
                                     break;
                                 }
-                                grid[npc[num7].grid_x, npc[num7].grid_y].npc = 0;
-                                npc[num7].grid_x = num19;
-                                npc[num7].grid_y = num20;
-                                grid[npc[num7].grid_x, npc[num7].grid_y].npc = num7;
+                                grid[npc[npc_id].grid_x, npc[npc_id].grid_y].npc = 0;
+                                npc[npc_id].grid_x = nx;
+                                npc[npc_id].grid_y = ny;
+                                grid[npc[npc_id].grid_x, npc[npc_id].grid_y].npc = npc_id;
                                 break;
                             }
                         }
                     }
                 }
             }
-            if ((npc[num7].solid == 0 || npc[num7].reach > 0) && party.vehicle != 2 && npc[num7].status != 0 && (Math.Abs(num9 - npc[num7].grid_x) <= (float)npc[num7].reach || Math.Abs(num11 - npc[num7].grid_x) <= (float)npc[num7].reach) && (Math.Abs(num10 - npc[num7].grid_y) <= (float)npc[num7].reach || Math.Abs(num12 - npc[num7].grid_y) <= (float)npc[num7].reach))
+            if ((npc[npc_id].solid == 0 || npc[npc_id].reach > 0) && party.vehicle != 2 && npc[npc_id].status != 0 && (Math.Abs(tx - npc[npc_id].grid_x) <= (float)npc[npc_id].reach || Math.Abs(tx2 - npc[npc_id].grid_x) <= (float)npc[npc_id].reach) && (Math.Abs(ty - npc[npc_id].grid_y) <= (float)npc[npc_id].reach || Math.Abs(ty2 - npc[npc_id].grid_y) <= (float)npc[npc_id].reach))
             {
-                num8++;
-                if (party.last_npc != num7 && num8 == 1)
+                m++;
+                if (party.last_npc != npc_id && m == 1)
                 {
-                    party.last_npc = num7;
-                    num13 = num7;
-                    if (npc[num7].ignore == 0)
+                    party.last_npc = npc_id;
+                    touched_npc = npc_id;
+                    if (npc[npc_id].ignore == 0)
                     {
                         path_done = false;
                         party.moving_dur = 0f;
@@ -575,7 +575,7 @@ public partial class Game1 : Game
                 }
             }
         }
-        if (num8 == 0)
+        if (m == 0)
         {
             party.last_npc = 0;
         }
@@ -583,7 +583,7 @@ public partial class Game1 : Game
         {
             return;
         }
-        if ((num9 <= 1 || num11 >= zone[party.zone].w - 2 || num10 <= 1 || num12 >= zone[party.zone].h - 2) && zone[party.zone].exit.zone >= 0)
+        if ((tx <= 1 || tx2 >= zone[party.zone].w - 2 || ty <= 1 || ty2 >= zone[party.zone].h - 2) && zone[party.zone].exit.zone >= 0)
         {
             hold_zone = zone[party.zone].exit.zone;
             hold_x = zone[party.zone].exit.x;
@@ -591,11 +591,11 @@ public partial class Game1 : Game
             mode.hold = 1f;
             mode.hold_id = 4;
             mode.fade_out = true;
-            flag = true;
+            busy = true;
         }
-        if (!flag && num13 > 0)
+        if (!busy && touched_npc > 0)
         {
-            start_npc(num13);
+            start_npc(touched_npc);
         }
         if (party.is_moving && admin != 1 && party.moved >= party.next_fight && zone[party.zone].safe == 0L && party.vehicle == 0)
         {
@@ -608,9 +608,9 @@ public partial class Game1 : Game
                 }
                 for (int n = 0; n < 4; n++)
                 {
-                    for (int num21 = 0; num21 < 10; num21++)
+                    for (int b = 0; b < 10; b++)
                     {
-                        if (pc[n].buff[num21].dur > 0f && pc[n].buff[num21].effect == 2894)
+                        if (pc[n].buff[b].dur > 0f && pc[n].buff[b].effect == 2894)
                         {
                             party.next_fight = party.moved + 128f;
                             break;
@@ -625,29 +625,29 @@ public partial class Game1 : Game
             else
             {
                 party.moved = (party.next_round = (party.next_fight = 0f));
-                int num22 = gen_fight((int)(pc[0].loc.X / 32f), (int)(pc[0].loc.Y / 32f), party.zone);
-                if (num22 > 0)
+                int fight_level = gen_fight((int)(pc[0].loc.X / 32f), (int)(pc[0].loc.Y / 32f), party.zone);
+                if (fight_level > 0)
                 {
-                    int num23 = level_cap;
-                    int num24 = 0;
-                    int num25 = num22;
-                    for (int num26 = 0; num26 < 4; num26++)
+                    int min_level = level_cap;
+                    int has_invis = 0;
+                    int mob_level = fight_level;
+                    for (int p = 0; p < 4; p++)
                     {
-                        if (pc[num26].level < num23 && pc[num26].active == 1)
+                        if (pc[p].level < min_level && pc[p].active == 1)
                         {
-                            num23 = pc[num26].level;
+                            min_level = pc[p].level;
                         }
-                        for (int num27 = 0; num27 < 10; num27++)
+                        for (int b = 0; b < 10; b++)
                         {
-                            if (pc[num26].buff[num27].dur > 0f && pc[num26].buff[num27].effect == 2893)
+                            if (pc[p].buff[b].dur > 0f && pc[p].buff[b].effect == 2893)
                             {
-                                num24 = 1;
+                                has_invis = 1;
                             }
                         }
                     }
-                    if (num24 == 1 && num23 >= num25 + 2)
+                    if (has_invis == 1 && min_level >= mob_level + 2)
                     {
-                        flag = true;
+                        busy = true;
                     }
                     else
                     {
@@ -670,37 +670,37 @@ public partial class Game1 : Game
             else
             {
                 party.next_round = 0f;
-                for (int num28 = 0; num28 < 4; num28++)
+                for (int p = 0; p < 4; p++)
                 {
                     pop_delay = (pop_y = 0f);
-                    if (pc[num28].stat[8] <= 0f || pc[num28].active != 1)
+                    if (pc[p].stat[8] <= 0f || pc[p].active != 1)
                     {
                         continue;
                     }
-                    for (int num29 = 0; num29 < 10; num29++)
+                    for (int b = 0; b < 10; b++)
                     {
-                        if (!(pc[num28].buff[num29].dur > 0f))
+                        if (!(pc[p].buff[b].dur > 0f))
                         {
                             continue;
                         }
-                        cast(pc[num28].buff[num29].effect, -1, num28, pc[num28].buff[num29].mod, dur_only: true);
-                        pc[num28].buff[num29].dur -= 1f;
-                        if (pc[num28].buff[num29].dur < 1f)
+                        cast(pc[p].buff[b].effect, -1, p, pc[p].buff[b].mod, dur_only: true);
+                        pc[p].buff[b].dur -= 1f;
+                        if (pc[p].buff[b].dur < 1f)
                         {
-                            pop_pc_text(num28, 8, "- fade -");
-                            buff_faded(num28, num29);
-                            add_faded(num28, num29);
+                            pop_pc_text(p, 8, "- fade -");
+                            buff_faded(p, b);
+                            add_faded(p, b);
                         }
                     }
                 }
                 pop_y = -1f;
-                for (int num30 = 0; num30 < 4; num30++)
+                for (int p = 0; p < 4; p++)
                 {
-                    for (int num31 = 0; num31 < 10; num31++)
+                    for (int b = 0; b < 10; b++)
                     {
-                        if (pc[num30].faded[num31] > 0)
+                        if (pc[p].faded[b] > 0)
                         {
-                            try_rebuff(num30, num31);
+                            try_rebuff(p, b);
                         }
                     }
                 }
@@ -711,43 +711,43 @@ public partial class Game1 : Game
             button[fish_button].rect.X = -100;
             if (mode.hold <= 0f && party.vehicle == 0)
             {
-                num9 = (int)((pc[0].loc.X + 16f) / 32f);
-                num10 = (int)((pc[0].loc.Y + 16f) / 32f);
+                tx = (int)((pc[0].loc.X + 16f) / 32f);
+                ty = (int)((pc[0].loc.Y + 16f) / 32f);
                 switch (pc[0].face)
                 {
                     case 0:
-                        num10++;
+                        ty++;
                         break;
                     case 3:
-                        num10--;
+                        ty--;
                         break;
                     case 2:
-                        num9++;
+                        tx++;
                         break;
                     case 1:
-                        num9--;
+                        tx--;
                         break;
                 }
-                if (num9 >= 0 && num9 < zone[party.zone].w && num10 >= 0 && num10 < zone[party.zone].h)
+                if (tx >= 0 && tx < zone[party.zone].w && ty >= 0 && ty < zone[party.zone].h)
                 {
-                    int num32 = 0;
-                    int num33 = grid[num9, num10].base_tile[1];
+                    int can_fish = 0;
+                    int top_tile = grid[tx, ty].base_tile[1];
                     int tile_bg = zone[party.zone].tile_bg;
-                    switch (num33)
+                    switch (top_tile)
                     {
                         case 16:
                         case 21:
                         case 42:
-                            num32 = 1;
+                            can_fish = 1;
                             break;
                         default:
-                            if (tile_bg == 374 && grid[num9, num10].base_tile[0] == 0L)
+                            if (tile_bg == 374 && grid[tx, ty].base_tile[0] == 0L)
                             {
-                                num32 = 1;
+                                can_fish = 1;
                             }
                             break;
                     }
-                    if (num32 == 1)
+                    if (can_fish == 1)
                     {
                         button[fish_button].rect.X = (int)(GAME_W / 2f - 24f);
                     }
@@ -756,151 +756,151 @@ public partial class Game1 : Game
         }
         if (show_chat == 1 && mode.hold <= 0f)
         {
-            num5 = 0;
-            for (int num34 = 0; num34 < 50; num34++)
+            spell_slot = 0;
+            for (int pkg = 0; pkg < 50; pkg++)
             {
-                if (strike_package[num34].active != 1)
+                if (strike_package[pkg].active != 1)
                 {
                     continue;
                 }
-                strike_package[num34].active = 0;
-                if (strike_package[num34].text.Length > 1)
+                strike_package[pkg].active = 0;
+                if (strike_package[pkg].text.Length > 1)
                 {
-                    add_chat(Color.HotPink, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", strike_package[num34].text);
+                    add_chat(Color.HotPink, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", strike_package[pkg].text);
                 }
-                if (strike_package[num34].npc_id > 0 && strike_package[num34].npc_id < 2200)
+                if (strike_package[pkg].npc_id > 0 && strike_package[pkg].npc_id < 2200)
                 {
-                    npc[strike_package[num34].npc_id].status = strike_package[num34].npc_status;
-                    update_npc_grid(strike_package[num34].npc_id);
+                    npc[strike_package[pkg].npc_id].status = strike_package[pkg].npc_status;
+                    update_npc_grid(strike_package[pkg].npc_id);
                     add_chat(Color.HotPink, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "Something in the world has changed...");
                 }
-                if (strike_package[num34].item_num > 0)
+                if (strike_package[pkg].item_num > 0)
                 {
-                    int num35;
-                    if (strike_package[num34].item_id > 0)
+                    int item_id;
+                    if (strike_package[pkg].item_id > 0)
                     {
-                        num35 = strike_package[num34].item_id;
+                        item_id = strike_package[pkg].item_id;
                     }
                     else
                     {
-                        num35 = 6;
-                        int num36 = strike_package[num34].treasure_elem;
-                        if (num36 == -1)
+                        item_id = 6;
+                        int el = strike_package[pkg].treasure_elem;
+                        if (el == -1)
                         {
-                            num36 = any_elem();
+                            el = any_elem();
                         }
-                        gen_item(strike_package[num34].treasure_type, strike_package[num34].treasure_level, num36, strike_package[num34].treasure_eff);
+                        gen_item(strike_package[pkg].treasure_type, strike_package[pkg].treasure_level, el, strike_package[pkg].treasure_eff);
                     }
-                    add_item(ref item[num35], strike_package[num34].item_num);
-                    add_chat(Color.Yellow, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "You receive: (" + strike_package[num34].item_num + ") " + item[num35].name);
-                    add_http_req("GS|purchase|redeemed guild tokens for: " + pack_text(item[num35].name));
+                    add_item(ref item[item_id], strike_package[pkg].item_num);
+                    add_chat(Color.Yellow, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "You receive: (" + strike_package[pkg].item_num + ") " + item[item_id].name);
+                    add_http_req("GS|purchase|redeemed guild tokens for: " + pack_text(item[item_id].name));
                     add_chat(Color.Orange, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "WARNING: Save your game soon! This transaction cannot be repeated.");
                 }
-                if (strike_package[num34].restore == 1)
+                if (strike_package[pkg].restore == 1)
                 {
                     add_chat(Color.LimeGreen, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "You feel refreshed!");
                     rest(0);
                     update_stats();
                 }
-                if (strike_package[num34].eff_level > 0)
+                if (strike_package[pkg].eff_level > 0)
                 {
-                    int num36 = strike_package[num34].eff_elem;
-                    if (num36 == -1)
+                    int el = strike_package[pkg].eff_elem;
+                    if (el == -1)
                     {
-                        num36 = any_elem();
+                        el = any_elem();
                     }
-                    int num37 = spell(num36, strike_package[num34].eff_level, strike_package[num34].eff_type, 1);
-                    if (num37 > 0 && num37 < 3000)
+                    int eff_id = spell(el, strike_package[pkg].eff_level, strike_package[pkg].eff_type, 1);
+                    if (eff_id > 0 && eff_id < 3000)
                     {
-                        cast(num37, -1, 4, (float)Math.Pow(gval_base(effect[num37].level, gs_high), gval_spell_pow));
-                        add_chat(Color.LightBlue, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "Spell cast on your party: " + strpack[effect[num37].name_str].text);
+                        cast(eff_id, -1, 4, (float)Math.Pow(gval_base(effect[eff_id].level, gs_high), gval_spell_pow));
+                        add_chat(Color.LightBlue, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "Spell cast on your party: " + strpack[effect[eff_id].name_str].text);
                     }
                 }
-                if (strike_package[num34].port_x != 0 || strike_package[num34].port_y != 0)
+                if (strike_package[pkg].port_x != 0 || strike_package[pkg].port_y != 0)
                 {
-                    hold_zone = strike_package[num34].port_z;
-                    hold_x = strike_package[num34].port_x;
-                    hold_y = strike_package[num34].port_y;
-                    hold_vehicle = strike_package[num34].port_vehicle;
+                    hold_zone = strike_package[pkg].port_z;
+                    hold_x = strike_package[pkg].port_x;
+                    hold_y = strike_package[pkg].port_y;
+                    hold_vehicle = strike_package[pkg].port_vehicle;
                     mode.hold = 1f;
                     mode.hold_id = 4;
                     mode.fade_out = true;
                     add_chat(Color.Yellow, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "A magical force transports you...");
                     break;
                 }
-                if (strike_package[num34].fight.Length > 0)
+                if (strike_package[pkg].fight.Length > 0)
                 {
-                    num5 = 0;
+                    spell_slot = 0;
                     fight.ambush = 0;
                     fight.boss = 2;
-                    fight.name = strike_package[num34].text;
+                    fight.name = strike_package[pkg].text;
                     fight.can_run = false;
                     fight.bg = zone[party.zone].fight_bg;
                     fight.mobs = 5;
                     fight.test = 1;
-                    string[] array = new string[1] { "," };
-                    string[] array2 = strike_package[num34].fight.Split(array, StringSplitOptions.None);
-                    num6 = 0;
-                    string[] array3 = array2;
-                    foreach (string text in array3)
+                    string[] sep = new string[1] { "," };
+                    string[] parts = strike_package[pkg].fight.Split(sep, StringSplitOptions.None);
+                    val = 0;
+                    string[] ids = parts;
+                    foreach (string id_text in ids)
                     {
-                        if (num6 >= fight.list.Length)
+                        if (val >= fight.list.Length)
                         {
                             break;
                         }
-                        int num38 = (fight.list[num6] = Convert.ToInt32(text));
-                        num6++;
+                        int mob_id = (fight.list[val] = Convert.ToInt32(id_text));
+                        val++;
                     }
-                    fight.mobs = num6;
+                    fight.mobs = val;
                     start_fight();
                     add_chat(Color.Yellow, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "The enemy approaches!");
                     break;
                 }
-                if (strike_package[num34].custom_mob.Length > 0)
+                if (strike_package[pkg].custom_mob.Length > 0)
                 {
-                    num5 = 0;
+                    spell_slot = 0;
                     fight.ambush = 0;
                     fight.boss = 0;
-                    fight.name = strike_package[num34].text;
+                    fight.name = strike_package[pkg].text;
                     fight.can_run = false;
                     fight.bg = zone[party.zone].fight_bg;
                     fight.mobs = 1;
                     fight.test = 1;
-                    string[] array4 = new string[1] { "," };
-                    string[] array5 = strike_package[num34].custom_mob.Split(array4, StringSplitOptions.None);
-                    num6 = 0;
-                    num8 = 151;
-                    fight.list[num6] = num8;
-                    num6 = Convert.ToInt32(array5[6]);
-                    float num39 = num6 / 100f;
-                    num34 = 151;
-                    create_mob(num8, array5[0], Convert.ToInt32(array5[1]), Convert.ToInt32(array5[2]), Convert.ToInt32(array5[3]), Convert.ToInt32(array5[4]), Convert.ToInt32(array5[5]), num39, Convert.ToInt32(array5[7]));
-                    mob[num8].battle.boss = Convert.ToInt32(array5[8]);
-                    num6 = Convert.ToInt32(array5[10]);
-                    if (num6 > 0)
+                    string[] sep = new string[1] { "," };
+                    string[] parts = strike_package[pkg].custom_mob.Split(sep, StringSplitOptions.None);
+                    val = 0;
+                    m = 151;
+                    fight.list[val] = m;
+                    val = Convert.ToInt32(parts[6]);
+                    float mdmg = val / 100f;
+                    pkg = 151;
+                    create_mob(m, parts[0], Convert.ToInt32(parts[1]), Convert.ToInt32(parts[2]), Convert.ToInt32(parts[3]), Convert.ToInt32(parts[4]), Convert.ToInt32(parts[5]), mdmg, Convert.ToInt32(parts[7]));
+                    mob[m].battle.boss = Convert.ToInt32(parts[8]);
+                    val = Convert.ToInt32(parts[10]);
+                    if (val > 0)
                     {
-                        mob[num8].innate = spell(Convert.ToInt32(array5[11]), Convert.ToInt32(array5[12]), Convert.ToInt32(array5[13]), Convert.ToInt32(array5[14]));
-                        mob[num8].innate_chance = Convert.ToInt32(array5[10]);
+                        mob[m].innate = spell(Convert.ToInt32(parts[11]), Convert.ToInt32(parts[12]), Convert.ToInt32(parts[13]), Convert.ToInt32(parts[14]));
+                        mob[m].innate_chance = Convert.ToInt32(parts[10]);
                     }
                     else
                     {
-                        mob[num8].innate_chance = (mob[num8].innate = 0);
+                        mob[m].innate_chance = (mob[m].innate = 0);
                     }
-                    num6 = Convert.ToInt32(array5[16]);
-                    mob[num8].cast_chance = num6;
-                    if (num6 > 0)
+                    val = Convert.ToInt32(parts[16]);
+                    mob[m].cast_chance = val;
+                    if (val > 0)
                     {
-                        num6 = Convert.ToInt32(array5[17]);
-                        for (num5 = 0; num5 < 8; num5++)
+                        val = Convert.ToInt32(parts[17]);
+                        for (spell_slot = 0; spell_slot < 8; spell_slot++)
                         {
-                            int num40 = 18 + num5 * 4;
-                            if (num5 < num6)
+                            int at = 18 + spell_slot * 4;
+                            if (spell_slot < val)
                             {
-                                mob[num8].spell[num5] = spell(Convert.ToInt32(array5[num40]), Convert.ToInt32(array5[num40 + 1]), Convert.ToInt32(array5[num40 + 2]), Convert.ToInt32(array5[num40 + 3]));
+                                mob[m].spell[spell_slot] = spell(Convert.ToInt32(parts[at]), Convert.ToInt32(parts[at + 1]), Convert.ToInt32(parts[at + 2]), Convert.ToInt32(parts[at + 3]));
                             }
                             else
                             {
-                                mob[num8].spell[num5] = 0;
+                                mob[m].spell[spell_slot] = 0;
                             }
                         }
                     }
@@ -909,7 +909,7 @@ public partial class Game1 : Game
                     add_chat(Color.Yellow, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "A powerful enemy approaches!");
                     break;
                 }
-                if (strike_package[num34].save == 1)
+                if (strike_package[pkg].save == 1)
                 {
                     add_chat(Color.Yellow, 0, 0, 0, game_id, "", "", "", "", "", "", "", "", "You may save your game here...");
                     open_window(55);

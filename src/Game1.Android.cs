@@ -127,7 +127,7 @@ public partial class Game1 : Game
     {
         int btn_id = 0;
         int win_id = 0;
-        int gm_level = 0;
+        int btn_tile = 0;
         string handle = "";
         string title = "";
         string gamertag = "";
@@ -188,14 +188,14 @@ public partial class Game1 : Game
         col_x = 10;
         if (handle.Length > 1 && handle != online_name)
         {
-            gm_level = 16;
-            rect = new Rectangle(10, window[win_id].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
-            btn_id = add_button(19, 100, ref rect, centered: false, gm_level, "Message", 1, win_id);
+            btn_tile = 16;
+            rect = new Rectangle(10, window[win_id].wbase.Height - tile[btn_tile].rect.Height - 10, 0, 0);
+            btn_id = add_button(19, 100, ref rect, centered: false, btn_tile, "Message", 1, win_id);
             button[btn_id].val.sval = ".t " + handle + " ";
         }
-        gm_level = 11;
-        rect = new Rectangle(window[win_id].wbase.Width - tile[gm_level].rect.Width - 10, window[win_id].wbase.Height - tile[gm_level].rect.Height - 10, 0, 0);
-        btn_id = add_button(1, 0, ref rect, centered: false, gm_level, "Done", 1, win_id);
+        btn_tile = 11;
+        rect = new Rectangle(window[win_id].wbase.Width - tile[btn_tile].rect.Width - 10, window[win_id].wbase.Height - tile[btn_tile].rect.Height - 10, 0, 0);
+        btn_id = add_button(1, 0, ref rect, centered: false, btn_tile, "Done", 1, win_id);
     }
 
     private void play_loop(float timeTotal, float timeDelta)

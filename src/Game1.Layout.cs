@@ -31,28 +31,28 @@ namespace TalraRio
         {
             int i = 0;
             int num = 0;
-            int num2 = 0;
-            int num3 = 0;
-            int num4 = 0;
-            int num5 = -1;
+            int mode_id = 0;
+            int pos_y = 0;
+            int height = 0;
+            int focus_button = -1;
             string str = "";
             Rectangle rect;
             this.fish_button = -1;
-            num2 = mode.id;
+            mode_id = mode.id;
             if (chat_expand == -1)
             {
-                num4 = 24;
-                num3 = 0;
+                height = 24;
+                pos_y = 0;
             }
             else
             {
-                num4 = 88;
-                num3 = 0;
+                height = 88;
+                pos_y = 0;
             }
             // The chat box sits at the bottom, 24 high when collapsed (chat_expand == -1) and 88
             // when expanded, leaving two 64-wide columns free on the right. Example: GAME_W 1280,
             // GAME_H 720, collapsed gives (0, 696, 1152, 24).
-            this.chat_box = new Rectangle(0, (int)((float)this.GAME_H - (float)num3 - (float)num4), (int)this.GAME_W - 64 - 64, num4);
+            this.chat_box = new Rectangle(0, (int)((float)this.GAME_H - (float)pos_y - (float)height), (int)this.GAME_W - 64 - 64, height);
             // Mode 5 and mode 7 move chat to the top strip at a fixed 64 height, replacing the
             // bottom placement computed above.
             if (this.mode.id == 5)
@@ -72,7 +72,7 @@ namespace TalraRio
             // Must run before any add_window or add_button below, otherwise the new controls would
             // pile onto the old layout.
             this.reset_windows();
-            if (num2 == 7)
+            if (mode_id == 7)
             {
                 this.fishing.do_action = 0;
                 rect = new Rectangle(0, 0, (int)this.GAME_W, (int)this.GAME_H);
@@ -91,20 +91,20 @@ namespace TalraRio
                 num = this.add_button(BTN_FISH_END, 0, ref rect, false, tile, "Exit", 1, i);
                 if (this.fishing.action == 0)
                 {
-                    // The chained assignment also sets num4 to 128, so the action button is a
+                    // The chained assignment also sets height to 128, so the action button is a
                     // 128x128 square in the bottom-right corner.
-                    float num6 = num4 = 128;
-                    rect = new Rectangle((int)((float)this.GAME_W - num6), (int)((float)this.GAME_H - num4), (int)num6, (int)num4);
+                    float side = height = 128;
+                    rect = new Rectangle((int)((float)this.GAME_W - side), (int)((float)this.GAME_H - height), (int)side, (int)height);
                     num = this.add_button(BTN_FISH_ACTION, 0, ref rect, false, 0, "Begin Cast", 1, i);
                     this.button[num].clickable = true;
                 }
                 if (this.show_chat == 1)
                 {
-                    rect = new Rectangle((int)((float)this.GAME_W - 64f), 64, 0x40, 0x40);
+                    rect = new Rectangle((int)((float)this.GAME_W - 64f), 64, 64, 64);
                     num = this.add_button(19, 0, ref rect, false, 1507, "", 1, i);
                     this.button[num].clickable = true;
                     this.button[num].val.sval = ".g ";
-                    rect = new Rectangle((int)((float)this.GAME_W - 64f), 128, 0x40, 0x40);
+                    rect = new Rectangle((int)((float)this.GAME_W - 64f), 128, 64, 64);
                     // The reply button reads ".t " plus the last reply target; with fewer than 2
                     // characters it stays visible but disabled.
                     num = this.add_button(19, 1, ref rect, false, 118, "", 1, i);
@@ -114,63 +114,63 @@ namespace TalraRio
                     {
                         this.button[num].disabled = true;
                     }
-                    rect = new Rectangle((int)((float)this.GAME_W - 64f), 0, 0x40, 0x40);
+                    rect = new Rectangle((int)((float)this.GAME_W - 64f), 0, 64, 64);
                     num = this.add_button(19, 0, ref rect, false, 12, "", 2, i);
                     this.button[num].tile[1] = 117;
                     this.button[num].tile_alpha[0] = 0.9f;
                     this.button[num].clickable = true;
                 }
             }
-            else if (num2 == 3)
+            else if (mode_id == 3)
             {
                 // Party creation window, 800x480, positioned by its center point on the screen.
-                rect = new Rectangle((int)this.GAME_W / 2, (int)this.GAME_H / 2, 0x320, 480);
+                rect = new Rectangle((int)this.GAME_W / 2, (int)this.GAME_H / 2, 800, 480);
                 i = this.add_window(ref rect, false, true, -1, "", null);
                 this.window[i].can_cancel = false;
                 this.window[i].type = 4;
                 this.window[i].show_title = true;
                 this.window[i].title = "Create Your Party";
                 this.window[i].open_dur = 0f;
-                float num7 = 250f;
-                num3 = 72;
+                float row_x = 250f;
+                pos_y = 72;
                 // A one-line hint strip along the bottom of the window; it has clickable false, so
                 // it only shows text.
-                rect = new Rectangle(10, this.window[i].wbase.Height - 10 - 0x20, this.window[i].wbase.Width - 48, 0x20);
+                rect = new Rectangle(10, this.window[i].wbase.Height - 10 - 32, this.window[i].wbase.Width - 48, 32);
                 num = this.add_button(0, 0, ref rect, false, 0, "Members near the top of the order will be attacked more.\nPlace tougher members at the top and weaker members at the bottom.", 0, i);
                 this.button[num].text_align = 0;
                 this.button[num].text_valign = 2;
                 this.button[num].clickable = false;
                 this.button[num].text_size = 0;
                 this.button[num].text_color = 0;
-                num5 = -1;
+                focus_button = -1;
                 // Four party member rows, each 90 px below the previous, starting at y 72 (72,
-                // 162, 252, 342). num5 keeps the first row's button so focus starts on member one.
+                // 162, 252, 342). focus_button keeps the first row's button so focus starts on member one.
                 for (int j = 0; j < 4; j++)
                 {
-                    num7 = 250f;
-                    num = this.pc_create_button(j, (int)num7, num3, i);
-                    if (j == 0 || num5 == -1)
+                    row_x = 250f;
+                    num = this.pc_create_button(j, (int)row_x, pos_y, i);
+                    if (j == 0 || focus_button == -1)
                     {
-                        num5 = num;
+                        focus_button = num;
                     }
-                    num3 += 0x5a;
+                    pos_y += 90;
                 }
                 int tile = 15;
                 // Cancel sits one tile width left of Begin, and both are inset 10 px from the
                 // window's bottom-right corner; this assumes tiles 15 and 16 share a width.
                 rect = new Rectangle((this.window[i].wbase.Width - 10 - this.tile[tile].rect.Width) - 10 - this.tile[tile].rect.Width, this.window[i].wbase.Height - 10 - this.tile[tile].rect.Height, 0, 0);
                 num = this.add_button(7, 0, ref rect, false, tile, "Cancel", 1, i);
-                tile = 0x10;
+                tile = 16;
                 rect = new Rectangle(this.window[i].wbase.Width - 10 - this.tile[tile].rect.Width, this.window[i].wbase.Height - 10 - this.tile[tile].rect.Height, 0, 0);
-                num = this.add_button(0x37, 0, ref rect, false, tile, "Begin", 1, i);
-                this.window[i].selected_button = num5;
+                num = this.add_button(BTN_START_NEW, 0, ref rect, false, tile, "Begin", 1, i);
+                this.window[i].selected_button = focus_button;
                 // This second window opens over the party window with the welcome text and takes
                 // 65% by 55% of the screen.
                 rect = new Rectangle((int)(this.GAME_W / 2f), (int)(this.GAME_H / 2f), (int)(this.GAME_W * 0.65f), (int)(this.GAME_H * 0.55f));
                 str = "Welcome to Dragon's Blade: Heroes of Larkwood!\n\nIn this unique world, treasure is dynamically generated and the contents of treasure chests will be different each time you start a new game.\n\nNow it's time to choose your party! Remember that you can add, remove, and modify your characters later from an Inn.";
                 i = this.add_window(ref rect, true, true, -1, str, null);
             }
-            else if (num2 == 2)
+            else if (mode_id == 2)
             {
                 rect = new Rectangle(0, 0, (int)this.GAME_W, (int)this.GAME_H);
                 i = this.add_window(ref rect, false, true, -1, "", null);
@@ -178,19 +178,19 @@ namespace TalraRio
                 this.window[i].type = 0;
                 this.window[i].show_border = false;
                 this.window[i].open_dur = 0f;
-                float num8 = (float)(this.window[i].wbase.Width / 2);
+                float center_x = (float)(this.window[i].wbase.Width / 2);
                 // Title screen buttons sit in a row at 55% of screen height plus one tile height
                 // and 16 px. Example: GAME_H 720 and a 64-high tile give 396 + 80 = 476.
-                float num9 = (float)((int)((float)this.GAME_H * 0.55f));
+                float buttons_y = (float)((int)((float)this.GAME_H * 0.55f));
                 int tile = 16;
-                num9 += (float)(this.tile[tile].rect.Height + 0x10);
-                rect = new Rectangle((int)num8, (int)num9, 0, 0);
+                buttons_y += (float)(this.tile[tile].rect.Height + 16);
+                rect = new Rectangle((int)center_x, (int)buttons_y, 0, 0);
                 num = this.add_button(12, 0, ref rect, true, tile, "New Game", 1, i);
-                // num5 is still -1 here, so the default focus falls back to whatever add_button
+                // focus_button is still -1 here, so the default focus falls back to whatever add_button
                 // left as the window's selected button, normally New Game.
-                if (num5 == -1)
+                if (focus_button == -1)
                 {
-                    num5 = this.window[i].selected_button;
+                    focus_button = this.window[i].selected_button;
                 }
                 // Status 3 on the current save slot swaps Load Game for Resume, with a small label
                 // above it.
@@ -198,10 +198,10 @@ namespace TalraRio
                 {
                     // The rect is built while tile is still 16, so Resume/Load is offset by tile
                     // 16's width to the left of center, before tile changes to 15 or 17.
-                    rect = new Rectangle((int)(num8 - (float)this.tile[tile].rect.Width) - 16, (int)num9, 0, 0);
+                    rect = new Rectangle((int)(center_x - (float)this.tile[tile].rect.Width) - 16, (int)buttons_y, 0, 0);
                     tile = 15;
-                    num = this.add_button(0x24, 0, ref rect, true, tile, "Resume", 1, i);
-                    rect = new Rectangle((int)(num8 - (float)this.tile[tile].rect.Width) - 16, (int)(num9 - (float)(this.tile[tile].rect.Height / 2) - 10f), this.tile[tile].rect.Width, 0x18);
+                    num = this.add_button(BTN_RESUME_SAVE_STATE, 0, ref rect, true, tile, "Resume", 1, i);
+                    rect = new Rectangle((int)(center_x - (float)this.tile[tile].rect.Width) - 16, (int)(buttons_y - (float)(this.tile[tile].rect.Height / 2) - 10f), this.tile[tile].rect.Width, 24);
                     // str is still "" on this path, since only mode 3 assigns it, so the label
                     // reads "Save State".
                     num = this.add_button(0, 0, ref rect, true, 0, str + "Save State", 0, i);
@@ -212,42 +212,42 @@ namespace TalraRio
                 }
                 else
                 {
-                    rect = new Rectangle((int)(num8 - (float)this.tile[tile].rect.Width) - 16, (int)num9, 0, 0);
+                    rect = new Rectangle((int)(center_x - (float)this.tile[tile].rect.Width) - 16, (int)buttons_y, 0, 0);
                     tile = 17;
                     num = this.add_button(10, 0, ref rect, true, tile, "Load Game", 1, i);
                 }
                 tile = 19;
                 // Options mirrors the left button, one tile width plus 16 px to the right of
                 // center.
-                rect = new Rectangle((int)(num8 + (float)this.tile[tile].rect.Width) + 16, (int)num9, 0, 0);
+                rect = new Rectangle((int)(center_x + (float)this.tile[tile].rect.Width) + 16, (int)buttons_y, 0, 0);
                 num = this.add_button(4, 0, ref rect, true, tile, "Options", 1, i);
-                this.window[i].selected_button = num5;
+                this.window[i].selected_button = focus_button;
             }
-            else if (num2 == 5)
+            else if (mode_id == 5)
             {
                 // Battle mode only adds a half-transparent, non-clickable backdrop stretched over
                 // fight_colum_1, passed by ref.
-                num = this.add_button(0x7f, 0, ref this.fight_colum_1, false, 0x18, "", 1, 0);
+                num = this.add_button(BTN_FIGHT_PARTY_RENDER, 0, ref this.fight_colum_1, false, 24, "", 1, 0);
                 this.button[num].tile_stretch[0] = true;
                 this.button[num].tile_alpha[0] = 0.5f;
                 this.button[num].border_style = 5;
                 this.button[num].clickable = false;
             }
-            else if (num2 == 4)
+            else if (mode_id == 4)
             {
                 // World map: four 120x80 party status buttons, 8 px apart, centered on the bottom
                 // edge. The start x is center − (2·120 + 12). Example: GAME_W 1280 gives 640 − 252
                 // = 388.
-                float num10 = 120f;
-                float num11 = 80f;
-                int num14 = 8;
-                float num15 = ((float)this.GAME_H - num11) - (float)num14;
-                float num16 = ((float)this.GAME_W / 2f) - ((num10 * 2f) + (float)(num14 + (num14 / 2)));
-                float num17 = num15;
+                float btn_w = 120f;
+                float btn_h = 80f;
+                int gap = 8;
+                float bottom_y = ((float)this.GAME_H - btn_h) - (float)gap;
+                float status_x = ((float)this.GAME_W / 2f) - ((btn_w * 2f) + (float)(gap + (gap / 2)));
+                float status_y = bottom_y;
                 i = 0;
                 while (i < 4)
                 {
-                    rect = new Rectangle((int)num16, (int)num17, (int)num10, (int)num11);
+                    rect = new Rectangle((int)status_x, (int)status_y, (int)btn_w, (int)btn_h);
                     num = this.add_button(BTN_STATUS, i, ref rect, false, 12, "", 1, 0);
                     this.button[num].tile[0] = 0;
                     if (i == 0)
@@ -257,56 +257,56 @@ namespace TalraRio
                     // Each member's status rect is kept on the pc entry, so other code can find
                     // where that member is drawn.
                     this.pc[i].game_view_rect = rect;
-                    num16 += num10 + (float)num14;
+                    status_x += btn_w + (float)gap;
                     i++;
                 }
                 if (IsMobile())
                 {
                     // The gap grows to 16 only after the status row is placed, so on mobile only
                     // the 64x64 icon buttons use the wider spacing.
-                    num14 = 16;
+                    gap = 16;
                 }
-                float num18 = 64f;
-                float num19 = 64f;
-                float num20 = ((float)this.GAME_H - num19) - (float)num14;
-                float num21 = 0f;
+                float icon_w = 64f;
+                float icon_h = 64f;
+                float icon_y = ((float)this.GAME_H - icon_h) - (float)gap;
+                float anchor_x = 0f;
                 if (IsMobile())
                 {
                     // On mobile the two left icons are anchored just left of the on-screen d-pad
                     // (c_dpad_x) instead of the screen edge.
-                    num21 = this.c_dpad_x - (num18 + (float)(num14 / 2) + (float)num14);
+                    anchor_x = this.c_dpad_x - (icon_w + (float)(gap / 2) + (float)gap);
                 }
-                rect = new Rectangle((int)(num21 + (float)num14), (int)num20, (int)num18, (int)num19);
+                rect = new Rectangle((int)(anchor_x + (float)gap), (int)icon_y, (int)icon_w, (int)icon_h);
                 num = this.add_button(4, 0, ref rect, false, 241, "", 2, 0);
                 this.button[num].tile[1] = 38;
                 this.button[num].tile_size[1] = 0.75f;
                 this.button[num].clickable = true;
                 this.button[num].val.val2 = 1;
                 this.button[num].key_shortcut = 9;
-                rect = new Rectangle((int)(num21 + (float)num14 + num18 + (float)num14), (int)num20, (int)num18, (int)num19);
+                rect = new Rectangle((int)(anchor_x + (float)gap + icon_w + (float)gap), (int)icon_y, (int)icon_w, (int)icon_h);
                 num = this.add_button(BTN_LOG, 0, ref rect, false, 241, "", 2, 0);
-                this.button[num].tile[1] = 0x25;
+                this.button[num].tile[1] = 37;
                 this.button[num].tile_size[1] = 0.75f;
                 this.button[num].clickable = true;
                 this.button[num].val.val2 = 1;
                 this.button[num].key_shortcut = 10;
-                num21 = (float)this.GAME_W;
+                anchor_x = (float)this.GAME_W;
                 if (IsMobile())
                 {
                     // On mobile the two right icons are anchored just right of the action control
                     // (c_action_x) instead of the right screen edge.
-                    num21 = this.c_action_x + (num18 + (float)(num14 / 2) + (float)num14);
+                    anchor_x = this.c_action_x + (icon_w + (float)(gap / 2) + (float)gap);
                 }
-                // The right pair is laid out right to left from num21; button 100 is outermost,
+                // The right pair is laid out right to left from anchor_x; button 100 is outermost,
                 // button 77 next to it.
-                rect = new Rectangle((int)((num21 - (float)num14) - num18), (int)num20, (int)num18, (int)num19);
+                rect = new Rectangle((int)((anchor_x - (float)gap) - icon_w), (int)icon_y, (int)icon_w, (int)icon_h);
                 num = this.add_button(100, 0, ref rect, false, 241, "", 2, 0);
                 this.button[num].tile[1] = 36;
                 this.button[num].tile_size[1] = 0.75f;
                 this.button[num].clickable = true;
                 this.button[num].val.val2 = 1;
                 this.button[num].key_shortcut = 7;
-                rect = new Rectangle((int)((num21 - (float)num14) - num18 - (float)num14 - num18), (int)num20, (int)num18, (int)num19);
+                rect = new Rectangle((int)((anchor_x - (float)gap) - icon_w - (float)gap - icon_w), (int)icon_y, (int)icon_w, (int)icon_h);
                 num = this.add_button(77, 0, ref rect, false, 241, "", 2, 0);
                 this.button[num].tile[1] = 35;
                 this.button[num].tile_size[1] = 0.75f;
@@ -316,7 +316,7 @@ namespace TalraRio
                 // Chat side buttons stack upward 64 px at a time from the bottom of the chat
                 // box, clamped so the first one never hangs below it. The online toggle (18)
                 // takes the bottom place while offline and tops the stack while online.
-                rect = new Rectangle((int)((float)this.GAME_W - 64f), (this.chat_y + this.chat_h) - 64, 0x40, 0x40);
+                rect = new Rectangle((int)((float)this.GAME_W - 64f), (this.chat_y + this.chat_h) - 64, 64, 64);
                 if (rect.Y > (this.chat_box.Y + this.chat_box.Height) - rect.Height)
                 {
                     rect.Y = (this.chat_box.Y + this.chat_box.Height) - rect.Height;
@@ -327,31 +327,31 @@ namespace TalraRio
                     this.button[num].clickable = true;
                     this.button[num].tile_alpha[0] = 0.9f;
                     this.button[num].tile[1] = 117;
-                    rect.Y -= 0x40;
+                    rect.Y -= 64;
                     num = this.add_button(31, 0, ref rect, false, 12, "", 2, 0);
                     this.button[num].text_size = 0;
-                    this.button[num].tile[1] = 0xec8;
+                    this.button[num].tile[1] = 3784;
                     this.button[num].tile_alpha[1] = 0.75f;
                     this.button[num].tile_alpha[0] = 0.75f;
                     this.button[num].clickable = true;
                     this.button[num].val.sval = "menu";
-                    rect.Y -= 0x40;
+                    rect.Y -= 64;
                     num = this.add_button(19, 0, ref rect, false, 12, "", 2, 0);
                     this.button[num].tile[1] = 1507;
                     this.button[num].tile_alpha[0] = 0.5f;
                     this.button[num].clickable = true;
                     this.button[num].val.sval = ".g ";
-                    rect.Y -= 0x40;
+                    rect.Y -= 64;
                     num = this.add_button(19, 1, ref rect, false, 12, "", 2, 0);
                     this.button[num].clickable = true;
-                    this.button[num].tile[1] = 0x76;
+                    this.button[num].tile[1] = 118;
                     this.button[num].tile_alpha[0] = 0.5f;
                     this.button[num].val.sval = ".t " + this.chat_reply + " ";
                     if (this.chat_reply.Length < 2)
                     {
                         this.button[num].disabled = true;
                     }
-                    rect.Y -= 0x40;
+                    rect.Y -= 64;
                 }
                 num = this.add_button(18, 0, ref rect, false, 12, (this.show_chat == 1) ? "Offline" : "Online", 1, 0);
                 this.button[num].text_size = 0;
@@ -362,40 +362,41 @@ namespace TalraRio
                 {
                     // The Land button only shows while on, or holding, vehicle 2; it is centered
                     // by subtracting 32 from the screen middle.
-                    rect = new Rectangle((int)((float)this.GAME_W / 2f - 32f), 0x50, 0x40, 0x30);
-                    num = this.add_button(0x65, 0, ref rect, false, 12, "Land", 1, 0);
+                    rect = new Rectangle((int)((float)this.GAME_W / 2f - 32f), 80, 64, 48);
+                    num = this.add_button(BTN_DISMOUNT, 0, ref rect, false, 12, "Land", 1, 0);
                     this.button[num].tile_alpha[0] = 0.5f;
                     this.button[num].tile_stretch[0] = true;
                 }
                 // The fishing button waits off screen; play_loop moves it to the centre while the
                 // leader faces water in zone 1.
-                rect = new Rectangle(-100, 0x50, 0x30, 0x30);
+                rect = new Rectangle(-100, 80, 48, 48);
                 this.fish_button = this.add_button(BTN_FISH_START, 0, ref rect, false, 12, "Fish", 1, 0);
                 this.button[this.fish_button].tile_alpha[0] = 0.5f;
                 this.button[this.fish_button].tile_stretch[0] = true;
                 this.button[this.fish_button].text_size = 0;
                 if (this.game_type == 1 || this.admin > 0)
                 {
-                    num18 = 0f;
-                    num20 = 20f;
-                    num10 = 64f;
-                    num11 = 64f;
+                    // icon_w is reused from here on as the running x of the test buttons.
+                    icon_w = 0f;
+                    icon_y = 20f;
+                    btn_w = 64f;
+                    btn_h = 64f;
                     // This nested check passes for any admin ≥ 0, so with game_type 1 the test
                     // buttons appear even when admin is not positive.
                     if (this.admin >= 0)
                     {
-                        rect = new Rectangle((int)num18, (int)num20, (int)num10, (int)num11);
+                        rect = new Rectangle((int)icon_w, (int)icon_y, (int)btn_w, (int)btn_h);
                         num = this.add_button(70, 0, ref rect, false, 13, "Test Save", 1, 0);
                         this.button[num].tile_alpha[0] = 0.33f;
                         this.button[num].tile_stretch[0] = true;
                         this.button[num].text_size = 0;
-                        num18 += num10 + 3f;
-                        rect = new Rectangle((int)num18, (int)num20, (int)num10, (int)num11);
+                        icon_w += btn_w + 3f;
+                        rect = new Rectangle((int)icon_w, (int)icon_y, (int)btn_w, (int)btn_h);
                         num = this.add_button(14, 3, ref rect, false, 13, "Test Fight", 1, 0);
                         this.button[num].tile_alpha[0] = 0.33f;
                         this.button[num].tile_stretch[0] = true;
                         this.button[num].text_size = 0;
-                        num18 += num10 + 3f;
+                        icon_w += btn_w + 3f;
                     }
                 }
                 if (this.show_chat == 1)
@@ -405,21 +406,21 @@ namespace TalraRio
                     // bottom.
                     if (this.chat_expand != -1)
                     {
-                        rect = new Rectangle(this.chat_x + this.chat_w, this.chat_y, 0x40, this.chat_h / 2);
+                        rect = new Rectangle(this.chat_x + this.chat_w, this.chat_y, 64, this.chat_h / 2);
                     }
                     else
                     {
-                        rect = new Rectangle(this.chat_x + this.chat_w, (this.chat_y + this.chat_h) - 0x20, 0x40, 0x20);
+                        rect = new Rectangle(this.chat_x + this.chat_w, (this.chat_y + this.chat_h) - 32, 64, 32);
                     }
-                    num = this.add_button(0x15, 1, ref rect, false, 12, "Expand", 1, 0);
+                    num = this.add_button(BTN_CHAT_TOGGLE, 1, ref rect, false, 12, "Expand", 1, 0);
                     this.button[num].tile_alpha[0] = 0.75f;
                     this.button[num].tile_stretch[0] = true;
                     this.button[num].text_size = 0;
                     this.button[num].text_color = 5;
                     if (this.chat_expand != -1)
                     {
-                        rect = new Rectangle(this.chat_x + this.chat_w, this.chat_y + (this.chat_h / 2), 0x40, this.chat_h / 2);
-                        num = this.add_button(0x15, -1, ref rect, false, 12, "Shrink", 1, 0);
+                        rect = new Rectangle(this.chat_x + this.chat_w, this.chat_y + (this.chat_h / 2), 64, this.chat_h / 2);
+                        num = this.add_button(BTN_CHAT_TOGGLE, -1, ref rect, false, 12, "Shrink", 1, 0);
                         this.button[num].tile_alpha[0] = 0.85f;
                         this.button[num].tile_stretch[0] = true;
                         this.button[num].text_size = 0;
@@ -434,46 +435,46 @@ namespace TalraRio
         }
         /// <summary>
         /// Adds the music and sound toggles to window win. The tile shows each setting's state:
-        /// setting[0] picks 0xb7/0xb8 and setting[1] picks 0xb5/0xb6. The buttons sit side by side
+        /// setting[0] picks 183/184 and setting[1] picks 181/182. The buttons sit side by side
         /// at the top-left, or stacked at the left edge 80 px above the bottom in mode 4.
         /// </summary>
         private void music_sound_toggle(int win)
         {
             int num;
-            int num2;
-            int num3;
-            int num7 = 8;
-            num3 = 8;
-            int num8 = 0x20;
-            int num9 = 40;
+            int tile_id;
+            int y;
+            int x = 8;
+            y = 8;
+            int w = 32;
+            int h = 40;
             if (this.mode.id == 4)
             {
-                num7 = 0;
-                num3 = (int)(this.GAME_H - 80f);
+                x = 0;
+                y = (int)(this.GAME_H - 80f);
             }
-            Rectangle rect = new Rectangle(num7, num3, num8, num9);
-            num2 = 0xb7;
+            Rectangle rect = new Rectangle(x, y, w, h);
+            tile_id = 183;
             if (this.setting[0].val == 1)
             {
-                num2 = 0xb8;
+                tile_id = 184;
             }
-            num = this.add_button(8, 0, ref rect, false, num2, "", 1, win);
+            num = this.add_button(8, 0, ref rect, false, tile_id, "", 1, win);
             this.button[num].text_size = 0;
             this.button[num].val.val2 = 1;
             if (this.mode.id == 4)
             {
-                rect = new Rectangle(num7, num3 + num9, num8, num9);
+                rect = new Rectangle(x, y + h, w, h);
             }
             else
             {
-                rect = new Rectangle((num7 + num8) + 4, num3, num8, num9);
+                rect = new Rectangle((x + w) + 4, y, w, h);
             }
-            num2 = 0xb5;
+            tile_id = 181;
             if (this.setting[1].val == 1)
             {
-                num2 = 0xb6;
+                tile_id = 182;
             }
-            num = this.add_button(8, 1, ref rect, false, num2, "", 1, win);
+            num = this.add_button(8, 1, ref rect, false, tile_id, "", 1, win);
             this.button[num].text_size = 0;
             this.button[num].val.val2 = 1;
         }

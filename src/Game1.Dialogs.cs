@@ -350,7 +350,7 @@ namespace TalraRio
             int st, w, b2, i, tile_right;
             Rectangle wbase, wbase2;
             string str = "";
-            string str2 = "";
+            string label = "";
 
             wbase = new Rectangle(0, 0, 800, 480);
 
@@ -387,13 +387,13 @@ namespace TalraRio
                 if (pc[st].active == 1)
                 {
 
-                    str2 = "Manage";
+                    label = "Manage";
                     str = pc[st].name + "\nLv. " + pc[st].level.ToString() + " " + cls[pc[st].cls].name;
 
                     b2 = BTN_MANAGE_PC;
 
                     tile_right = 17;
-                    i = add_button(b2, st, ref wbase, false, tile_right, str2, 2, w);
+                    i = add_button(b2, st, ref wbase, false, tile_right, label, 2, w);
 
                     button[i].tile[1] = cls[pc[st].cls].tile;
                     button[i].text_size = 0;
@@ -401,13 +401,13 @@ namespace TalraRio
                 }
                 else
                 {
-                    str2 = "Create New";
+                    label = "Create New";
                     str = "(empty)";
 
                     b2 = BTN_MANAGE_PC;
 
                     tile_right = 16;
-                    i = add_button(b2, st, ref wbase, false, tile_right, str2, 1, w);
+                    i = add_button(b2, st, ref wbase, false, tile_right, label, 1, w);
                     button[i].text_size = 0;
                 }
 
@@ -587,8 +587,8 @@ namespace TalraRio
             string str;
 
             str = "";
-            string str2;
-            str2 = "";
+            string quest_text;
+            quest_text = "";
 
             wbase = new Rectangle((int)GAME_W / 2, (int)GAME_H / 2, 640, 360);
 
@@ -596,50 +596,50 @@ namespace TalraRio
             window[w].show_title = true;
             window[w].title = "Quest Log";
 
-            str2 = "empty";
+            quest_text = "empty";
             if (npc[2024].status == 0)
-                str2 = "The demon holding the final shard resides deep in the underworld but how will you find it?\n\nYou've reached the end of the current content. Play online for added fun and check the store for the most recent update or visit our forums at: www.studio.example/forum";
+                quest_text = "The demon holding the final shard resides deep in the underworld but how will you find it?\n\nYou've reached the end of the current content. Play online for added fun and check the store for the most recent update or visit our forums at: www.studio.example/forum";
             else if (npc[349].status == 0)
-                str2 = "Your search for the final shard is underway, taking you into the depths of the underworld...\n\nWhere could the shard possibly be?";
+                quest_text = "Your search for the final shard is underway, taking you into the depths of the underworld...\n\nWhere could the shard possibly be?";
             else if (npc[1855].status == 4)
-                str2 = "Take the acidic concoction Mirgis gave you to the old goblin scout camp under the cellar in Larkwood. Use it to dissolve the rocks blocking the passage used by the goblin and enter the underworld...";
+                quest_text = "Take the acidic concoction Mirgis gave you to the old goblin scout camp under the cellar in Larkwood. Use it to dissolve the rocks blocking the passage used by the goblin and enter the underworld...";
             else if (npc[1855].status == 2)
-                str2 = "Take the shard from the Giants back to Mirgis...";
+                quest_text = "Take the shard from the Giants back to Mirgis...";
             else if (party.air_x != 0 && party.air_y != 0)
-                str2 = "Fly to Gargutan far to the south west. You will find it just west of Rygoran.\n\nThere you must find a way to retrieve the shard from the Giants...";
+                quest_text = "Fly to Gargutan far to the south west. You will find it just west of Rygoran.\n\nThere you must find a way to retrieve the shard from the Giants...";
             else if (npc[1207].status == 4)
-                str2 = "Raise the Cloudship from the desert sands just south of Brymor using the crystal Mirgis gave you. Then, fly to Gargutan far to the south west. You will find it just west of Rygoran.\n\nThere you must find a way to retrieve the shard from the Giants...";
+                quest_text = "Raise the Cloudship from the desert sands just south of Brymor using the crystal Mirgis gave you. Then, fly to Gargutan far to the south west. You will find it just west of Rygoran.\n\nThere you must find a way to retrieve the shard from the Giants...";
             else if (npc[955].status == 0)
-                str2 = "Mirgis has stopped the wind and you can now sail north west from Brymor and through passage to the northern sea.\n\nBeyond the passage you must search for the ancient stronghold of the dwarves, in the Mountain of Bulgar.";
+                quest_text = "Mirgis has stopped the wind and you can now sail north west from Brymor and through passage to the northern sea.\n\nBeyond the passage you must search for the ancient stronghold of the dwarves, in the Mountain of Bulgar.";
             else if (npc[954].status == 2 || npc[821].status == 0)
-                str2 = "Return to Mirgis with the shard so that he can divine the locations of the other shards.";
+                quest_text = "Return to Mirgis with the shard so that he can divine the locations of the other shards.";
             else if (npc[593].status == 1)
-                str2 = "You have learned that Zagul the Shade is behind the growing evil, but only a weapon imbued with the shattered shards of light can stop him.\n\nMirgis knows the location of one shattered shard of light and has opened a portal for you that will transport you far to the south west, to the lowlands of Syrom. There you must find the Ogre Chieftan, Raguld.\n\nRetrieve the shard from Raguld and bring it back to Mirgis. The shard along with the scrying stone will allow Mirgis to divine the location of the other shards.";
+                quest_text = "You have learned that Zagul the Shade is behind the growing evil, but only a weapon imbued with the shattered shards of light can stop him.\n\nMirgis knows the location of one shattered shard of light and has opened a portal for you that will transport you far to the south west, to the lowlands of Syrom. There you must find the Ogre Chieftan, Raguld.\n\nRetrieve the shard from Raguld and bring it back to Mirgis. The shard along with the scrying stone will allow Mirgis to divine the location of the other shards.";
             else if (npc[602].status == 4)
-                str2 = "Now that you have the Crystal of the Sun, you can dispell the witch's illusion and gain access to her hideout.\n\nTravel to the southern desert and look for signs of the illusion so that you can dispell it.\n\nOnce inside, find the witch and take scrying stone from her.";
+                quest_text = "Now that you have the Crystal of the Sun, you can dispell the witch's illusion and gain access to her hideout.\n\nTravel to the southern desert and look for signs of the illusion so that you can dispell it.\n\nOnce inside, find the witch and take scrying stone from her.";
             else if (npc[576].status == 1)
-                str2 = "Mirgis needs you to recover the scrying stone stolen from him by an evil witch residing in the southern desert.\n\nHowever, the witch's hideout is cloaked in illusion and you must first travel north of Brymor to an ancient elven crypt. There you must find a crystal capable of dispelling the witch's magic and revealing her hideout to you.";
+                quest_text = "Mirgis needs you to recover the scrying stone stolen from him by an evil witch residing in the southern desert.\n\nHowever, the witch's hideout is cloaked in illusion and you must first travel north of Brymor to an ancient elven crypt. There you must find a crystal capable of dispelling the witch's magic and revealing her hideout to you.";
             else if (npc[183].status == 4)
-                str2 = "You have learned from Braxis of a greater evil that intends to release a terrible demon on the world. You do not yet know who is behind this or how they intend to accomplish it. Braxis has suggested you find his old friend Mirgis, who will know much more about such things.\n\nSail east from Larkwood across the sea to Brymor and search for Mirgis.";
+                quest_text = "You have learned from Braxis of a greater evil that intends to release a terrible demon on the world. You do not yet know who is behind this or how they intend to accomplish it. Braxis has suggested you find his old friend Mirgis, who will know much more about such things.\n\nSail east from Larkwood across the sea to Brymor and search for Mirgis.";
             else if (party.boat_x != 0 && party.boat_y != 0)
-                str2 = "Sail south to Larkwood and report your findings to Braxis, he must be told what transpired in the mine.";
+                quest_text = "Sail south to Larkwood and report your findings to Braxis, he must be told what transpired in the mine.";
             else if (npc[162].status == 0)
-                str2 = "You have defeated the Goblin Captain but the explosives were damaged during the battle. The tunnel has collapsed behind you and you must find a way out of this place and back to Larkwood.";
+                quest_text = "You have defeated the Goblin Captain but the explosives were damaged during the battle. The tunnel has collapsed behind you and you must find a way out of this place and back to Larkwood.";
             else if (npc[40].status == 4)
-                str2 = "Braxis needs you to make your way north to the old mines and plant the explosives deep inside. Hopefully this can crush any goblins within and stop the army from gathering.\n\nIt's a long journey and you should make sure you are well trained and prepared before heading to the mine.";
+                quest_text = "Braxis needs you to make your way north to the old mines and plant the explosives deep inside. Hopefully this can crush any goblins within and stop the army from gathering.\n\nIt's a long journey and you should make sure you are well trained and prepared before heading to the mine.";
             else if (npc[32].status == 0)
-                str2 = "You should recover the map from the Goblin Scout and take it to Aunt Rose. She should see this!";
+                quest_text = "You should recover the map from the Goblin Scout and take it to Aunt Rose. She should see this!";
             else if (npc[27].status == 2)
-                str2 = "While searching for the bag of wheat you uncovered a hidden staircase. Perhaps you should have a look?";
+                quest_text = "While searching for the bag of wheat you uncovered a hidden staircase. Perhaps you should have a look?";
             else if (npc[39].status == 1)
-                str2 = "Your Aunt Rose is preparing for the morning rush and needs you to find her a bag of wheat in the cellar.";
+                quest_text = "Your Aunt Rose is preparing for the morning rush and needs you to find her a bag of wheat in the cellar.";
             else
-                str2 = "The quest log is empty.";
+                quest_text = "The quest log is empty.";
 
 
 
             wbase = new Rectangle(10, 32, window[w].wbase.Width - 20, window[w].wbase.Height - 64);
-            i = add_button(0, 0, ref wbase, false, 0, str2, 0, w);
+            i = add_button(0, 0, ref wbase, false, 0, quest_text, 0, w);
             button[i].text_valign = 0;
             button[i].text_valign = 0;
 

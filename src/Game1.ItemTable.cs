@@ -766,7 +766,7 @@ namespace TalraRio
         // Remove item from inventory
         private int remove_item(ref item_struct source, int num, bool remove_now)
         {
-            int t, match, num2, num_left;
+            int t, match, in_slot, num_left;
             int[] rem;
 
             rem = new int[90];
@@ -785,25 +785,25 @@ namespace TalraRio
                 // Counts below 1 are clamped to 0 on every call, even a dry run with remove_now
                 // false, so a negative count never reads as stock.
                 if (party.inv[t].num < 1) { party.inv[t].num = 0; }
-                num2 = party.inv[t].num; // Amount of item in slot t
+                in_slot = party.inv[t].num; // Amount of item in slot t
 
                 // If need to remove items AND match AND num > 0
-                if (num_left > 0 && match >= 0 && num2 > 0 && item_match(ref source, ref party.inv[t]) == 1)
+                if (num_left > 0 && match >= 0 && in_slot > 0 && item_match(ref source, ref party.inv[t]) == 1)
                 {
                     // Subtracts the whole outstanding amount from this stack. If the result goes
                     // below zero, the stack is emptied and the shortfall carries on to lower
                     // slots.
-                    num2 -= num_left; // How much subbed from stack
+                    in_slot -= num_left; // How much subbed from stack
                     num_left = 0;
-                    if (num2 < 0) // Gone!
+                    if (in_slot < 0) // Gone!
                     {
-                        num_left = -num2;
-                        num2 = 0;
+                        num_left = -in_slot;
+                        in_slot = 0;
                     }
 
-                    // Records how many come out of slot t. With 3 held and 5 wanted, num2 is -2,
-                    // num_left becomes 2, num2 becomes 0, and rem[t] is 3.
-                    rem[t] = party.inv[t].num - num2; // Difference remaining
+                    // Records how many come out of slot t. With 3 held and 5 wanted, in_slot is -2,
+                    // num_left becomes 2, in_slot becomes 0, and rem[t] is 3.
+                    rem[t] = party.inv[t].num - in_slot; // Difference remaining
                 }
             }
             // Remove items //
@@ -835,7 +835,7 @@ namespace TalraRio
         // Add item to inventory
         private int add_item(ref item_struct source, int num = 1, bool add_now = true)
         {
-            int t, match, num2, num_left, stack;
+            int t, match, in_slot, num_left, stack;
             int[] add;
             item_struct inv;
 
@@ -853,10 +853,10 @@ namespace TalraRio
                 // Same clamp as in remove_item. It runs even when add_now is false, so a dry run
                 // can still rewrite negative counts to 0.
                 if (party.inv[t].num < 1) { party.inv[t].num = 0; }
-                num2 = party.inv[t].num; // Amount of item in slot t
+                in_slot = party.inv[t].num; // Amount of item in slot t
 
                 // If need to add items AND match AND num > 0 AND can stack
-                if (num_left > 0 && match >= 0 && num2 > 0)
+                if (num_left > 0 && match >= 0 && in_slot > 0)
                 {
                     // The limit comes from the type of the item already in the slot, not from
                     // source. item_match has to agree first, so the two types are expected to
@@ -864,18 +864,18 @@ namespace TalraRio
                     stack = item_type[match].stack;
                     // Types with a stack limit of 1 never merge. Each copy of such an item needs
                     // its own slot.
-                    if (stack > 1 && num2 < stack && item_match(ref source, ref party.inv[t]) == 1)
+                    if (stack > 1 && in_slot < stack && item_match(ref source, ref party.inv[t]) == 1)
                     {
-                        num2 += num_left;
+                        in_slot += num_left;
                         num_left = 0;
-                        if (num2 > stack) // Overflow what was left
+                        if (in_slot > stack) // Overflow what was left
                         {
                             // Whatever does not fit spills into the next pass. Example: limit 99,
                             // 95 held, 10 added gives 4 added to this slot, with 6 left over.
-                            num_left = num2 - stack;
-                            num2 = stack;
+                            num_left = in_slot - stack;
+                            in_slot = stack;
                         }
-                        add[t] = num2 - party.inv[t].num; // Don't add if no room remaining
+                        add[t] = in_slot - party.inv[t].num; // Don't add if no room remaining
                     }
                 }
             }

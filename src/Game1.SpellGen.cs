@@ -706,7 +706,6 @@ namespace TalraRio
                     for (m = 0; m < 15; m++) {
                         if (mob_group[j].list[m] >= 0 && mob_group[j].chance[m] <= p) {
                             fight.list[n] = mob_group[j].list[m];
-                            i = n;
                             break;
                         }
                     }
@@ -716,6 +715,7 @@ namespace TalraRio
                     // is simply retried, so the loop is bounded by 1000 attempts.
                     if ((n2 + mob[fight.list[n]].rating) <= fight.mobs) {
                         n2 += mob[fight.list[n]].rating;
+                        i = n;
                         n++;
                     }
 

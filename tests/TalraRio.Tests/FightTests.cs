@@ -156,6 +156,23 @@ namespace TalraRio.Tests
             Assert.True(Convert.ToInt32(run.Of("party", "gold")) > 0);
             Assert.Equal(1, Convert.ToInt32(F(run.Of("party", "history"), "battles_win")));
         }
+
+        [Fact]
+        public void AnEncounterHoldsOnlyTheMobsThatFitItsRatingBudget()
+        {
+            var run = new GameRun();
+            for (int seed = 1; seed <= 10; seed++)
+            {
+                run.Set("random", new Random(seed));
+                int budget = (int)run.Call("get_spread_result", run.Get("gs_mobs_per_fight"), 0.5f);
+                run.Set("random", new Random(seed));
+                run.Call("gen_fight", 30, 200, 1, 0f);   // zone 1's group of rating-2 mobs only
+                var list = (int[])run.Of("fight", "list");
+                float rating = 0;
+                for (int n = 0; n < Convert.ToInt32(run.Of("fight", "mobs")); n++) rating += Convert.ToSingle(run.At("mob", list[n], "rating"));
+                Assert.InRange(rating, budget - 1, budget);
+            }
+        }
     
 
         [Fact]
